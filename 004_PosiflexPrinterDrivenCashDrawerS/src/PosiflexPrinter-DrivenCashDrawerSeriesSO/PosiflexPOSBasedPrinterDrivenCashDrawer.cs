@@ -1,0 +1,329 @@
+using System;
+
+namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
+{
+    [ServiceObject(DeviceType.CashDrawer, "Posiflex Printer-Driven Cash Drawer Series", "Service Object for Posiflex Printer-Driven Cash Drawer", 1, 8)]
+    [HardwareId("LPTENUM\\PosiflexPP5200E106")]
+    public class PosiflexPrinterDrivenCashDrawer5200Series : Microsoft.PointOfService.BaseServiceObjects.CashDrawerBase
+    {
+        private ParrallelPortCashDrawer m_Darwer;
+        private bool _StatisticUnifiedPOSVersion = false;
+        private bool _StatisticManufacturerName = false;
+        private bool _StatisticModelName = false;
+        private bool _StatisticFirmwareRevision = false;
+        private object _SerialNumber = "54329034222";
+        private object _ManufactureDate = "2005-5-24";
+        private object _MechanicalRevision = "version 1.0.0";
+        private String _CheckHealthText = "";
+
+        public PosiflexPrinterDrivenCashDrawer5200Series()
+        {
+            m_Darwer = new ParrallelPortCashDrawer(new ParrallelPortCashDrawer.DrawerStatusChanged(OnCashDrawerStatusChanged));
+            this.Properties.DeviceDescription = "Posiflex Printer-Driven Cash Drawer Series";
+            this.Properties.CapStatus = true;
+            this.Properties.CapStatusMultiDrawerDetect= false;
+        }
+
+        private void OnCashDrawerStatusChanged(bool Opened)
+        {
+            this.Properties.DrawerOpened = Opened;
+        }
+
+        private void GetUPosDeviceInformationStatistics()
+        {      
+            System.Threading.Thread.Sleep(100);            
+            if (!_StatisticUnifiedPOSVersion)
+            {
+                this.SetStatisticValue("UnifiedPOSVersion", m_Darwer.GetHardwareInfo("UnifiedPOSVersion"));
+                _StatisticUnifiedPOSVersion = true;
+            }
+            if (!_StatisticManufacturerName)
+            {                
+                this.SetStatisticValue("ManufacturerName", m_Darwer.GetHardwareInfo("ManufacturerName"));
+                _StatisticManufacturerName = true;
+            }
+            if (!_StatisticModelName)
+            {
+                this.SetStatisticValue("ModelName", m_Darwer.GetHardwareInfo("ModelName"));
+                _StatisticModelName = true;
+            }
+            this.SetStatisticValue("SerialNumber", _SerialNumber);
+            this.SetStatisticValue("ManufactureDate", _ManufactureDate);
+            this.SetStatisticValue("MechanicalRevision", _MechanicalRevision);
+            if (!_StatisticFirmwareRevision)
+            {
+                this.SetStatisticValue("FirmwareRevision", m_Darwer.GetHardwareInfo("FirmwareRevision"));
+                _StatisticFirmwareRevision = true;
+            }
+            this.SetStatisticValue("HoursPoweredCount", m_Darwer.GetHardwareInfo("HoursPoweredCount"));
+            this.SetStatisticValue("CommunicationErrorCount", m_Darwer.GetHardwareInfo("CommunicationErrorCount"));
+        }
+        
+        public override void Open()
+        {
+            base.Open();
+            m_Darwer.StartServer(this.DevicePath);
+            System.Threading.Thread.Sleep(300);
+            m_Darwer.Init(this.DevicePath);
+        }
+
+        public override bool DeviceEnabled
+        {
+            get
+            {
+                return base.DeviceEnabled;
+            }
+            set
+            {
+                if (value)
+                {
+                    GetUPosDeviceInformationStatistics();
+                }
+                base.DeviceEnabled = value;
+            }
+
+        }
+
+        public override void Close()
+        {
+            if (this.DeviceEnabled)
+                this.DeviceEnabled = false;
+            m_Darwer.UnInitCashDrawer();
+            base.Close();
+            m_Darwer.Dispose();
+        }
+
+        protected override void OpenDrawerImpl()
+        {
+            m_Darwer.OpenDrawer();
+            for (int i = 0; i < 20; i++)
+            {
+                if (this.Properties.DrawerOpened)
+                    return;
+                System.Threading.Thread.Sleep(50);
+            }
+        }
+
+        public override string CheckHealth(HealthCheckLevel level)
+        {
+            if (level == HealthCheckLevel.External)
+            {
+                this.OpenDrawer();
+                if (this.Properties.DrawerOpened)
+                    _CheckHealthText = "Success";
+                else
+                    _CheckHealthText = "Fail";
+            }
+            else
+                throw new PosControlException("The specified health check level is not supported by the service object", ErrorCode.Illegal);
+            return _CheckHealthText;
+        }
+
+        public override string CheckHealthText
+        {
+            get { return _CheckHealthText; }
+        }
+
+
+        public override void WaitForDrawerClose(int beepTimeout, int beepFrequency, int beepDuration, int beepDelay)
+        {
+            if (CheckedUInteger(beepTimeout) && CheckedUInteger(beepFrequency) && CheckedUInteger(beepDuration) && CheckedUInteger(beepDelay))
+            {
+                if (beepTimeout > 0 && beepFrequency > 0 && beepDuration > 0 && beepDelay > 0)
+                    base.WaitForDrawerClose(beepTimeout, beepFrequency, beepDuration, beepDelay);
+                else
+                    throw new PosControlException("The Entered Integers should be larger than zero", ErrorCode.Illegal);
+            }
+            else
+                throw new PosControlException("The Entered Integers should be Unsigned Integers", ErrorCode.Illegal);
+        }
+
+        public override DirectIOData DirectIO(int command, int data, object obj)
+        {
+            return new DirectIOData();
+        }
+        public override string RetrieveStatistic(string statistic)
+        {
+            this.VerifyState(false, true);
+            return base.RetrieveStatistic(statistic);
+        }
+
+        public override string RetrieveStatistics()
+        {
+            this.VerifyState(false, true);
+            return base.RetrieveStatistics();
+        }
+
+        public override string RetrieveStatistics(StatisticCategories statistics)
+        {
+            this.VerifyState(false, true);
+            return base.RetrieveStatistics(statistics);
+        }
+
+        public override string RetrieveStatistics(string[] statistics)
+        {
+            this.VerifyState(false, true);
+            return base.RetrieveStatistics(statistics);
+        }
+
+        public override void ResetStatistics()
+        {
+            this.VerifyState(false, true);
+            base.ResetStatistics();
+            m_Darwer.ResetStat();
+        }
+
+        public override void ResetStatistic(string statistic)
+        {
+            this.VerifyState(false, true);
+            base.ResetStatistic(statistic);
+            if (!(statistic == "DrawerGoodOpenCount" || statistic == "DrawerFailedOpenCount"))
+            {
+                m_Darwer.ResetStat(statistic);
+            }
+
+        }
+
+        public override void ResetStatistics(StatisticCategories statistics)
+        {
+            this.VerifyState(false, true);
+            base.ResetStatistics(statistics);
+            if (statistics == StatisticCategories.All || statistics == StatisticCategories.Upos)
+            {
+                m_Darwer.ResetStat();
+            }
+        }
+
+        public override void ResetStatistics(string[] statistics)
+        {
+            this.VerifyState(false, true);
+            base.ResetStatistics(statistics);
+            for (int i = 0; i < statistics.Length; i++)
+            {
+                if (!(statistics[i] == "DrawerGoodOpenCount" || statistics[i] == "DrawerFailedOpenCount"))
+                {
+                    m_Darwer.ResetStat(statistics[i]);
+                }
+            }
+        }
+
+        public override void UpdateStatistic(string name, object value)
+        {
+            if (CheckedUInteger(value))
+            {
+                this.VerifyState(false, true);
+                string valOld = RetrieveXMLNodeVal(name);
+                base.UpdateStatistic(name, value);
+                try
+                {
+                    if (!(name == "DrawerGoodOpenCount" || name == "DrawerFailedOpenCount"))
+                    {
+                        m_Darwer.UpdateStat(name, value);
+                    }
+                }
+                catch (Exception e)
+                {
+                    base.UpdateStatistic(name, valOld);
+                    throw e;
+                }
+            }
+            else
+                throw new PosControlException("Please enter Unsigned Integers as inputs for the statistics", ErrorCode.Illegal);
+        }
+
+        public override void UpdateStatistics(Statistic[] statistics)
+        {
+            this.VerifyState(false, true);
+            for (int i = 0; i < statistics.Length; i++)
+            {
+                if (!CheckedUInteger(statistics[i].Value))
+                {
+                    throw new PosControlException("Please enter Unsigned Integers as inputs for the statistics", ErrorCode.Illegal);
+                }
+            }
+            Object[] valsOld = new Object[statistics.Length];
+            for (int i = 0; i < statistics.Length; i++)
+            {
+                valsOld[i] = RetrieveXMLNodeVal(statistics[i].Name);
+            }
+            base.UpdateStatistics(statistics);
+            try
+            {
+                for (int i = 0; i < statistics.Length; i++)
+                {
+                    if (statistics[0].Name == "" && statistics.Length == 1)
+                    {
+                        System.Diagnostics.Debug.WriteLine("statistics: Name ");
+                        m_Darwer.UpdateStat(statistics[0].Value);
+                    }
+                    else
+                    {
+                        System.Diagnostics.Debug.WriteLine("statistics: Name & Value");
+                        m_Darwer.UpdateStat(statistics[i].Name, statistics[i].Value);
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                for (int i = 0; i < statistics.Length; i++)
+                {
+                    statistics[i].Value = valsOld[i];
+                }
+                base.UpdateStatistics(statistics);
+                throw e;
+            }
+        }
+
+        public override void UpdateStatistics(StatisticCategories statistics, Object value)
+        {
+            if (CheckedUInteger(value))
+            {
+                this.VerifyState(false, true);
+                string[] valOld = new string[2];
+                valOld[0] = RetrieveXMLNodeVal("HoursPoweredCount");
+                valOld[1] = RetrieveXMLNodeVal("CommunicationErrorCount");
+                base.UpdateStatistics(statistics, value);
+                try
+                {
+                    if (statistics == StatisticCategories.All || statistics == StatisticCategories.Upos)
+                    {
+                        m_Darwer.UpdateStat(value);
+                    }
+                }
+                catch (Exception e)
+                {
+                    base.UpdateStatistic("HoursPoweredCount", valOld[0]);
+                    base.UpdateStatistic("CommunicationErrorCount", valOld[1]);
+                    throw e;
+                }
+            }
+            else
+                throw new PosControlException("Please enter Unsigned Integers as inputs for the statistics", ErrorCode.Illegal);
+        }
+
+        private String RetrieveXMLNodeVal(String stat)
+        {
+            System.Xml.XmlDocument xml = new System.Xml.XmlDocument();
+            xml.LoadXml(this.RetrieveStatistic(stat));
+            System.Xml.XmlNodeList nodeList = xml.GetElementsByTagName("Value");
+            return nodeList[0].InnerText;
+        }
+
+        private Boolean CheckedUInteger(Object variable)
+        {
+            try
+            {
+                Convert.ToUInt32(variable);
+                return true;
+            }
+            catch (FormatException)
+            {
+                return false;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+    }
+}

@@ -1,3 +1,6 @@
+// The tests share the stand-in devices and the port server: they run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     // Every test that goes through POS for .NET needs what the installers write: the installer stand-in,

@@ -176,17 +176,18 @@ namespace Microsoft.PointOfService
 
 namespace Microsoft.PointOfService.BaseServiceObjects
 {
-	// The fields of a magnetic stripe card, as MsrDataParser fills them.
+	// The fields of a magnetic stripe card, as MsrDataParser fills them; a field not on the card is empty
+	// (the parser reads AccountNumber, ExpirationDate and ServiceCode before it sets them).
 	public class MsrFieldData
 	{
-		public string AccountNumber { get; set; }
-		public string ExpirationDate { get; set; }
-		public string ServiceCode { get; set; }
-		public string Surname { get; set; }
-		public string FirstName { get; set; }
-		public string MiddleInitial { get; set; }
-		public string Title { get; set; }
-		public string Suffix { get; set; }
+		public string AccountNumber { get; set; } = "";
+		public string ExpirationDate { get; set; } = "";
+		public string ServiceCode { get; set; } = "";
+		public string Surname { get; set; } = "";
+		public string FirstName { get; set; } = "";
+		public string MiddleInitial { get; set; } = "";
+		public string Title { get; set; } = "";
+		public string Suffix { get; set; } = "";
 		public byte[] Track1DiscretionaryData { get; set; }
 		public byte[] Track2DiscretionaryData { get; set; }
 	}

@@ -39,10 +39,11 @@ namespace Installer
 			using (RegistryKey parallel = hklm.CreateSubKey(@"HARDWARE\DEVICEMAP\PARALLEL PORTS"))
 				parallel.SetValue(@"\Device\Parallel0", @"\DosDevices\LPT1");
 
-			// The port server that serves the printers (and their drawers) on COM and LPT paths.
+			// The port server that serves the printers (and their drawers) on COM and LPT paths, and the USB
+			// keylock (VirtualUSBKeylock) on its HID path.
 			using (RegistryKey servers = hklm.CreateSubKey(@"SOFTWARE\Posiflex Inc.\Posiflex_OPOS.NET_ServiceObjects\Common\Servers"))
 			{
-				foreach (string[] server in new[] { new[] { "PP7000", "com" }, new[] { "PP5200", "lpt" } })
+				foreach (string[] server in new[] { new[] { "PP7000", "com" }, new[] { "PP5200", "lpt" }, new[] { "KL", @"\\?\hid#vid_0d3a&pid_0100" } })
 				{
 					servers.SetValue(server[0], server[1]);
 					using (RegistryKey key = servers.CreateSubKey(server[0]))

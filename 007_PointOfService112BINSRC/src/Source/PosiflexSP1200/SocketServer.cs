@@ -153,6 +153,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     iRx = theSockId.m_currentSocket.EndReceive(asyn);
                     if (iRx <= 0)
                     {
+                        m_WaitForOtherWriteOperations.Set();
                         RemoveSocket(theSockId.Instance);
                         return;
                     }

@@ -195,6 +195,9 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 				case (int)DataType.ServerConfig:
 					m_Cient.SendData(data, count, (int)DataType.ServerConfig);//function in ClientSocket setting server configuration
 					break;
+				default:
+					m_Cient.SendData(data, count, dataType);
+					break;
 			}
 			return true;
 		}

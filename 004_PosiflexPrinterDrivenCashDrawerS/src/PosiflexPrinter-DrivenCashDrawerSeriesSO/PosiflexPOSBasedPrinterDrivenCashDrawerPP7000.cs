@@ -98,6 +98,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             }
             set
             {
+                this.VerifyState(false, false);
                 if (value)
                 {
                     GetUPosDeviceInformationStatistics();

@@ -1,0 +1,140 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Xml;
+using Microsoft.PointOfService;
+using Xunit;
+
+namespace Tests
+{
+    // The 004 printer-driven cash drawers as CashDrawerApp runs them: PosExplorer -> service object ->
+    // ParrallelPortCashDrawer / SerialPortPP7000CashDrawerBase -> ClientSocket -> the port server stand-in,
+    // which the service object starts through the registry.
+    public class CashDrawerSoTests
+    {
+        const string PP5200 = "Posiflex Printer-Driven Cash Drawer Series";
+        const string PP7000 = "Posiflex Printer Driven Cash Drawer Series";
+
+        static CashDrawer Create(string serviceObject)
+        {
+            Setup.Install();
+            Environment.SetEnvironmentVariable("PORTSERVER_DRAWER_CLOSE_MS", "1000");
+            PosExplorer explorer = new PosExplorer();
+            foreach (DeviceInfo device in explorer.GetDevices(DeviceType.CashDrawer))
+                if (device.ServiceObjectName == serviceObject)
+                    return (CashDrawer)explorer.CreateInstance(device);
+            throw new Exception(serviceObject + " not found");
+        }
+
+        static CashDrawer OpenEnabled(string serviceObject)
+        {
+            CashDrawer drawer = Create(serviceObject);
+            drawer.Open();
+            drawer.DeviceEnabled = true;
+            return drawer;
+        }
+
+        // The first <Value> of the statistics XML is the statistic asked for.
+        static string Value(CashDrawer drawer, string statistic)
+        {
+            XmlDocument xml = new XmlDocument();
+            xml.LoadXml(drawer.RetrieveStatistic(statistic));
+            return xml.GetElementsByTagName("Value")[0].InnerText;
+        }
+
+        static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !condition(); i++)
+                Thread.Sleep(50);
+        }
+
+        [Theory]
+        [InlineData(PP5200)]
+        [InlineData(PP7000)]
+        public void DrawerOpensReportsAndClosesByItself(string serviceObject)
+        {
+            CashDrawer drawer = Create(serviceObject);
+            List<int> updates = new List<int>();
+            drawer.StatusUpdateEvent += (s, e) => { lock (updates) updates.Add(e.Status); };
+            drawer.Open();
+            try
+            {
+                drawer.DeviceEnabled = true;
+                drawer.OpenDrawer();
+                Assert.True(drawer.DrawerOpened);
+                Assert.Equal("1", Value(drawer, "DrawerGoodOpenCount"));
+                drawer.WaitForDrawerClose(5000, 1000, 100, 1000);
+                Assert.False(drawer.DrawerOpened);
+                WaitFor(() => { lock (updates) return updates.Count >= 2; });
+                lock (updates)
+                    Assert.Equal(new[] { CashDrawer.StatusOpen, CashDrawer.StatusClosed }, updates.ToArray());
+
+                Assert.Equal("Success", drawer.CheckHealth(HealthCheckLevel.External));
+                drawer.WaitForDrawerClose(5000, 1000, 100, 1000);
+            }
+            finally
+            {
+                drawer.Close();
+            }
+        }
+
+        [Theory]
+        [InlineData(PP5200, "PP5200")]
+        [InlineData(PP7000, "PP7000")]
+        public void StatisticsComeFromAndGoToThePortServer(string serviceObject, string model)
+        {
+            CashDrawer drawer = OpenEnabled(serviceObject);
+            Assert.Equal("POSIFLEX", Value(drawer, "ManufacturerName"));
+            Assert.Equal(model, Value(drawer, "ModelName"));
+            drawer.UpdateStatistic("HoursPoweredCount", 5);
+            drawer.UpdateStatistic("CommunicationErrorCount", 7);
+            drawer.Close();
+
+            // Enabling reads the counters from the printer again.
+            drawer = OpenEnabled(serviceObject);
+            Assert.Equal("5", Value(drawer, "HoursPoweredCount"));
+            Assert.Equal("7", Value(drawer, "CommunicationErrorCount"));
+            drawer.ResetStatistic("HoursPoweredCount");
+            drawer.Close();
+
+            drawer = OpenEnabled(serviceObject);
+            Assert.Equal("0", Value(drawer, "HoursPoweredCount"));
+            Assert.Equal("7", Value(drawer, "CommunicationErrorCount"));
+            drawer.ResetStatistics();
+            drawer.Close();
+
+            drawer = OpenEnabled(serviceObject);
+            Assert.Equal("0", Value(drawer, "CommunicationErrorCount"));
+            drawer.Close();
+        }
+
+        static ErrorCode Error(Action action)
+        {
+            return Assert.Throws<PosControlException>(action).ErrorCode;
+        }
+
+        [Fact]
+        public void StateRulesHoldForTheDrawer()
+        {
+            CashDrawer drawer = Create(PP7000), other = Create(PP7000);
+            Assert.Equal(ErrorCode.Closed, Error(() => drawer.DeviceEnabled = true));
+            drawer.Open();
+            other.Open();
+            try
+            {
+                Assert.Equal(ErrorCode.Disabled, Error(() => drawer.OpenDrawer()));
+                Assert.Equal(ErrorCode.Illegal, Error(() => drawer.Release()));
+                drawer.Claim(0);
+                Assert.Equal(ErrorCode.Timeout, Error(() => other.Claim(0)));
+                drawer.Release();
+                other.Claim(0);
+                Assert.True(other.Claimed);
+            }
+            finally
+            {
+                drawer.Close();
+                other.Close();
+            }
+        }
+    }
+}

@@ -8,7 +8,7 @@
  *   \\?\hid#vid_0d3a&pid_0100#...  USB keylock
  *   \\?\hid#vid_0d3a&pid_0105#...  SP1200 signature pad
  *   LPT1                           parallel port
- * Environment: POSDEVICES_DIR (folder of pd2300.txt, pd2300.log, lpt1.out; default: the folder
+ * Environment: POSDEVICES_DIR (folder of pd2300.txt, pd2300.log, sp1200.log, lpt1.out; default: the folder
  * of this library), POSDEVICES_DRAWER_CLOSE_MS (default 3000), POSDEVICES_KEYLOCK_POS (default 1),
  * POSDEVICES_SP1200_PEN ("x,y;x,y;..."; 0,0 = pen lifted).
  * Mono reads errno as the Win32 last error: errors are set in errno.
@@ -45,7 +45,7 @@ enum { FREE, DRAWER, DISPLAY, KEYLOCK, PAD, LPT };
 static const struct { int kind, input, output, feature; } caps[] = {
 	{ DRAWER, 120, 120, 0 },
 	{ DISPLAY, 8, 32, 32 },
-	{ KEYLOCK, 8, 8, 8 },
+	{ KEYLOCK, 8, 8, 32 },
 	{ PAD, 8, 8, 43 },		/* feature: 3 + 40 bytes, one 320-dot bitmap row */
 };
 
@@ -99,6 +99,12 @@ static struct statistic display_stats[STATS] = {
 	[5] = { "PD2300000001" }, [6] = { "20230410" }, [7] = { "1.0" }, [8] = { "2.05" },
 	[9] = { "USB" }, [10] = { "20240102" }, [11] = COUNTER(240), [12] = COUNTER(0),
 	[13] = COUNTER(5),			/* OnlineTransitionCount */
+};
+static struct statistic keylock_stats[STATS] = {
+	[1] = { "1.12" }, [2] = { "Keylock" }, [3] = { "Posiflex" }, [4] = { "KB6600" },
+	[5] = { "KB6600000001" }, [6] = { "20230601" }, [7] = { "1.0" }, [8] = { "1.01" },
+	[9] = { "USB" }, [10] = { "20240102" }, [11] = COUNTER(60), [12] = COUNTER(0),
+	[13] = COUNTER(0),			/* LockPositionChangeCount */
 };
 static struct statistic pad_stats[STATS] = {
 	[1] = { "1.12" }, [2] = { "SignatureCapture" }, [3] = { "Posiflex" }, [4] = { "SP1200" },
@@ -311,6 +317,23 @@ static void complete_pad_reads(void)
 		if (h->wait_event)
 			set_event(h->wait_event);
 	}
+}
+
+/* SP1200: each feature request [0, cmd, params...] as a line "cmd params..." in sp1200.log. */
+static void pad_log_feature(const unsigned char *r, int length)
+{
+	char path[4096];
+	FILE *f;
+	int i;
+
+	device_file(path, sizeof path, "sp1200.log");
+	f = fopen(path, "a");
+	if (!f)
+		return;
+	for (i = 1; i < length; i++)
+		fprintf(f, i > 1 ? " %02X" : "%02X", r[i]);
+	fputc('\n', f);
+	fclose(f);
 }
 
 /* ---- kernel32 ---- */
@@ -608,8 +631,12 @@ int HidD_SetFeature(intptr_t handle, unsigned char *r, int length)
 	if (h->kind == DISPLAY) {
 		stats = display_stats;
 		pd2300_log_feature(r, length);
-	} else if (h->kind == PAD)
+	} else if (h->kind == KEYLOCK)
+		stats = keylock_stats;
+	else if (h->kind == PAD) {
 		stats = pad_stats;
+		pad_log_feature(r, length);
+	}
 
 	memset(h->feature, 0, sizeof h->feature);
 	switch (r[1]) {
@@ -686,18 +713,50 @@ int ResetDevice(intptr_t handle) { return 1; }
 /* ---- KB6600KLHook.dll ---- */
 
 /*
- * The hook sets the service's wait handle when the keylock position changes. The stand-in's
- * position (POSDEVICES_KEYLOCK_POS) does not change, so it sets the handle once, when installed,
- * for the service to read the position.
+ * The hook sets the service's wait handle when the keylock position (POSDEVICES_KEYLOCK_POS) changes:
+ * a thread of the hook looks every 100 ms, and joins the Mono runtime only to set the handle.
  */
+static volatile int hook_installed;
+static pthread_t hook_thread;
+
+static void *hook_watch(void *event)
+{
+	void *(*attach)(void *) = (void *(*)(void *))dlsym(RTLD_DEFAULT, "mono_thread_attach");
+	void *(*root_domain)(void) = (void *(*)(void))dlsym(RTLD_DEFAULT, "mono_get_root_domain");
+	void (*detach)(void *) = (void (*)(void *))dlsym(RTLD_DEFAULT, "mono_thread_detach");
+	int last = env_int("POSDEVICES_KEYLOCK_POS", 1), position;
+	void *thread;
+
+	while (hook_installed) {
+		usleep(100000);
+		position = env_int("POSDEVICES_KEYLOCK_POS", 1);
+		if (position == last || !attach || !root_domain || !detach)
+			continue;
+		last = position;
+		thread = attach(root_domain());
+		set_event(event);
+		detach(thread);
+	}
+	return NULL;
+}
+
 int InstallKB6600KeyLockHook(void *event)
 {
-	set_event(event);
-	return 1;
+	if (hook_installed)
+		return 0;
+	hook_installed = 1;
+	if (pthread_create(&hook_thread, NULL, hook_watch, event) == 0)
+		return 1;
+	hook_installed = 0;
+	return 0;
 }
 
 int UninstallKB6600KeyLockHook(void)
 {
+	if (!hook_installed)
+		return 0;
+	hook_installed = 0;
+	pthread_join(hook_thread, NULL);
 	return 1;
 }
 

@@ -2,6 +2,7 @@
 // Common\Servers names for "com" and "lpt" device paths, started by SocketListner.StartServer as
 // "PortServer.exe <port>". It serves the service objects over the project's own SocketServer and plays the printers
 // behind the paths, each with its cash drawer: the PP7000 on COM paths, the PP5200 on LPT paths (see Printer.cs).
+// It also serves the USB keylock on its HID path (see Keylock.cs).
 // A client is a printer or drawer driver; all clients opened on one printer share that printer.
 //
 // Messages (type = DataType / PortDataType / PortHedder):
@@ -14,6 +15,7 @@
 // A second server on a taken port exits at once; a server exits 10 s after its last client left.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using Microsoft.PointOfService.POSIFLEX_WEPOS_SO;
@@ -25,8 +27,8 @@ namespace PortServer
 		static readonly TimeSpan IdleExit = TimeSpan.FromSeconds(10);
 		static readonly object Lock = new object();
 		static readonly Printer[] Printers = { new Printer("pp7000", "PP7000", "RS232"), new Printer("pp5200", "PP5200", "PARALLEL") };
-		// The printer of each client, indexed like SocketServer's client instances.
-		static readonly List<Printer> Clients = new List<Printer>();
+		// The printer (or keylock) of each client, indexed like SocketServer's client instances.
+		static readonly List<object> Clients = new List<object>();
 		static SocketServer server;
 		static DateTime idleSince = DateTime.Now;
 
@@ -55,6 +57,8 @@ namespace PortServer
 			{
 				if (instance < 0)	// the last client has gone
 				{
+					foreach (Keylock gone in Clients.OfType<Keylock>())
+						gone.Close();
 					Clients.Clear();
 					idleSince = DateTime.Now;
 					return;
@@ -63,18 +67,33 @@ namespace PortServer
 					Clients.Add(null);
 				byte[] bytes = new byte[count];
 				Array.Copy(data, bytes, count);
-				Printer printer = Clients[instance];
+				Printer printer = Clients[instance] as Printer;
+				Keylock keylock = Clients[instance] as Keylock;
 
+				if (type == (int)DataType.OpenConnection && deviceType == Keylock.DeviceType)
+					return;	// a keylock client's type announcement
 				if (type == (int)DataType.OpenConnection)
 				{
-					Clients[instance] = Encoding.ASCII.GetString(bytes).ToLower().StartsWith("lpt") ? Printers[1] : Printers[0];
+					string path = Encoding.ASCII.GetString(bytes).ToLower();
+					keylock = path.StartsWith(Keylock.PathPrefix) ? new Keylock() : null;
+					if (keylock != null && !keylock.Open(path))
+						return;
+					Clients[instance] = keylock ?? (object)(path.StartsWith("lpt") ? Printers[1] : Printers[0]);
 					server.SendData(bytes, 0, (int)DataType.OpenConnection, instance);
 				}
 				else if (type == (int)DataType.DeviceDisconnect)
 				{
+					if (keylock != null)
+						keylock.Close();
 					Clients.RemoveAt(instance);
 					if (Clients.Count == 0)
 						idleSince = DateTime.Now;
+				}
+				else if (keylock != null)
+				{
+					byte[] reply = keylock.Receive(type, bytes);
+					if (reply != null)
+						server.SendData(reply, reply.Length, (int)DataType.StatusInfo, instance);
 				}
 				else if (printer == null)
 					return;

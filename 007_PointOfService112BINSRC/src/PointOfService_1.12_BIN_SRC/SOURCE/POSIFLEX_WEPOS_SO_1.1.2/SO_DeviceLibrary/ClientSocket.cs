@@ -41,6 +41,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 				try
 				{
 					socket.Connect(new IPEndPoint(IPAddress.Parse("127.0.0.1"), m_Port));
+					socket.NoDelay = true;	// small packets, each answered
 					m_Socket = socket;
 					m_ReceiveThread = new Thread(new ThreadStart(ReceiveData));
 					m_ReceiveThread.IsBackground = true;

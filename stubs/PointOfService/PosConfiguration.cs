@@ -170,7 +170,7 @@ namespace Microsoft.PointOfService
 			return props;
 		}
 
-		internal static void SetProperty(ServiceObjectInfo so, string hardwarePath, string name, string value)
+		public static void SetProperty(ServiceObjectInfo so, string hardwarePath, string name, string value)
 		{
 			XmlDocument doc = Load();
 			XmlElement device = AddDevice(doc, so, hardwarePath, Hardware().ContainsKey(hardwarePath));
@@ -191,8 +191,8 @@ namespace Microsoft.PointOfService
 		}
 
 		// Every device a service object serves: attached hardware whose id it names, and the enabled
-		// non-plug-and-play devices of the configuration file.
-		internal static List<DeviceInfo> Devices()
+		// non-plug-and-play devices of the configuration file (the disabled ones too when asked: WMI lists them).
+		public static List<DeviceInfo> Devices(bool disabledToo = false)
 		{
 			var list = new List<DeviceInfo>();
 			Dictionary<string, string> hardware = Hardware();
@@ -204,13 +204,13 @@ namespace Microsoft.PointOfService
 					if (!Matches(so, hw.Value))
 						continue;
 					XmlElement device = FindDevice(doc, so.Name, hw.Key);
-					if (device == null || device.GetAttribute("Enabled") != "no")
+					if (device == null || disabledToo || device.GetAttribute("Enabled") != "no")
 						list.Add(new DeviceInfo(so, Array.Find(so.HardwareIds, id => string.Equals(id, hw.Value, StringComparison.OrdinalIgnoreCase)), hw.Key, LogicalName(device)));
 				}
 				foreach (XmlElement device in doc.SelectNodes("/PointOfServiceConfig/ServiceObject[@Name=" + XPathLiteral(so.Name) + "]/Device"))
 				{
 					string path = device.GetAttribute("HardwarePath");
-					if (device.GetAttribute("Enabled") != "no" && device.GetAttribute("PnP") != "yes" && !hardware.ContainsKey(path))
+					if ((disabledToo || device.GetAttribute("Enabled") != "no") && device.GetAttribute("PnP") != "yes" && !hardware.ContainsKey(path))
 						list.Add(new DeviceInfo(so, so.HardwareIds.Length > 0 ? so.HardwareIds[0] : "", path, LogicalName(device)));
 				}
 			}

@@ -1073,7 +1073,7 @@ namespace WeposCtrlMgr
 				ManagementObject mObj;
 				mObj = new ManagementObject("root\\MicrosoftPointOfService" , QueryString , null);
 				inParams = mObj.GetMethodParameters("AddDevice");
-				inParams["Path"] = POSdevice.Path;
+				inParams["Path"] = POSdevice.Path.Replace("\\\\","\\");
 				outParams = mObj.InvokeMethod("AddDevice", inParams, null);
 
 				object[] objArry1 = {(byte)0,"Adding properties..."};				
@@ -1297,7 +1297,7 @@ namespace WeposCtrlMgr
 					try
 					{
 						File.Copy(ConfigFileLoc,"Configuration.bak",true);
-						String queryPara = "POSDevice.Path='"+PortListBox.SelectedItem.ToString()+"',SoName='"+SoNameCmb.SelectedItem+"',Type='"+DeviceClassCmb.SelectedItem+"'";
+						String queryPara = "POSDevice.Path='"+PortListBox.SelectedItem.ToString().Replace("\\","\\\\")+"',SoName='"+SoNameCmb.SelectedItem+"',Type='"+DeviceClassCmb.SelectedItem+"'";
 						POSdevice.DeletedProps.Clear();
 						POSdevice.AddedProps.Clear();
 						POSdevice.AddedLogicalNames.Clear();
@@ -1806,7 +1806,7 @@ namespace WeposCtrlMgr
 					System.Drawing.Image image10;
 			try {
 					if (imageAssembly == null)
-						imageAssembly = System.Reflection.Assembly.LoadFrom("ImageResx.dll");
+						imageAssembly = System.Reflection.Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"ImageResx.dll"));
 					myManager = new System.Resources.ResourceManager("ImageResx.ImageResx",imageAssembly);
 					image1 = ((System.Drawing.Image)(myManager.GetObject("PD302")));
 					image2 = ((System.Drawing.Image)(myManager.GetObject("PD2601")));
@@ -1824,7 +1824,7 @@ namespace WeposCtrlMgr
 				throw new System.ApplicationException("Unable to open the specified file [ImageResx.dll]", new System.ApplicationException());
 			}
 
-					switch(SoNameCmb.SelectedItem.ToString())
+					switch(SoNameCmb.SelectedItem.ToString().Replace("Posiflex","Caldanex").Replace("Printer Driven","Printer-Driven"))
 					{
 						case "PD302" :
 							pictureBox.Image = image1;

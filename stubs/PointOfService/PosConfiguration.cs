@@ -51,7 +51,7 @@ namespace Microsoft.PointOfService
 			if (serviceObjects != null)
 				return serviceObjects;
 			var found = new List<ServiceObjectInfo>();
-			string folder = Path.GetDirectoryName(typeof(PosConfiguration).Assembly.Location);
+			string folder = Path.GetDirectoryName(new Uri(typeof(PosConfiguration).Assembly.CodeBase).LocalPath);	// not a shadow copy's
 			foreach (string file in Directory.GetFiles(folder, "*.dll"))
 			{
 				Type[] types;

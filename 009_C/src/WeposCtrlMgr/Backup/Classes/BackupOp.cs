@@ -26,7 +26,7 @@ namespace WeposCtrlMgr
 
         public void Backup(string BackupPath)
         {
-            using (FileStream backupFile = new FileStream(BackupPath + @"\backup.dat", FileMode.Create))
+            using (FileStream backupFile = new FileStream(Path.Combine(BackupPath, "backup.dat"), FileMode.Create))
             {
                 BinaryFormatter b = new BinaryFormatter();
                 b.Serialize(backupFile, this);

@@ -1230,7 +1230,7 @@ namespace WeposCtrlMgr
 			}
 			else 
 			{				
-				DeviceClassListBox.Items.Remove(DeviceClassListBox.SelectedItem);
+				DeviceClassListBox.Items.RemoveAt(DeviceClassListBox.SelectedIndex);
 				DeviceClassListBox.SelectedIndex = -1;
 				PortListBox.Items.Remove(PortListBox.SelectedItem);
 				PortListBox.SelectedIndex = -1;
@@ -1412,6 +1412,8 @@ namespace WeposCtrlMgr
 						PropertiesHashTable.Add("Port",POSdevice.Path);
 
 						//Optionally add these attributes if present
+						if(NameTxtb.Text != "")
+							PropertiesHashTable.Add("Name",NameTxtb.Text);
 						if(this.BaudCmb.SelectedIndex >= 0)
 						{
 							PropertiesHashTable.Add("BaudRate",BaudCmb.SelectedItem.ToString());
@@ -1479,7 +1481,7 @@ namespace WeposCtrlMgr
 			{
 				//Clear the POSDevice Controls
 				this.clearDisplay();
-				DeviceClassListBox.Items.Remove(DeviceClassListBox.SelectedItem);
+				DeviceClassListBox.Items.RemoveAt(DeviceClassListBox.SelectedIndex);
 				DeviceClassListBox.SelectedIndex = -1;
 				PortListBox.Items.Remove(PortListBox.SelectedItem);
 				this.NameTxtb.Enabled = false;

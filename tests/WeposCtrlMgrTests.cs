@@ -1,0 +1,164 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.PointOfService;
+using WeposCtrlMgr;
+using Xunit;
+
+namespace Tests
+{
+    // The Caldanex Device Manager (009) driven through its own handlers, as a user clicks it; what it
+    // writes through WMI is checked where the applications find it: PosExplorer.
+    public class WeposCtrlMgrTests
+    {
+        const string Drawer = "Posiflex Printer Driven Cash Drawer Series";
+        const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
+        static T Get<T>(MainForm form, string field) { return (T)typeof(MainForm).GetField(field, Any).GetValue(form); }
+        static DataTable Table(MainForm form, string name) { return Get<DataSet>(form, "deviceParaDataSet").Tables[name]; }
+
+        // Lets the form's worker threads reach the window until the status bar says the work is done.
+        static void WaitFor(MainForm form, string status)
+        {
+            DateTime end = DateTime.Now.AddSeconds(20);
+            while (!Get<StatusBar>(form, "statusBar").Panels[0].Text.StartsWith(status, StringComparison.Ordinal))
+            {
+                if (DateTime.Now > end)
+                    throw new TimeoutException("Waiting for '" + status + "', status is '" + Get<StatusBar>(form, "statusBar").Panels[0].Text + "'");
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        static DeviceInfo Listed(string path)
+        {
+            return new PosExplorer().GetDevices(DeviceType.CashDrawer).Cast<DeviceInfo>().FirstOrDefault(d => d.ServiceObjectName == Drawer && d.HardwarePath == path);
+        }
+
+        // Starts the manager on a fresh configuration file and shows the cash drawers.
+        static MainForm Start()
+        {
+            Setup.Install();
+            File.Delete(PosConfiguration.File);
+            var form = new MainForm();
+            form.Show();
+            WaitFor(form, "Please select a device type");
+            Get<ComboBox>(form, "DeviceClassCmb").SelectedItem = "CashDrawer";
+            WaitFor(form, "Found all CashDrawers");
+            return form;
+        }
+
+        // Adds the drawer on COM1 as a user does: service object, port, baud, parity, name, a logical
+        // name and a property typed in the grids.
+        static MainForm StartWithDrawerOnCom1()
+        {
+            MainForm form = Start();
+            Get<ComboBox>(form, "SoNameCmb").SelectedItem = Drawer;
+            Get<ComboBox>(form, "PortCmb").SelectedItem = "COM1";
+            Get<ComboBox>(form, "BaudCmb").SelectedItem = "9600";
+            Get<ComboBox>(form, "ParityCmb").SelectedItem = "Even";
+            Get<TextBox>(form, "NameTxtb").Text = "Back till";
+            Table(form, "Logical Names").Rows.Add("BackDrawer");
+            Table(form, "Properties").Rows.Add("BeepTimeout", "500");
+            Get<Button>(form, "AddDeviceButton").PerformClick();
+            WaitFor(form, "Device added");
+            return form;
+        }
+
+        static void Select(MainForm form, string path)
+        {
+            Get<ListBox>(form, "DeviceClassListBox").SelectedIndex = Get<ListBox>(form, "PortListBox").Items.IndexOf(path);
+            WaitFor(form, "Info retrieved");
+        }
+
+        [Fact]
+        public void AddedDeviceIsOnePosExplorerCreatesWithItsPropertiesAndName()
+        {
+            using (MainForm form = StartWithDrawerOnCom1())
+            {
+                Assert.Equal(new[] { "COM3", "COM1" }, Get<ListBox>(form, "PortListBox").Items.Cast<string>());
+                DeviceInfo device = Listed("COM1");
+                Assert.NotNull(device);
+                var expected = new[] { "BaudRate=9600", "BeepTimeout=500", "Name=Back till", "Parity=Even", "Port=COM1" };
+                Assert.Equal(expected, PosConfiguration.Properties(PosConfiguration.Find(Drawer), "COM1").Select(p => p.Key + "=" + p.Value).OrderBy(p => p));
+                Assert.Equal("BackDrawer", new PosExplorer().CreateInstance(device).DeviceName);
+            }
+        }
+
+        [Fact]
+        public void ShownDeviceIsUpdatedWithItsChangesAndDeletedRows()
+        {
+            using (MainForm form = StartWithDrawerOnCom1())
+            {
+                Select(form, "COM1");
+                Assert.Equal("9600", Get<ComboBox>(form, "BaudCmb").SelectedItem);
+                Assert.Equal(new[] { "BackDrawer" }, Table(form, "Logical Names").Rows.Cast<DataRow>().Select(r => r[0]));
+                Assert.Equal(5, Table(form, "Properties").Rows.Count);
+
+                Get<ComboBox>(form, "BaudCmb").SelectedItem = "19200";
+                var menu = Get<ContextMenu>(form, "RowDeleteContextMenu");
+                Get<DataGrid>(form, "dataGrid1").CurrentRowIndex = Table(form, "Properties").Rows.IndexOf(Table(form, "Properties").Rows.Find("BeepTimeout"));
+                menu.MenuItems[0].Text = "Delete property";
+                menu.MenuItems[0].PerformClick();
+                Get<DataGrid>(form, "dataGrid2").CurrentRowIndex = 0;
+                menu.MenuItems[0].Text = "Delete logical name";
+                menu.MenuItems[0].PerformClick();
+                Table(form, "Logical Names").Rows.Add("Till2");
+                Get<Button>(form, "AddDeviceButton").PerformClick();
+                WaitFor(form, "Info retrieved");
+
+                var props = PosConfiguration.Properties(PosConfiguration.Find(Drawer), "COM1");
+                Assert.Equal("19200", props["BaudRate"]);
+                Assert.False(props.ContainsKey("BeepTimeout"));
+                Assert.Equal("Till2", new PosExplorer().CreateInstance(Listed("COM1")).DeviceName);
+            }
+        }
+
+        [Fact]
+        public void RemovedDeviceLeavesPosExplorerAndTheOtherDeviceOfItsServiceObjectStays()
+        {
+            using (MainForm form = StartWithDrawerOnCom1())
+            {
+                Select(form, "COM1");
+                Get<Button>(form, "RemoveButton").PerformClick();
+                WaitFor(form, "Device successfully removed");
+                Assert.Null(Listed("COM1"));
+                Assert.Equal(new[] { "COM3" }, Get<ListBox>(form, "PortListBox").Items.Cast<string>());
+                Assert.Equal(1, Get<ListBox>(form, "DeviceClassListBox").Items.Count);
+            }
+        }
+
+        [Fact]
+        public void SelectedServiceObjectShowsItsProductPicture()
+        {
+            using (MainForm form = Start())
+            {
+                var picture = Get<PictureBox>(form, "pictureBox");
+                System.Drawing.Image before = picture.Image;
+                Get<ComboBox>(form, "SoNameCmb").SelectedItem = Drawer;
+                Assert.NotNull(picture.Image);
+                Assert.NotSame(before, picture.Image);
+            }
+        }
+
+        [Fact]
+        public void BackupWritesThePropertiesAndLogicalNamesIntoTheFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "wepos-backup");
+            Directory.CreateDirectory(folder);
+            new BackupOp(new Hashtable { { "BaudRate", "9600" } }, new ArrayList { "Till1" }).Backup(folder);
+            using (FileStream file = File.OpenRead(Path.Combine(folder, "backup.dat")))
+            {
+                var backup = (BackupOp)new BinaryFormatter().Deserialize(file);
+                Assert.Equal("9600", ((Hashtable)typeof(BackupOp).GetField("BackupProperties", Any).GetValue(backup))["BaudRate"]);
+                Assert.Equal("Till1", ((ArrayList)typeof(BackupOp).GetField("BackupLogicalNames", Any).GetValue(backup))[0]);
+            }
+        }
+    }
+}

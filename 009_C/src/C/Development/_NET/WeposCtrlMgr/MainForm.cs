@@ -1073,7 +1073,7 @@ namespace WeposCtrlMgr
 				ManagementObject mObj;
 				mObj = new ManagementObject("root\\MicrosoftPointOfService" , QueryString , null);
 				inParams = mObj.GetMethodParameters("AddDevice");
-				inParams["Path"] = POSdevice.Path.Replace("\\\\","\\");
+				inParams["Path"] = POSdevice.Path;
 				outParams = mObj.InvokeMethod("AddDevice", inParams, null);
 
 				object[] objArry1 = {(byte)0,"Adding properties..."};				
@@ -1081,7 +1081,8 @@ namespace WeposCtrlMgr
 				objArry1 = new object[]{(byte)1,"Task 2/3"};
 				statusBar.BeginInvoke(new SetStatusDelegate(SetStatus),objArry1);
 				
-				String queryPara = "POSDevice.Path='"+POSdevice.Path+"',SoName='"+POSdevice.SOname+"',Type='"+POSdevice.Type+"'";
+				//Yield BackSlashes in the path with a backslash since we are passing it within a query string
+				String queryPara = "POSDevice.Path='"+POSdevice.Path.Replace("\\","\\\\")+"',SoName='"+POSdevice.SOname+"',Type='"+POSdevice.Type+"'";
 				mObj = new ManagementObject("root\\MicrosoftPointOfService",queryPara,null);
 				inParams = mObj.GetMethodParameters("AddProperty");
 				foreach(string str in PropertiesHashTable.Keys)
@@ -1397,15 +1398,6 @@ namespace WeposCtrlMgr
 						
 						String queryPara = "ServiceObject.Name='"+SoNameCmb.SelectedItem.ToString()+"',Type='"+DeviceClassCmb.SelectedItem.ToString()+"'";
 						POSdevice.Path = PortCmb.SelectedItem.ToString();
-					
-						//Yield BackSlashes in the path with a backslash since we are passing it within a query string
-						for(int i=0;i<POSdevice.Path.Length;i++)	
-						{
-							if(POSdevice.Path[i]=='\\')
-							{
-								POSdevice.Path = POSdevice.Path.Insert(i++,"\\");
-							}
-						}
 						
 						POSdevice.SOname = SoNameCmb.SelectedItem.ToString();
 						POSdevice.Type = DeviceClassCmb.SelectedItem.ToString();

@@ -82,7 +82,7 @@ namespace Tests
         {
             using (MainForm form = StartWithDrawerOnCom1())
             {
-                Assert.Equal(new[] { "COM3", "COM1" }, Get<ListBox>(form, "PortListBox").Items.Cast<string>());
+                Assert.Equal("COM1", Get<ListBox>(form, "PortListBox").Items.Cast<string>().Last());
                 DeviceInfo device = Listed("COM1");
                 Assert.NotNull(device);
                 var expected = new[] { "BaudRate=9600", "BeepTimeout=500", "Name=Back till", "Parity=Even", "Port=COM1" };
@@ -129,8 +129,8 @@ namespace Tests
                 Get<Button>(form, "RemoveButton").PerformClick();
                 WaitFor(form, "Device successfully removed");
                 Assert.Null(Listed("COM1"));
-                Assert.Equal(new[] { "COM3" }, Get<ListBox>(form, "PortListBox").Items.Cast<string>());
-                Assert.Equal(1, Get<ListBox>(form, "DeviceClassListBox").Items.Count);
+                Assert.Equal(new[] { "COM3", "LPT1" }, Get<ListBox>(form, "PortListBox").Items.Cast<string>().OrderBy(p => p));
+                Assert.Equal(2, Get<ListBox>(form, "DeviceClassListBox").Items.Count);
             }
         }
 

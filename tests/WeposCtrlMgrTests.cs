@@ -135,6 +135,30 @@ namespace Tests
         }
 
         [Fact]
+        public void HealthCheckOfTheAddedDeviceRunsItsServiceObject()
+        {
+            using (MainForm form = StartWithDrawerOnCom1())
+            {
+                Select(form, "COM1");
+                string shown = null;
+                var closer = new System.Windows.Forms.Timer { Interval = 100 };
+                closer.Tick += delegate
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f != form).ToList())
+                    {
+                        shown = box.Text;
+                        box.Close();
+                    }
+                };
+                closer.Start();
+                Get<Button>(form, "HealthCheckButton").PerformClick();
+                closer.Stop();
+                Assert.Equal("Health Check Result", shown);
+                Assert.Equal("Done", Get<StatusBar>(form, "statusBar").Panels[0].Text);
+            }
+        }
+
+        [Fact]
         public void SelectedServiceObjectShowsItsProductPicture()
         {
             using (MainForm form = Start())

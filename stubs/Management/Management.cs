@@ -66,7 +66,7 @@ namespace System.Management
 		{
 			Provider.CheckScope(scopeString);
 			Match m = Regex.Match(pathString, @"^(\w+)\.((\w+)='((?:\\.|[^'\\])*)'(,|$))+$");
-			if (!m.Success)
+			if (!m.Success || !Provider.Classes.ContainsKey(m.Groups[1].Value))
 				throw new ManagementException("Invalid object path: " + pathString);
 			className = m.Groups[1].Value;
 			var keys = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
@@ -128,13 +128,15 @@ namespace System.Management
 			if (!m.Success || !Provider.Classes.ContainsKey(m.Groups[2].Value))
 				throw new ManagementException("Invalid query: " + query);
 			string className = m.Groups[2].Value;
-			string[] fields = m.Groups[1].Value == "*" ? Provider.Classes[className] : Regex.Split(m.Groups[1].Value, @"\s*,\s*");
-			if (fields.Concat(m.Groups[4].Captures.Cast<Capture>().Select(c => c.Value)).Any(f => !Provider.Classes[className].Contains(f, StringComparer.OrdinalIgnoreCase)))
+			// Property names as the class spells them; WQL names are case-insensitive.
+			Func<string, string> property = name => Provider.Classes[className].FirstOrDefault(c => string.Equals(c, name, StringComparison.OrdinalIgnoreCase));
+			string[] fields = m.Groups[1].Value == "*" ? Provider.Classes[className] : Regex.Split(m.Groups[1].Value, @"\s*,\s*").Select(property).ToArray();
+			if (fields.Concat(m.Groups[4].Captures.Cast<Capture>().Select(c => property(c.Value))).Contains(null))
 				throw new ManagementException("Invalid query: " + query);
 			var conditions = new List<Func<Dictionary<string, object>, bool>>();
 			for (int i = 0; i < m.Groups[4].Captures.Count; i++)
 			{
-				string prop = m.Groups[4].Captures[i].Value, value = Provider.Unescape(m.Groups[6].Captures[i].Value);
+				string prop = property(m.Groups[4].Captures[i].Value), value = Provider.Unescape(m.Groups[6].Captures[i].Value);
 				if (m.Groups[5].Captures[i].Value == "=")
 					conditions.Add(o => Provider.Same(o[prop], value));
 				else

@@ -296,6 +296,7 @@ namespace CashDrawerApp
 			// tmrDataRefresh
 			// 
 			this.tmrDataRefresh.Interval = 1000;
+			this.tmrDataRefresh.Tick += new System.EventHandler(this.tmrDataRefresh_Tick);
 			// 
 			// btnProperties
 			// 

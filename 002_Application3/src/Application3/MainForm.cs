@@ -729,6 +729,7 @@ namespace CashDrawerApp
 				btnOpenDrawer.Enabled = false;
 				btnWait4DrClose.Enabled = false;
 				txtClimed.Text = selectedCaDr.Claimed.ToString();
+				txtState.Text = selectedCaDr.State.ToString();
 			}
 			catch (Exception ex)
 			{

@@ -631,6 +631,7 @@ namespace CashDrawerApp
 				{
 					selectedCaDr = (CashDrawer)posExpl.CreateInstance((DeviceInfo)trvCaDr.SelectedNode.Tag);
 					selectedCaDr.Open();
+					selectedCaDr.SynchronizingObject = this;
 					selectedCaDr.StatusUpdateEvent += new StatusUpdateEventHandler(this.selectedCaDr_StatusUpdateEvent);
 					chkDeviceEnabled.Checked = selectedCaDr.DeviceEnabled;
 					RefreshData();

@@ -1,0 +1,173 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.PointOfService;
+using Xunit;
+
+namespace Tests
+{
+    // CashDrawerApp (002) driven through its own buttons and handlers, on the stand-in drawers. Needs a display
+    // (xvfb-run). The message boxes the program shows are answered by the test, their texts kept.
+    public class CashDrawerAppTests
+    {
+        const string PP7000 = "Posiflex Printer Driven Cash Drawer Series";
+        const string PP5200 = "Posiflex Printer-Driven Cash Drawer Series";
+
+        class App : IDisposable
+        {
+            public readonly CashDrawerApp.MainForm Form;
+            public readonly List<string> Messages = new List<string>();
+            readonly Timer answer = new Timer { Interval = 100 };
+
+            // Shown as Application.Run shows it: Load lists the drawers.
+            public App()
+            {
+                Setup.Install();
+                answer.Tick += delegate
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                    {
+                        Messages.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
+                        box.Close();
+                    }
+                };
+                answer.Start();
+                Form = new CashDrawerApp.MainForm();
+                Form.Show();
+            }
+
+            public T Get<T>(string field)
+            {
+                return (T)typeof(CashDrawerApp.MainForm).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form);
+            }
+
+            public void Click(string button)
+            {
+                Get<Button>(button).PerformClick();
+            }
+
+            public string Text(string box)
+            {
+                return Get<TextBox>(box).Text;
+            }
+
+            public IEnumerable<string> Listed
+            {
+                get { return Get<TreeView>("trvCaDr").Nodes.Cast<TreeNode>().Select(n => n.Text); }
+            }
+
+            // Open, claim and enable the drawer as a user does.
+            public CashDrawer Start(string serviceObject)
+            {
+                Messages.Clear();
+                TreeView tree = Get<TreeView>("trvCaDr");
+                tree.SelectedNode = tree.Nodes.Cast<TreeNode>().First(n => n.Text == serviceObject);
+                Click("btnOpen");
+                Click("btnClaim");
+                Get<CheckBox>("chkDeviceEnabled").Checked = true;
+                typeof(CashDrawerApp.MainForm).GetMethod("chkDeviceEnabled_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form, new object[] { null, EventArgs.Empty });
+                Assert.Empty(Messages);
+                return Get<CashDrawer>("selectedCaDr");
+            }
+
+            public void Pump(int ms)
+            {
+                for (DateTime end = DateTime.Now.AddMilliseconds(ms); DateTime.Now < end; System.Threading.Thread.Sleep(20))
+                    Application.DoEvents();
+            }
+
+            public void Dispose()
+            {
+                CashDrawer drawer = Get<CashDrawer>("selectedCaDr");
+                if (drawer != null && drawer.State != ControlState.Closed)
+                    Click("btnClose");
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                    f.Close();
+                answer.Dispose();
+            }
+        }
+
+        [Fact]
+        public void ListsTheCaldanexDrawersOnly()
+        {
+            using (App app = new App())
+            {
+                // Every attached cash drawer but the PP5200, whose id (LPTENUM\PosiflexPP5200E106) holds neither
+                // vid_0d3a nor caldanexpp5200e106.
+                var all = new PosExplorer().GetDevices(DeviceType.CashDrawer).Cast<DeviceInfo>().Select(d => d.ServiceObjectName).ToList();
+                Assert.Contains(PP5200, all);
+                Assert.Contains(PP7000, app.Listed);
+                Assert.Equal(all.Where(n => n != PP5200).OrderBy(n => n), app.Listed.OrderBy(n => n));
+                Assert.True(app.Get<Button>("btnOpen").Enabled);
+            }
+        }
+
+        [Fact]
+        public void OpenDrawerThenWaitForCloseFollowsTheDrawer()
+        {
+            using (App app = new App())
+            {
+                CashDrawer drawer = app.Start(PP7000);
+                app.Click("btnOpenDrawer");
+                Assert.Equal("True", app.Text("txtOpen"));
+                app.Get<Timer>("tmrDataRefresh").Enabled = false;
+                app.Click("btnWait4DrClose");
+                Assert.False(drawer.DrawerOpened);
+                // Only the drawer's StatusUpdateEvent, brought to the form's thread, sets the field now.
+                app.Pump(500);
+                Assert.Equal("False", app.Text("txtOpen"));
+                Assert.Empty(app.Messages);
+            }
+        }
+
+        [Fact]
+        public void WaitForCloseWithANonNumberShowsTheError()
+        {
+            string expected = null;
+            try { Convert.ToInt32("soon"); } catch (FormatException ex) { expected = ex.Message; }
+            using (App app = new App())
+            {
+                app.Start(PP7000);
+                app.Get<TextBox>("txtTimeOut").Text = "soon";
+                app.Click("btnWait4DrClose");
+                Assert.Equal(new[] { expected }, app.Messages);
+            }
+        }
+
+        [Fact]
+        public void RefreshTimerShowsTheDrawerState()
+        {
+            using (App app = new App())
+            {
+                TreeView tree = app.Get<TreeView>("trvCaDr");
+                tree.SelectedNode = tree.Nodes.Cast<TreeNode>().First(n => n.Text == PP7000);
+                app.Click("btnOpen");
+                // Claimed behind the form's back: only the refresh timer brings it to the status fields.
+                app.Get<CashDrawer>("selectedCaDr").Claim(1000);
+                Assert.Equal("False", app.Text("txtClimed"));
+                app.Pump(1500);
+                Assert.Equal("True", app.Text("txtClimed"));
+            }
+        }
+
+        [Fact]
+        public void StatisticsWindowListsTheDrawerStatistics()
+        {
+            using (App app = new App())
+            {
+                CashDrawer drawer = app.Start(PP7000);
+                app.Click("btnStatistics");
+                Form form = Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "StatisticsForm");
+                ListView list = (ListView)form.Controls["lvwStatistics"];
+                var shown = list.Items.Cast<ListViewItem>().ToDictionary(i => i.Text, i => i.SubItems[1].Text);
+                var xml = new System.Xml.XmlDocument();
+                xml.LoadXml(drawer.RetrieveStatistics());
+                Assert.Equal(xml.GetElementsByTagName("Statistic").Count, shown.Count);
+                Assert.Equal("PP7000", shown["ModelName"]);
+                Assert.Equal("0", shown["DrawerGoodOpenCount"]);
+            }
+        }
+    }
+}

@@ -805,8 +805,6 @@ namespace CashDrawerApp
 		/// </summary>
 		private void RefreshData()
 		{
-			txtCheckHealthText.Text = selectedCaDr.CheckHealthText;
-			txtExternalHelth.Text = selectedCaDr.CheckHealthText;
 			txtSvcObjDesc.Text = selectedCaDr.ServiceObjectDescription;
 			txtSvcObjVer.Text = selectedCaDr.ServiceObjectVersion.ToString();
 			txtDeviceDesc.Text = selectedCaDr.DeviceDescription;

@@ -9,7 +9,8 @@ using Xunit;
 namespace Tests
 {
     // CashDrawerApp (002) driven through its own buttons and handlers, on the stand-in drawers. Needs a display
-    // (xvfb-run). The message boxes the program shows are answered by the test, their texts kept.
+    // (xvfb-run). The message boxes the program shows are answered by a timer of the test's own (it ticks in the
+    // box's modal loop), their texts (Mono's MessageBoxForm.msgbox_text) kept.
     public class CashDrawerAppTests
     {
         const string PP7000 = "Posiflex Printer Driven Cash Drawer Series";

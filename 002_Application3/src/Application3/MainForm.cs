@@ -296,6 +296,7 @@ namespace CashDrawerApp
 			// tmrDataRefresh
 			// 
 			this.tmrDataRefresh.Interval = 1000;
+			this.tmrDataRefresh.Tick += new System.EventHandler(this.tmrDataRefresh_Tick);
 			// 
 			// btnProperties
 			// 
@@ -630,6 +631,7 @@ namespace CashDrawerApp
 				{
 					selectedCaDr = (CashDrawer)posExpl.CreateInstance((DeviceInfo)trvCaDr.SelectedNode.Tag);
 					selectedCaDr.Open();
+					selectedCaDr.SynchronizingObject = this;
 					selectedCaDr.StatusUpdateEvent += new StatusUpdateEventHandler(this.selectedCaDr_StatusUpdateEvent);
 					chkDeviceEnabled.Checked = selectedCaDr.DeviceEnabled;
 					RefreshData();
@@ -728,6 +730,7 @@ namespace CashDrawerApp
 				btnOpenDrawer.Enabled = false;
 				btnWait4DrClose.Enabled = false;
 				txtClimed.Text = selectedCaDr.Claimed.ToString();
+				txtState.Text = selectedCaDr.State.ToString();
 			}
 			catch (Exception ex)
 			{
@@ -802,8 +805,6 @@ namespace CashDrawerApp
 		/// </summary>
 		private void RefreshData()
 		{
-			txtCheckHealthText.Text = selectedCaDr.CheckHealthText;
-			txtExternalHelth.Text = selectedCaDr.CheckHealthText;
 			txtSvcObjDesc.Text = selectedCaDr.ServiceObjectDescription;
 			txtSvcObjVer.Text = selectedCaDr.ServiceObjectVersion.ToString();
 			txtDeviceDesc.Text = selectedCaDr.DeviceDescription;

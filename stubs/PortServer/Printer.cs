@@ -213,10 +213,8 @@ namespace PortServer
 						return 0;
 					Note("drawer kick pin " + ((b[i + 2] & 1) == 0 ? 2 : 5), true);
 					if (!drawerOpen)
-					{
-						drawerOpen = changed = true;
 						drawerCloses = DateTime.Now.AddMilliseconds(drawerCloseMs);
-					}
+					drawerOpen = changed = true;	// a kick is answered with the status, also on an open drawer
 					return 5;
 				case "\u001DV":	// GS V m [n]: cut
 					if (left < 3)

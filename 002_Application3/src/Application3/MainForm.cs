@@ -805,6 +805,8 @@ namespace CashDrawerApp
 		/// </summary>
 		private void RefreshData()
 		{
+			txtCheckHealthText.Text = selectedCaDr.CheckHealthText;
+			txtExternalHelth.Text = selectedCaDr.CheckHealthText;
 			txtSvcObjDesc.Text = selectedCaDr.ServiceObjectDescription;
 			txtSvcObjVer.Text = selectedCaDr.ServiceObjectVersion.ToString();
 			txtDeviceDesc.Text = selectedCaDr.DeviceDescription;

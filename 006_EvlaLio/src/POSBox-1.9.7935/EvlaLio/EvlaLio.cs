@@ -324,7 +324,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                             int CodePage;
                             try
                             {
-                                   CodePage = Convert.ToInt32(base.GetConfigurationProperty("DefaultCodePage"), 10);
+                                   CodePage = int.Parse(base.GetConfigurationProperty("DefaultCodePage"));
                                    _encoding = Encoding.GetEncoding(CodePage); // Throws exception if encoding is not supported
                                    Properties.CharacterSet = CodePage;
                             }

@@ -113,7 +113,7 @@ namespace Microsoft.PointOfService.BaseServiceObjects
 	// What the service object sets: its capabilities and the values it keeps in step with the device.
 	public class LineDisplayProperties
 	{
-		public LineDisplayProperties()
+		internal LineDisplayProperties()
 		{
 			CustomGlyphList = new RangeOfCharacters[] { new RangeOfCharacters('\0', '\0') };
 		}

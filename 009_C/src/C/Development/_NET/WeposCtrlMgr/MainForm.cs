@@ -1081,7 +1081,8 @@ namespace WeposCtrlMgr
 				objArry1 = new object[]{(byte)1,"Task 2/3"};
 				statusBar.BeginInvoke(new SetStatusDelegate(SetStatus),objArry1);
 				
-				String queryPara = "POSDevice.Path='"+POSdevice.Path+"',SoName='"+POSdevice.SOname+"',Type='"+POSdevice.Type+"'";
+				//Yield BackSlashes in the path with a backslash since we are passing it within a query string
+				String queryPara = "POSDevice.Path='"+POSdevice.Path.Replace("\\","\\\\")+"',SoName='"+POSdevice.SOname+"',Type='"+POSdevice.Type+"'";
 				mObj = new ManagementObject("root\\MicrosoftPointOfService",queryPara,null);
 				inParams = mObj.GetMethodParameters("AddProperty");
 				foreach(string str in PropertiesHashTable.Keys)
@@ -1230,7 +1231,7 @@ namespace WeposCtrlMgr
 			}
 			else 
 			{				
-				DeviceClassListBox.Items.Remove(DeviceClassListBox.SelectedItem);
+				DeviceClassListBox.Items.RemoveAt(DeviceClassListBox.SelectedIndex);
 				DeviceClassListBox.SelectedIndex = -1;
 				PortListBox.Items.Remove(PortListBox.SelectedItem);
 				PortListBox.SelectedIndex = -1;
@@ -1297,7 +1298,7 @@ namespace WeposCtrlMgr
 					try
 					{
 						File.Copy(ConfigFileLoc,"Configuration.bak",true);
-						String queryPara = "POSDevice.Path='"+PortListBox.SelectedItem.ToString()+"',SoName='"+SoNameCmb.SelectedItem+"',Type='"+DeviceClassCmb.SelectedItem+"'";
+						String queryPara = "POSDevice.Path='"+PortListBox.SelectedItem.ToString().Replace("\\","\\\\")+"',SoName='"+SoNameCmb.SelectedItem+"',Type='"+DeviceClassCmb.SelectedItem+"'";
 						POSdevice.DeletedProps.Clear();
 						POSdevice.AddedProps.Clear();
 						POSdevice.AddedLogicalNames.Clear();
@@ -1397,21 +1398,14 @@ namespace WeposCtrlMgr
 						
 						String queryPara = "ServiceObject.Name='"+SoNameCmb.SelectedItem.ToString()+"',Type='"+DeviceClassCmb.SelectedItem.ToString()+"'";
 						POSdevice.Path = PortCmb.SelectedItem.ToString();
-					
-						//Yield BackSlashes in the path with a backslash since we are passing it within a query string
-						for(int i=0;i<POSdevice.Path.Length;i++)	
-						{
-							if(POSdevice.Path[i]=='\\')
-							{
-								POSdevice.Path = POSdevice.Path.Insert(i++,"\\");
-							}
-						}
 						
 						POSdevice.SOname = SoNameCmb.SelectedItem.ToString();
 						POSdevice.Type = DeviceClassCmb.SelectedItem.ToString();
 						PropertiesHashTable.Add("Port",POSdevice.Path);
 
 						//Optionally add these attributes if present
+						if(NameTxtb.Text != "")
+							PropertiesHashTable.Add("Name",NameTxtb.Text);
 						if(this.BaudCmb.SelectedIndex >= 0)
 						{
 							PropertiesHashTable.Add("BaudRate",BaudCmb.SelectedItem.ToString());
@@ -1479,7 +1473,7 @@ namespace WeposCtrlMgr
 			{
 				//Clear the POSDevice Controls
 				this.clearDisplay();
-				DeviceClassListBox.Items.Remove(DeviceClassListBox.SelectedItem);
+				DeviceClassListBox.Items.RemoveAt(DeviceClassListBox.SelectedIndex);
 				DeviceClassListBox.SelectedIndex = -1;
 				PortListBox.Items.Remove(PortListBox.SelectedItem);
 				this.NameTxtb.Enabled = false;
@@ -1806,7 +1800,7 @@ namespace WeposCtrlMgr
 					System.Drawing.Image image10;
 			try {
 					if (imageAssembly == null)
-						imageAssembly = System.Reflection.Assembly.LoadFrom("ImageResx.dll");
+						imageAssembly = System.Reflection.Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"ImageResx.dll"));
 					myManager = new System.Resources.ResourceManager("ImageResx.ImageResx",imageAssembly);
 					image1 = ((System.Drawing.Image)(myManager.GetObject("PD302")));
 					image2 = ((System.Drawing.Image)(myManager.GetObject("PD2601")));
@@ -1824,7 +1818,7 @@ namespace WeposCtrlMgr
 				throw new System.ApplicationException("Unable to open the specified file [ImageResx.dll]", new System.ApplicationException());
 			}
 
-					switch(SoNameCmb.SelectedItem.ToString())
+					switch(SoNameCmb.SelectedItem.ToString().Replace("Posiflex","Caldanex").Replace("Printer Driven","Printer-Driven"))
 					{
 						case "PD302" :
 							pictureBox.Image = image1;

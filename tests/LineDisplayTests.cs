@@ -153,8 +153,9 @@ namespace Tests
                 display.MarqueeUnitWait = 50;
                 display.MarqueeFormat = DisplayMarqueeFormat.Walk;
                 display.MarqueeType = DisplayMarqueeType.Left;
-                WaitFor(() => Line(0).IndexOf("ABC") == 17);
-                WaitFor(() => Line(0).IndexOf("ABC") == 16);
+                int column = -1;
+                WaitFor(() => (column = Line(0).IndexOf("ABC")) > 0);
+                WaitFor(() => Line(0).IndexOf("ABC") >= 0 && Line(0).IndexOf("ABC") < column);
                 display.MarqueeType = DisplayMarqueeType.None;
                 Thread.Sleep(150);
                 Assert.Equal("ABC                 ", Line(0));

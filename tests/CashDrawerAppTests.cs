@@ -1,59 +1,20 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.PointOfService;
 using Xunit;
 
 namespace Tests
 {
-    // CashDrawerApp (002) driven through its own buttons and handlers, on the stand-in drawers. Needs a display
-    // (xvfb-run). The message boxes the program shows are answered by a timer of the test's own (it ticks in the
-    // box's modal loop), their texts (Mono's MessageBoxForm.msgbox_text) kept.
+    // CashDrawerApp (002) driven through its own buttons and handlers, on the stand-in drawers (see FormDriver).
     public class CashDrawerAppTests
     {
         const string PP7000 = "Posiflex Printer Driven Cash Drawer Series";
         const string PP5200 = "Posiflex Printer-Driven Cash Drawer Series";
 
-        class App : IDisposable
+        class App : FormDriver<CashDrawerApp.MainForm>
         {
-            public readonly CashDrawerApp.MainForm Form;
-            public readonly List<string> Messages = new List<string>();
-            readonly Timer answer = new Timer { Interval = 100 };
-
-            // Shown as Application.Run shows it: Load lists the drawers.
-            public App()
-            {
-                Setup.Install();
-                answer.Tick += delegate
-                {
-                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
-                    {
-                        Messages.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
-                        box.Close();
-                    }
-                };
-                answer.Start();
-                Form = new CashDrawerApp.MainForm();
-                Form.Show();
-            }
-
-            public T Get<T>(string field)
-            {
-                return (T)typeof(CashDrawerApp.MainForm).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form);
-            }
-
-            public void Click(string button)
-            {
-                Get<Button>(button).PerformClick();
-            }
-
-            public string Text(string box)
-            {
-                return Get<TextBox>(box).Text;
-            }
-
             public IEnumerable<string> Listed
             {
                 get { return Get<TreeView>("trvCaDr").Nodes.Cast<TreeNode>().Select(n => n.Text); }
@@ -68,25 +29,17 @@ namespace Tests
                 Click("btnOpen");
                 Click("btnClaim");
                 Get<CheckBox>("chkDeviceEnabled").Checked = true;
-                typeof(CashDrawerApp.MainForm).GetMethod("chkDeviceEnabled_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form, new object[] { null, EventArgs.Empty });
+                Call("chkDeviceEnabled_Click");
                 Assert.Empty(Messages);
                 return Get<CashDrawer>("selectedCaDr");
             }
 
-            public void Pump(int ms)
-            {
-                for (DateTime end = DateTime.Now.AddMilliseconds(ms); DateTime.Now < end; System.Threading.Thread.Sleep(20))
-                    Application.DoEvents();
-            }
-
-            public void Dispose()
+            public override void Dispose()
             {
                 CashDrawer drawer = Get<CashDrawer>("selectedCaDr");
                 if (drawer != null && drawer.State != ControlState.Closed)
                     Click("btnClose");
-                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
-                    f.Close();
-                answer.Dispose();
+                base.Dispose();
             }
         }
 

@@ -29,10 +29,11 @@ namespace Tests
 			return Enumerable.Range(first, count).Select(i => (byte)i).ToArray();
 		}
 
-		// A file the stand-in devices write, in their folder (that of libposdevices.so, beside the device library).
+		// A file the stand-in devices write, in their folder: POSDEVICES_DIR (the display tests set it), else that of
+		// libposdevices.so, beside the device library.
 		static string DeviceFile(string name)
 		{
-			return Path.Combine(Path.GetDirectoryName(new Uri(typeof(LPT).Assembly.CodeBase).LocalPath), name);
+			return Path.Combine(Environment.GetEnvironmentVariable("POSDEVICES_DIR") ?? Path.GetDirectoryName(new Uri(typeof(LPT).Assembly.CodeBase).LocalPath), name);
 		}
 
 		static int FreePort()

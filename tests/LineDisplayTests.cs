@@ -11,7 +11,7 @@ namespace Tests
     // USBLineDisplay -> NativeMethods -> the display stand-in, which keeps its screen in pd2300.txt.
     public class LineDisplayTests
     {
-        static readonly string Dir = Path.Combine(Path.GetTempPath(), "pd2300-tests");
+        internal static readonly string Dir = Path.Combine(Path.GetTempPath(), "pd2300-tests");
 
         static LineDisplay Open()
         {
@@ -32,17 +32,17 @@ namespace Tests
         }
 
         // pd2300.txt: the two lines of the screen, a rule, then "name: value" settings.
-        static string Line(int row)
+        internal static string Line(int row)
         {
             return File.ReadAllLines(Path.Combine(Dir, "pd2300.txt"))[row];
         }
 
-        static string Setting(string name)
+        internal static string Setting(string name)
         {
             return Array.Find(File.ReadAllLines(Path.Combine(Dir, "pd2300.txt")), l => l.StartsWith(name + ": ")).Substring(name.Length + 2);
         }
 
-        static void WaitFor(Func<bool> condition)
+        internal static void WaitFor(Func<bool> condition)
         {
             for (int i = 0; i < 100 && !condition(); i++)
                 Thread.Sleep(20);

@@ -2160,6 +2160,8 @@ namespace LineDisplayApp
 
 		private void comBoxCreateWindow_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
+			if (comBoxCreateWindow.SelectedIndex == -1)	// Mono: removing the selected (destroyed) window selects nothing
+				return;
 			selectedLineDisplay.CurrentWindow = int.Parse(comBoxCreateWindow.Text);
 			UpdateLineDisplay();
 		}

@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.PointOfService;
+
+namespace Tests
+{
+    // A program's main form driven through its own buttons and handlers, on the stand-in devices. Needs a display
+    // (xvfb-run). The message boxes the program shows are answered by a timer of the test's own (it ticks in the
+    // box's modal loop), their texts (Mono's MessageBoxForm.msgbox_text) kept.
+    class FormDriver<TForm> : IDisposable where TForm : Form, new()
+    {
+        public readonly TForm Form;
+        public readonly List<string> Messages = new List<string>();
+        readonly Timer answer = new Timer { Interval = 100 };
+
+        // Shown as Application.Run shows it: Load lists the devices.
+        public FormDriver()
+        {
+            Setup.Install();
+            answer.Tick += delegate
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    Messages.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
+                    box.Close();
+                }
+            };
+            answer.Start();
+            Form = new TForm();
+            Form.Show();
+        }
+
+        public T Get<T>(string field)
+        {
+            return (T)typeof(TForm).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form);
+        }
+
+        public void Click(string button)
+        {
+            Get<Button>(button).PerformClick();
+        }
+
+        // A handler the form wires to something other than a button click (check box, text box, list).
+        public void Call(string handler)
+        {
+            typeof(TForm).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form, new object[] { null, EventArgs.Empty });
+        }
+
+        public string Text(string box)
+        {
+            return Get<TextBox>(box).Text;
+        }
+
+        public void Pump(int ms)
+        {
+            for (DateTime end = DateTime.Now.AddMilliseconds(ms); DateTime.Now < end; System.Threading.Thread.Sleep(20))
+                Application.DoEvents();
+        }
+
+        // The form's PosExplorer would go on reporting devices that come and go (as the 009 tests add them) to the
+        // closed form, from its timer thread; the program never takes its handlers off, the driver does.
+        public virtual void Dispose()
+        {
+            PosExplorer explorer = Get<PosExplorer>("posExpl");
+            if (explorer != null)
+            {
+                explorer.DeviceAddedEvent -= (DeviceChangedEventHandler)Delegate.CreateDelegate(typeof(DeviceChangedEventHandler), Form, "posExpl_DeviceAddedEvent");
+                explorer.DeviceRemovedEvent -= (DeviceChangedEventHandler)Delegate.CreateDelegate(typeof(DeviceChangedEventHandler), Form, "posExpl_DeviceRemovedEvent");
+            }
+            foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                f.Close();
+            answer.Dispose();
+        }
+    }
+}

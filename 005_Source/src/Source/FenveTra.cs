@@ -253,6 +253,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         /// </summary>
         public override  void Close()
         {
+            base.Close();
             try
             {
                 IsThreadRunning = false;

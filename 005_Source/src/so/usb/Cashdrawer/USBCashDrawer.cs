@@ -2,9 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Threading;
 using Microsoft.PointOfService;
-using ObralixUtils;
 using System.Collections.Generic;
-using DirectIO;
 namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 {
     [System.CLSCompliant(false)]

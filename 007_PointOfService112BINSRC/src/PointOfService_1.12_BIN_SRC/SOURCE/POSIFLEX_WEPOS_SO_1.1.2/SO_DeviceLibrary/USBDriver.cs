@@ -254,6 +254,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 			CycCtr = 3;
 			while (CycCtr > 0)
 			{
+				buff[0] = GetStaticticIndex(stat);
 				while (ctr > 0)
 				{
 					if (RetriveStat(ref buff))

@@ -8,7 +8,6 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
     /// HID driver of the USB cash drawers: every command is one output report [drawer id, command, ...],
     /// a command that asks something is answered by one input report.
     /// </summary>
-    [System.CLSCompliant(false)]
     public abstract class CashDrawerDriver : USBDriver
     {
         public byte DrawerId;

@@ -223,6 +223,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             DrawerMonitorThread.IsBackground = true; // thread used to access  
             DrawerMonitorThread.Priority = ThreadPriority.Lowest;
             IsThreadRunning = true;      // variable for running thread  
+            TimerInUse.Reset();
             DrawerMonitorThread.Start();
 
             base.OnDrawerStateChanged += new DrawerStateChangedEventHandler(CashDrawerSimulator_OnDrawerStateChanged);
@@ -1008,7 +1009,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
                 if (!ValidateStatisticsName(name))
                     throw new PosControlException("Statistic Names given are incorrect ", ErrorCode.Illegal);
-                ValidateStatisticsValue(value);
+                ValidateStatisticsValue(stat);
 
 
 

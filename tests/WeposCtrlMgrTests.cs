@@ -18,6 +18,7 @@ namespace Tests
     public class WeposCtrlMgrTests
     {
         const string Drawer = "Posiflex Printer Driven Cash Drawer Series";
+        const string CR4200 = @"\\?\hid#vid_0d3a&pid_0201#6&1a2b3c4d&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}";
         const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
 
         static T Get<T>(MainForm form, string field) { return (T)typeof(MainForm).GetField(field, Any).GetValue(form); }
@@ -129,8 +130,8 @@ namespace Tests
                 Get<Button>(form, "RemoveButton").PerformClick();
                 WaitFor(form, "Device successfully removed");
                 Assert.Null(Listed("COM1"));
-                Assert.Equal(new[] { "COM3", "LPT1" }, Get<ListBox>(form, "PortListBox").Items.Cast<string>().OrderBy(p => p));
-                Assert.Equal(2, Get<ListBox>(form, "DeviceClassListBox").Items.Count);
+                Assert.Equal(new[] { "COM3", "LPT1", CR4200 }, Get<ListBox>(form, "PortListBox").Items.Cast<string>().OrderBy(p => p, StringComparer.Ordinal));
+                Assert.Equal(3, Get<ListBox>(form, "DeviceClassListBox").Items.Count);
             }
         }
 

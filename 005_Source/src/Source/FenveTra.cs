@@ -1654,7 +1654,6 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         {
             PortNotInUse = false;
             DrawerMonitorSuspended.Reset();
-            DrawerMonitorResume.Reset();
             Debug.WriteLine("Waiting for signal from Drawer Monitor");
             bool signal = DrawerMonitorSuspended.WaitOne(5000, false);
             Debug.WriteLine("Got signal from Drawer Monitor n PortNotinUse is " + PortNotInUse);

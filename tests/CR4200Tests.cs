@@ -61,6 +61,8 @@ namespace Tests
                     Thread.Sleep(50);
                 lock (updates)
                     Assert.Equal(new[] { CashDrawer.StatusOpen, CashDrawer.StatusClosed }, updates.ToArray());
+                drawer.Release();
+                Assert.False(drawer.Claimed);
             }
             finally
             {

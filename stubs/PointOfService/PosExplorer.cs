@@ -46,6 +46,7 @@ namespace Microsoft.PointOfService
 	{
 		List<DeviceInfo> devices;
 		Timer watcher;
+		Dictionary<string, string> hardware;
 		DeviceChangedEventHandler added, removed;
 
 		public PosExplorer()
@@ -101,24 +102,29 @@ namespace Microsoft.PointOfService
 			remove { removed -= value; }
 		}
 
-		// While an application listens, the attached hardware is looked at every second; a device that
-		// comes or goes raises its event.
+		// While an application listens, the attached hardware is looked at every second; a plug-and-play
+		// device that comes or goes raises its event.
 		void Watch()
 		{
 			if (watcher == null)
+			{
+				hardware = PosConfiguration.Hardware();
 				watcher = new Timer(delegate { Compare(); }, null, 1000, 1000);
+			}
 		}
 
 		void Compare()
 		{
+			Dictionary<string, string> attached = PosConfiguration.Hardware();
 			List<DeviceInfo> before = devices, now = PosConfiguration.Devices();
 			devices = now;
 			foreach (DeviceInfo d in now)
-				if (!before.Exists(b => b.Key == d.Key) && added != null)
+				if (attached.ContainsKey(d.HardwarePath) && !hardware.ContainsKey(d.HardwarePath) && added != null)
 					added(this, new DeviceChangedEventArgs(d));
 			foreach (DeviceInfo d in before)
-				if (!now.Exists(n => n.Key == d.Key) && removed != null)
+				if (hardware.ContainsKey(d.HardwarePath) && !attached.ContainsKey(d.HardwarePath) && removed != null)
 					removed(this, new DeviceChangedEventArgs(d));
+			hardware = attached;
 		}
 	}
 }

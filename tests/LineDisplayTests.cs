@@ -11,13 +11,12 @@ namespace Tests
     // USBLineDisplay -> NativeMethods -> the display stand-in, which keeps its screen in pd2300.txt.
     public class LineDisplayTests
     {
-        static readonly string Dir = Path.Combine(Path.GetTempPath(), "pd2300-tests");
+        // The device stand-in keeps its files beside itself, in out/.
+        static readonly string Dir = Path.GetDirectoryName(typeof(LineDisplayTests).Assembly.Location);
 
         static LineDisplay Open()
         {
             Setup.Install();
-            Directory.CreateDirectory(Dir);
-            Environment.SetEnvironmentVariable("POSDEVICES_DIR", Dir);
             PosExplorer explorer = new PosExplorer();
             foreach (DeviceInfo device in explorer.GetDevices(DeviceType.LineDisplay))
                 if (device.HardwareId.IndexOf("Vid_0d3a") != -1)

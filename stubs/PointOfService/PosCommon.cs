@@ -157,7 +157,7 @@ namespace Microsoft.PointOfService
 		public virtual bool CapUpdateStatistics { get { return true; } }
 		public bool PowerNotify { get; set; }
 
-		public PosControlPowerState PowerState
+		public virtual PosControlPowerState PowerState
 		{
 			get { return enabled && CapPowerReporting ? PosControlPowerState.Online : PosControlPowerState.Unknown; }
 		}

@@ -58,7 +58,7 @@ namespace Microsoft.PointOfService
 	public enum BarCodeSymbology
 	{
 		Upca = 101, Upce = 102, EanJan8 = 103, Ean8 = 103, EanJan13 = 104, Ean13 = 104, Itf = 106, Codabar = 107,
-		Code39 = 108, Code93 = 109, Code128 = 110, Code128Parsed = 123, Other = 501
+		Code39 = 108, Code93 = 109, Code128 = 110, Code128Parsed = 123, Pdf417 = 201, Other = 501
 	}
 
 	public enum BarCodeTextPosition { None = -11, Above = -12, Below = -13 }

@@ -201,6 +201,8 @@ namespace PortServer
 					encoding = CodePage(b[i + 2]);
 				if (key == "\u001Bd")
 					counters[26] += b[i + 2];
+				if (key == "\u001Da" && b[i + 2] != 0)
+					changed = true;	// automatic status back on: the printer sends its status at once
 				if (command.Item2 == "cut")
 					counters[21]++;
 				Note(note, command.Item3);

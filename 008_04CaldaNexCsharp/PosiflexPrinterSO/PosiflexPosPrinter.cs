@@ -21,8 +21,8 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             "ReceiptLineFeedCount", "ReceiptLinePrintedCount" };
         private static readonly string[] Errors = { "", "Fatal error", "Non-fatal error", "Recoverable error", "Communication error" };
         private const string DefaultCodePage = "DefaultCodePage";
-        // UnifiedPOS escape sequence: ESC | [number] letters
-        private static readonly Regex EscapeSequence = new Regex("\x1b\\|(\\d*)([A-Za-z]+)");
+        // UnifiedPOS escape sequence: ESC | [number] [lower case letters] upper case letter
+        private static readonly Regex EscapeSequence = new Regex("\x1b\\|(\\d*)([a-z]*[A-Z])");
 
         private SocketListner m_Driver;
         protected PrinterEpsonCommands Epson;

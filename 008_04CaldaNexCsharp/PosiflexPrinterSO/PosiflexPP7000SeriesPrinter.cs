@@ -23,7 +23,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             int baudrate = 19200;
             try
             {
-                baudrate = Convert.ToInt32(this.GetConfigurationProperty("Baud"), 10);
+                baudrate = Convert.ToInt32(this.GetConfigurationProperty("BaudRate"), 10);
             }
             catch { baudrate = 19200; }
             if (baudrate <= 0)

@@ -190,8 +190,8 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     if ((theSockId.dataBuffer[0] & 0x20) == 0x20)
                     {
                         m_WaitForOtherWriteOperations.Set();
-                        theSockId.m_currentSocket.Shutdown(SocketShutdown.Both);
                         RemoveSocket(theSockId.Instance);
+                        theSockId.m_currentSocket.Shutdown(SocketShutdown.Both);
                     }
                     else WaitForData(theSockId);
                 }

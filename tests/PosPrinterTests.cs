@@ -26,14 +26,19 @@ namespace Tests
             return Path.Combine(folder, (serviceObject == PP5200 ? "pp5200" : "pp7000") + extension);
         }
 
-        static PosPrinter Create(string serviceObject)
+        static PosCommon Create(string serviceObject, DeviceType type)
         {
             Setup.Install();
             PosExplorer explorer = new PosExplorer();
-            foreach (DeviceInfo device in explorer.GetDevices(DeviceType.PosPrinter))
+            foreach (DeviceInfo device in explorer.GetDevices(type))
                 if (device.ServiceObjectName == serviceObject)
-                    return (PosPrinter)explorer.CreateInstance(device);
+                    return explorer.CreateInstance(device);
             throw new Exception(serviceObject + " not found");
+        }
+
+        static PosPrinter Create(string serviceObject)
+        {
+            return (PosPrinter)Create(serviceObject, DeviceType.PosPrinter);
         }
 
         // Opens, claims and enables the printer, runs the job, closes; returns what the printer printed meanwhile.
@@ -113,13 +118,31 @@ namespace Tests
             Assert.Contains("[cut]\n", Print(serviceObject, p => p.CutPaper(95)));
         }
 
+        // The drawer service object of the same printer sees the drawer open, and waits until it closes again.
         [Theory]
-        [InlineData(PP5200)]
-        [InlineData(PP7000)]
-        public void KicksTheDrawerThroughDirectIO9(string serviceObject)
+        [InlineData(PP5200, "Posiflex Printer-Driven Cash Drawer Series")]
+        [InlineData(PP7000, "Posiflex Printer Driven Cash Drawer Series")]
+        public void KicksTheDrawerThroughDirectIO9(string serviceObject, string drawerServiceObject)
         {
-            string printed = Print(serviceObject, p => { p.DirectIO(9, 0, new byte[] { 100, 100 }); p.DirectIO(9, 1, new byte[] { 100, 100 }); });
-            Assert.Contains("[drawer kick pin 2]\n[drawer kick pin 5]\n", printed);
+            CashDrawer drawer = (CashDrawer)Create(drawerServiceObject, DeviceType.CashDrawer);
+            drawer.Open();
+            try
+            {
+                drawer.DeviceEnabled = true;
+                string printed = Print(serviceObject, p =>
+                {
+                    p.DirectIO(9, 0, new byte[] { 100, 100 });
+                    p.DirectIO(9, 1, new byte[] { 100, 100 });
+                    WaitFor(() => drawer.DrawerOpened);
+                    Assert.True(drawer.DrawerOpened);
+                });
+                Assert.Contains("[drawer kick pin 2]\n[drawer kick pin 5]\n", printed);
+                drawer.WaitForDrawerClose(10000, 1000, 100, 1000);
+            }
+            finally
+            {
+                drawer.Close();
+            }
         }
 
         [Theory]

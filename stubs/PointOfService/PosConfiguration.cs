@@ -121,7 +121,12 @@ namespace Microsoft.PointOfService
 			string file = File;
 			if (file == null)
 				throw new PosControlException("POS for .NET is not installed: no configuration file", ErrorCode.Failure);
-			doc.Save(file);
+			// Written aside and moved in place, so that a reader never sees half a file.
+			doc.Save(file + ".new");
+			if (System.IO.File.Exists(file))
+				System.IO.File.Replace(file + ".new", file, null);
+			else
+				System.IO.File.Move(file + ".new", file);
 		}
 
 		public static XmlElement FindDevice(XmlDocument doc, string serviceObject, string hardwarePath)

@@ -109,7 +109,17 @@ namespace Microsoft.PointOfService
 			if (watcher == null)
 			{
 				hardware = PosConfiguration.Hardware();
-				watcher = new Timer(delegate { Compare(); }, null, 1000, 1000);
+				watcher = new Timer(delegate
+				{
+					try
+					{
+						Compare();
+					}
+					catch (Exception ex)
+					{
+						System.Diagnostics.Debug.WriteLine("Device list not read: " + ex.Message);
+					}
+				}, null, 1000, 1000);
 			}
 		}
 

@@ -201,6 +201,8 @@ namespace PortServer
 					encoding = CodePage(b[i + 2]);
 				if (key == "\u001Bd")
 					counters[26] += b[i + 2];
+				if (key == "\u001Da" && b[i + 2] != 0)
+					changed = true;	// automatic status back on: the printer sends its status at once
 				if (command.Item2 == "cut")
 					counters[21]++;
 				Note(note, command.Item3);
@@ -213,10 +215,8 @@ namespace PortServer
 						return 0;
 					Note("drawer kick pin " + ((b[i + 2] & 1) == 0 ? 2 : 5), true);
 					if (!drawerOpen)
-					{
-						drawerOpen = changed = true;
 						drawerCloses = DateTime.Now.AddMilliseconds(drawerCloseMs);
-					}
+					drawerOpen = changed = true;	// a kick is answered with the status, also on an open drawer
 					return 5;
 				case "\u001DV":	// GS V m [n]: cut
 					if (left < 3)

@@ -14,12 +14,6 @@ namespace Tests
     {
         class App : FormDriver<LineDisplayApp.mainForm>
         {
-            public App()
-            {
-                Directory.CreateDirectory(Dir);
-                Environment.SetEnvironmentVariable("POSDEVICES_DIR", Dir);
-            }
-
             // Open, claim and enable the listed display as a user does.
             public LineDisplay Start()
             {

@@ -223,6 +223,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             DrawerMonitorThread.IsBackground = true; // thread used to access  
             DrawerMonitorThread.Priority = ThreadPriority.Lowest;
             IsThreadRunning = true;      // variable for running thread  
+            TimerInUse.Reset();
             DrawerMonitorThread.Start();
 
             base.OnDrawerStateChanged += new DrawerStateChangedEventHandler(CashDrawerSimulator_OnDrawerStateChanged);
@@ -253,6 +254,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         /// </summary>
         public override  void Close()
         {
+            base.Close();
             try
             {
                 IsThreadRunning = false;
@@ -1007,7 +1009,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
                 if (!ValidateStatisticsName(name))
                     throw new PosControlException("Statistic Names given are incorrect ", ErrorCode.Illegal);
-                ValidateStatisticsValue(value);
+                ValidateStatisticsValue(stat);
 
 
 
@@ -1652,7 +1654,6 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         {
             PortNotInUse = false;
             DrawerMonitorSuspended.Reset();
-            DrawerMonitorResume.Reset();
             Debug.WriteLine("Waiting for signal from Drawer Monitor");
             bool signal = DrawerMonitorSuspended.WaitOne(5000, false);
             Debug.WriteLine("Got signal from Drawer Monitor n PortNotinUse is " + PortNotInUse);

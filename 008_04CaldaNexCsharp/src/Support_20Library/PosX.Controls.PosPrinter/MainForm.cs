@@ -1211,6 +1211,7 @@ namespace PosPrinterApp
 				}
 				tmrDataRefresh.Enabled = false;
 				selectedPosPrinter.Close();
+				txtState.Text = selectedPosPrinter.State.ToString();
 				btnOpen.Enabled = true;
 				
 				btnClaim.Enabled = false;

@@ -22,15 +22,23 @@ namespace Tests
             Setup.Install();
             answer.Tick += delegate
             {
-                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
-                {
-                    Messages.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
-                    box.Close();
-                }
+                foreach (Form box in Application.OpenForms.Cast<Form>().ToList())
+                    if (box.GetType().Name == "MessageBoxForm")
+                    {
+                        Messages.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
+                        box.Close();
+                    }
+                    else
+                        Answer(box);
             };
             answer.Start();
             Form = new TForm();
             Form.Show();
+        }
+
+        // Another dialog the program shows (a file dialog) is answered here.
+        protected virtual void Answer(Form dialog)
+        {
         }
 
         public T Get<T>(string field)
@@ -49,6 +57,11 @@ namespace Tests
             typeof(TForm).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form, new object[] { null, EventArgs.Empty });
         }
 
+        public void Type(string box, string text)
+        {
+            Get<TextBox>(box).Text = text;
+        }
+
         public string Text(string box)
         {
             return Get<TextBox>(box).Text;
@@ -60,8 +73,9 @@ namespace Tests
                 Application.DoEvents();
         }
 
-        // The form's PosExplorer would go on reporting devices that come and go (as the 009 tests add them) to the
-        // closed form, from its timer thread; the program never takes its handlers off, the driver does.
+        // The closed form's PosExplorer would go on watching the devices, reading the registry and the configuration
+        // file every second (beside the later tests that change them) and reporting to the closed form from its timer
+        // thread; the program never takes its handlers off, the driver does, and the watch stops.
         public virtual void Dispose()
         {
             PosExplorer explorer = Get<PosExplorer>("posExpl");

@@ -27,11 +27,6 @@ namespace Tests
                 return display;
             }
 
-            public void Type(string box, string text)
-            {
-                Get<TextBox>(box).Text = text;
-            }
-
             public void Choose(string list, string item)
             {
                 ComboBox combo = Get<ComboBox>(list);

@@ -1,76 +1,35 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.PointOfService;
 using Xunit;
 
 namespace Tests
 {
-    // PosPrinterApp (008) driven through its own buttons and handlers, on the stand-in printers: what it prints is
-    // read from the port server's record (out/<printer>.txt). Needs a display (xvfb-run). The message boxes it shows
-    // are answered by a timer of the test's own (it ticks in the box's modal loop), their texts (Mono's
-    // MessageBoxForm.msgbox_text) kept; its file dialog is answered with the test's file.
+    // PosPrinterApp (008) driven through its own buttons and handlers (see FormDriver), on the stand-in printers: what
+    // it prints is read from the port server's record (out/<printer>.txt); its file dialog is answered with the test's file.
     public class PosPrinterAppTests
     {
         const string PP5200 = "Posiflex PP5200 Series POS Printer";
         const string PP7000 = "Posiflex PP7000 Series POS Printer";
 
-        class App : IDisposable
+        class App : FormDriver<PosPrinterApp.MainForm>
         {
-            public readonly PosPrinterApp.MainForm Form;
-            public readonly List<string> Messages = new List<string>();
             public string FileToOpen;
-            readonly Timer answer = new Timer { Interval = 100 };
             string record;
             long recordStart;
 
-            // Shown as Application.Run shows it: Load lists the printers.
-            public App()
+            // Mono's file dialog: the file name box is its editable combo box.
+            protected override void Answer(Form dialog)
             {
-                Setup.Install();
-                answer.Tick += delegate
+                if (dialog.GetType().Name == "DialogForm")
                 {
-                    foreach (Form box in Application.OpenForms.Cast<Form>().ToList())
-                        if (box.GetType().Name == "MessageBoxForm")
-                        {
-                            Messages.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
-                            box.Close();
-                        }
-                        else if (box.GetType().Name == "DialogForm")
-                        {
-                            // Mono's file dialog: the file name box is its editable combo box.
-                            box.Controls.OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = FileToOpen;
-                            box.Controls.OfType<Button>().Single(b => b.Text == "Open").PerformClick();
-                        }
-                };
-                answer.Start();
-                Form = new PosPrinterApp.MainForm();
-                Form.Show();
-            }
-
-            public T Get<T>(string field)
-            {
-                return (T)typeof(PosPrinterApp.MainForm).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form);
-            }
-
-            public void Click(string button)
-            {
-                Get<Button>(button).PerformClick();
-            }
-
-            public void Call(string handler)
-            {
-                typeof(PosPrinterApp.MainForm).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form, new object[] { null, EventArgs.Empty });
-            }
-
-            public void Type(string box, string text)
-            {
-                Get<TextBox>(box).Text = text;
+                    dialog.Controls.OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = FileToOpen;
+                    dialog.Controls.OfType<Button>().Single(b => b.Text == "Open").PerformClick();
+                }
             }
 
             public PosPrinter Printer
@@ -114,20 +73,12 @@ namespace Tests
                 }
             }
 
-            public void Pump(int ms)
-            {
-                for (DateTime end = DateTime.Now.AddMilliseconds(ms); DateTime.Now < end; System.Threading.Thread.Sleep(20))
-                    Application.DoEvents();
-            }
-
-            public void Dispose()
+            public override void Dispose()
             {
                 PosPrinter printer = Printer;
                 if (printer != null && printer.State != ControlState.Closed)
                     Click("btnClose");
-                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
-                    f.Close();
-                answer.Dispose();
+                base.Dispose();
             }
         }
 

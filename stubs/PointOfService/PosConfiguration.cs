@@ -87,12 +87,14 @@ namespace Microsoft.PointOfService
 		public static Dictionary<string, string> Hardware()
 		{
 			var list = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-			using (RegistryKey key = Registry.LocalMachine.OpenSubKey(RegistryKey + @"\Hardware"))
-			{
-				if (key != null)
-					foreach (string path in key.GetValueNames())
-						list[path] = (string)key.GetValue(path);
-			}
+			// Mono's registry is not safe for threads that open and close the same key at once.
+			lock (Registry.LocalMachine)
+				using (RegistryKey key = Registry.LocalMachine.OpenSubKey(RegistryKey + @"\Hardware"))
+				{
+					if (key != null)
+						foreach (string path in key.GetValueNames())
+							list[path] = (string)key.GetValue(path);
+				}
 			return list;
 		}
 
@@ -100,8 +102,9 @@ namespace Microsoft.PointOfService
 		{
 			get
 			{
-				using (RegistryKey key = Registry.LocalMachine.OpenSubKey(RegistryKey))
-					return key == null ? null : (string)key.GetValue("Configuration");
+				lock (Registry.LocalMachine)
+					using (RegistryKey key = Registry.LocalMachine.OpenSubKey(RegistryKey))
+						return key == null ? null : (string)key.GetValue("Configuration");
 			}
 		}
 

@@ -93,13 +93,13 @@ namespace Microsoft.PointOfService
 		public event DeviceChangedEventHandler DeviceAddedEvent
 		{
 			add { added += value; Watch(); }
-			remove { added -= value; }
+			remove { added -= value; Unwatch(); }
 		}
 
 		public event DeviceChangedEventHandler DeviceRemovedEvent
 		{
 			add { removed += value; Watch(); }
-			remove { removed -= value; }
+			remove { removed -= value; Unwatch(); }
 		}
 
 		// While an application listens, the attached hardware is looked at every second; a plug-and-play
@@ -120,6 +120,15 @@ namespace Microsoft.PointOfService
 						System.Diagnostics.Debug.WriteLine("Device list not read: " + ex.Message);
 					}
 				}, null, 1000, 1000);
+			}
+		}
+
+		void Unwatch()
+		{
+			if (watcher != null && added == null && removed == null)
+			{
+				watcher.Dispose();
+				watcher = null;
 			}
 		}
 

@@ -14,13 +14,8 @@ namespace Tests
     {
         static CashDrawer Create()
         {
-            Setup.Install();
             Environment.SetEnvironmentVariable("POSDEVICES_DRAWER_CLOSE_MS", "1500");
-            PosExplorer explorer = new PosExplorer();
-            foreach (DeviceInfo device in explorer.GetDevices(DeviceType.CashDrawer))
-                if (device.HardwarePath.StartsWith(@"\\?\hid#vid_0d3a&pid_0201#"))
-                    return (CashDrawer)explorer.CreateInstance(device);
-            throw new Exception("CR4200 not found");
+            return (CashDrawer)Setup.Create(DeviceType.CashDrawer, d => d.HardwarePath.StartsWith(@"\\?\hid#vid_0d3a&pid_0201#"));
         }
 
         // The cash drawer is sharable: enabled without a claim unless the job needs one.

@@ -17,13 +17,8 @@ namespace Tests
 
         static CashDrawer Create(string serviceObject)
         {
-            Setup.Install();
             Environment.SetEnvironmentVariable("PORTSERVER_DRAWER_CLOSE_MS", "1000");
-            PosExplorer explorer = new PosExplorer();
-            foreach (DeviceInfo device in explorer.GetDevices(DeviceType.CashDrawer))
-                if (device.ServiceObjectName == serviceObject)
-                    return (CashDrawer)explorer.CreateInstance(device);
-            throw new Exception(serviceObject + " not found");
+            return (CashDrawer)Setup.Create(DeviceType.CashDrawer, d => d.ServiceObjectName == serviceObject);
         }
 
         static CashDrawer OpenEnabled(string serviceObject)

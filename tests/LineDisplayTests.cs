@@ -16,18 +16,11 @@ namespace Tests
 
         static LineDisplay Open()
         {
-            Setup.Install();
-            PosExplorer explorer = new PosExplorer();
-            foreach (DeviceInfo device in explorer.GetDevices(DeviceType.LineDisplay))
-                if (device.HardwareId.IndexOf("Vid_0d3a") != -1)
-                {
-                    LineDisplay display = (LineDisplay)explorer.CreateInstance(device);
-                    display.Open();
-                    display.Claim(1000);
-                    display.DeviceEnabled = true;
-                    return display;
-                }
-            throw new Exception("No PD2300 found");
+            var display = (LineDisplay)Setup.Create(DeviceType.LineDisplay, d => d.HardwareId.IndexOf("Vid_0d3a") != -1);
+            display.Open();
+            display.Claim(1000);
+            display.DeviceEnabled = true;
+            return display;
         }
 
         // pd2300.txt: the two lines of the screen, a rule, then "name: value" settings.

@@ -28,12 +28,7 @@ namespace Tests
 
         static PosCommon Create(string serviceObject, DeviceType type)
         {
-            Setup.Install();
-            PosExplorer explorer = new PosExplorer();
-            foreach (DeviceInfo device in explorer.GetDevices(type))
-                if (device.ServiceObjectName == serviceObject)
-                    return explorer.CreateInstance(device);
-            throw new Exception(serviceObject + " not found");
+            return Setup.Create(type, d => d.ServiceObjectName == serviceObject);
         }
 
         static PosPrinter Create(string serviceObject)

@@ -18,5 +18,16 @@ namespace Tests
                 done = true;
             }
         }
+
+        // Creates, as the programs do, the service object PosExplorer lists for the first matching device.
+        public static Microsoft.PointOfService.PosCommon Create(Microsoft.PointOfService.DeviceType type, System.Predicate<Microsoft.PointOfService.DeviceInfo> match)
+        {
+            Install();
+            var explorer = new Microsoft.PointOfService.PosExplorer();
+            foreach (Microsoft.PointOfService.DeviceInfo device in explorer.GetDevices(type))
+                if (match(device))
+                    return explorer.CreateInstance(device);
+            throw new System.Exception("No such " + type + " found");
+        }
     }
 }

@@ -125,7 +125,7 @@ namespace Microsoft.PointOfService
 
 		void Unwatch()
 		{
-			if (added == null && removed == null && watcher != null)
+			if (watcher != null && added == null && removed == null)
 			{
 				watcher.Dispose();
 				watcher = null;

@@ -29,13 +29,6 @@ namespace Tests
             return drawer;
         }
 
-        // The first <Value> of the statistics XML is the statistic asked for.
-        static string Value(CashDrawer drawer, string statistic)
-        {
-            XmlDocument xml = new XmlDocument();
-            xml.LoadXml(drawer.RetrieveStatistic(statistic));
-            return xml.GetElementsByTagName("Value")[0].InnerText;
-        }
 
         [Fact]
         public void DrawerOpensReportsAndClosesByItself()
@@ -90,9 +83,9 @@ namespace Tests
             {
                 Assert.Contains("<Name>ModelName</Name><Value>CR4200</Value>", drawer.RetrieveStatistics());
                 drawer.UpdateStatistic("HoursPoweredCount", 42);
-                Assert.Equal("42", Value(drawer, "HoursPoweredCount"));
+                Assert.Equal("42", Setup.Value(drawer, "HoursPoweredCount"));
                 drawer.ResetStatistic("HoursPoweredCount");
-                Assert.Equal("0", Value(drawer, "HoursPoweredCount"));
+                Assert.Equal("0", Setup.Value(drawer, "HoursPoweredCount"));
             }
             finally
             {
@@ -124,7 +117,7 @@ namespace Tests
                 drawer.UpdateStatistic("CommunicationErrorCount", 7);
                 PosControlException e = Assert.Throws<PosControlException>(() => drawer.UpdateStatistic("CommunicationErrorCount", -3));
                 Assert.Equal(ErrorCode.Illegal, e.ErrorCode);
-                Assert.Equal("7", Value(drawer, "CommunicationErrorCount"));
+                Assert.Equal("7", Setup.Value(drawer, "CommunicationErrorCount"));
             }
             finally
             {

@@ -29,13 +29,6 @@ namespace Tests
             return drawer;
         }
 
-        // The first <Value> of the statistics XML is the statistic asked for.
-        static string Value(CashDrawer drawer, string statistic)
-        {
-            XmlDocument xml = new XmlDocument();
-            xml.LoadXml(drawer.RetrieveStatistic(statistic));
-            return xml.GetElementsByTagName("Value")[0].InnerText;
-        }
 
         static void WaitFor(Func<bool> condition)
         {
@@ -57,7 +50,7 @@ namespace Tests
                 drawer.DeviceEnabled = true;
                 drawer.OpenDrawer();
                 Assert.True(drawer.DrawerOpened);
-                Assert.Equal("1", Value(drawer, "DrawerGoodOpenCount"));
+                Assert.Equal("1", Setup.Value(drawer, "DrawerGoodOpenCount"));
                 drawer.WaitForDrawerClose(5000, 1000, 100, 1000);
                 Assert.False(drawer.DrawerOpened);
                 WaitFor(() => { lock (updates) return updates.Count >= 2; });
@@ -79,27 +72,27 @@ namespace Tests
         public void StatisticsComeFromAndGoToThePortServer(string serviceObject, string model)
         {
             CashDrawer drawer = OpenEnabled(serviceObject);
-            Assert.Equal("POSIFLEX", Value(drawer, "ManufacturerName"));
-            Assert.Equal(model, Value(drawer, "ModelName"));
+            Assert.Equal("POSIFLEX", Setup.Value(drawer, "ManufacturerName"));
+            Assert.Equal(model, Setup.Value(drawer, "ModelName"));
             drawer.UpdateStatistic("HoursPoweredCount", 5);
             drawer.UpdateStatistic("CommunicationErrorCount", 7);
             drawer.Close();
 
             // Enabling reads the counters from the printer again.
             drawer = OpenEnabled(serviceObject);
-            Assert.Equal("5", Value(drawer, "HoursPoweredCount"));
-            Assert.Equal("7", Value(drawer, "CommunicationErrorCount"));
+            Assert.Equal("5", Setup.Value(drawer, "HoursPoweredCount"));
+            Assert.Equal("7", Setup.Value(drawer, "CommunicationErrorCount"));
             drawer.ResetStatistic("HoursPoweredCount");
             drawer.Close();
 
             drawer = OpenEnabled(serviceObject);
-            Assert.Equal("0", Value(drawer, "HoursPoweredCount"));
-            Assert.Equal("7", Value(drawer, "CommunicationErrorCount"));
+            Assert.Equal("0", Setup.Value(drawer, "HoursPoweredCount"));
+            Assert.Equal("7", Setup.Value(drawer, "CommunicationErrorCount"));
             drawer.ResetStatistics();
             drawer.Close();
 
             drawer = OpenEnabled(serviceObject);
-            Assert.Equal("0", Value(drawer, "CommunicationErrorCount"));
+            Assert.Equal("0", Setup.Value(drawer, "CommunicationErrorCount"));
             drawer.Close();
         }
 

@@ -19,6 +19,14 @@ namespace Tests
             }
         }
 
+        // The first <Value> of the statistics XML is the statistic asked for.
+        public static string Value(Microsoft.PointOfService.PosCommon device, string statistic)
+        {
+            var xml = new System.Xml.XmlDocument();
+            xml.LoadXml(device.RetrieveStatistic(statistic));
+            return xml.GetElementsByTagName("Value")[0].InnerText;
+        }
+
         // Creates, as the programs do, the service object PosExplorer lists for the first matching device.
         public static Microsoft.PointOfService.PosCommon Create(Microsoft.PointOfService.DeviceType type, System.Predicate<Microsoft.PointOfService.DeviceInfo> match)
         {

@@ -13,9 +13,10 @@ namespace Tests
         [Fact]
         public void EncodeGivesCodePage864Shapes()
         {
-            // seen, lam-alef ligature, meem: the seen before a non-letter takes its word-end mark (0x9F),
-            // the ligature joins to the meem after it.
-            Assert.Equal(new byte[] { 0xBC, 0x9F, 0x9D, 0xEF }, Codes("\u0633\u0644\u0627\u0645"));
+            // seen, lam-alef ligature, meem: the seen joins forward to the ligature, which ends its part of
+            // the word; a seen at a word's end keeps its tail (0x9F).
+            Assert.Equal(new byte[] { 0xD3, 0x9E, 0xEF }, Codes("\u0633\u0644\u0627\u0645"));
+            Assert.Equal(new byte[] { 0xC8, 0xBC, 0x9F, 0x20 }, Codes("\u0628\u0633 "));
             // ba alef ba: the first ba joins forward, the alef joins back, the last ba stands alone.
             Assert.Equal(new byte[] { 0xC8, 0xA8, 0xA9 }, Codes("\u0628\u0627\u0628"));
         }

@@ -209,8 +209,8 @@ namespace ArabicPrint
 		{
             UnicodeTable ut = new UnicodeTable();
             str = handleTwoSubsequentNewLines(str);
-            str = handleLamAlef(str);
             str = handlePanuo(str);
+            str = handleLamAlef(str);
             str = handleWrap(str);
             str = removeTashkeel(str);
             return ut.convertTo864(str);

@@ -48,12 +48,12 @@ namespace Tests
         {
             using (App app = new App())
             {
-                // Every attached cash drawer but the PP5200, whose id (LPTENUM\PosiflexPP5200E106) holds neither
-                // vid_0d3a nor caldanexpp5200e106.
+                // Every attached cash drawer: the CR4200 and PP7000 ids hold vid_0d3a, the PP5200's
+                // (LPTENUM\PosiflexPP5200E106) posiflexpp5200e106.
                 var all = new PosExplorer().GetDevices(DeviceType.CashDrawer).Cast<DeviceInfo>().Select(d => d.ServiceObjectName).ToList();
-                Assert.Contains(PP5200, all);
+                Assert.Contains(PP5200, app.Listed);
                 Assert.Contains(PP7000, app.Listed);
-                Assert.Equal(all.Where(n => n != PP5200).OrderBy(n => n), app.Listed.OrderBy(n => n));
+                Assert.Equal(all.OrderBy(n => n), app.Listed.OrderBy(n => n));
                 Assert.True(app.Get<Button>("btnOpen").Enabled);
             }
         }

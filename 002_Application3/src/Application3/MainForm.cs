@@ -575,7 +575,7 @@ namespace CashDrawerApp
 				//find the cash drawers having the caldanex specific hardware id
 				String deviceHardware = posDevicesInfo[i].HardwareId;
 				deviceHardware = deviceHardware.ToLower();
-				if ((deviceHardware.IndexOf("vid_0d3a") != -1) || (deviceHardware.IndexOf("caldanexpp5200e106") != -1))
+				if ((deviceHardware.IndexOf("vid_0d3a") != -1) || (deviceHardware.IndexOf("posiflexpp5200e106") != -1))
 				{
 					TreeNode node = new TreeNode(posDevicesInfo[i].ServiceObjectName);
 					node.Tag = posDevicesInfo[i];

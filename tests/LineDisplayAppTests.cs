@@ -142,10 +142,22 @@ namespace Tests
                 app.Choose("comBoxCreateWindow", "1");
                 app.Click("btnRefreshWindow");
                 Assert.Equal("XY ABC              ", Line(0));
+                app.Click("btnCreateWindow");
+                app.Type("txtDisplayText", "FGH");
+                app.Click("btnDisplayText");
+                Assert.Equal("XY FGH              ", Line(0));
+                // The middle window goes; the last one is refreshed by its number, not its place in the list.
+                app.Choose("comBoxCreateWindow", "1");
                 app.Click("btnDestroyWindow");
-                Assert.Equal(new[] { "0" }, windows.Items.Cast<string>());
+                Assert.Equal(new[] { "0", "2" }, windows.Items.Cast<string>());
                 Assert.Equal("0", windows.Text);
                 Assert.Equal(0, display.CurrentWindow);
+                app.Type("txtDisplayText", "Z");
+                app.Click("btnDisplayText");
+                Assert.Equal("XYZ                 ", Line(0));
+                app.Choose("comBoxCreateWindow", "2");
+                app.Click("btnRefreshWindow");
+                Assert.Equal("XYZFGH              ", Line(0));
                 Assert.Empty(app.Messages);
             }
         }

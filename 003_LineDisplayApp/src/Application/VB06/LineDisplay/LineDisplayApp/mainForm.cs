@@ -2013,7 +2013,7 @@ namespace LineDisplayApp
 			try
 			{	
 				string window = selectedLineDisplay.CurrentWindow.ToString();
-				selectedLineDisplay.RefreshWindow(comBoxCreateWindow.SelectedIndex);
+				selectedLineDisplay.RefreshWindow(int.Parse(window));
 			}
 			catch (Exception ex)
 			{

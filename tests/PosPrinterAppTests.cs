@@ -13,8 +13,8 @@ namespace Tests
     // it prints is read from the port server's record (out/<printer>.txt); its file dialog is answered with the test's file.
     public class PosPrinterAppTests
     {
-        const string PP5200 = "Posiflex PP5200 Series POS Printer";
-        const string PP7000 = "Posiflex PP7000 Series POS Printer";
+        const string PP5200 = "Posiflex PP5200 Parallel POS Printer";
+        const string PP7000 = "Posiflex PP7000 USB POS Printer";
 
         class App : FormDriver<PosPrinterApp.MainForm>
         {

@@ -14,8 +14,8 @@ namespace Tests
     // server stand-in, which records what each printer prints in <name>.txt beside it.
     public class PosPrinterTests
     {
-        const string PP5200 = "Posiflex PP5200 Series POS Printer";
-        const string PP7000 = "Posiflex PP7000 Series POS Printer";
+        const string PP5200 = "Posiflex PP5200 Parallel POS Printer";
+        const string PP7000 = "Posiflex PP7000 USB POS Printer";
         const char ESC = (char)0x1B;
 
         static string PortServerFile(string serviceObject, string extension)

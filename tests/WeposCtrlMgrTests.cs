@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -18,20 +19,27 @@ namespace Tests
     public class WeposCtrlMgrTests
     {
         const string Drawer = "Posiflex Printer Driven Cash Drawer Series";
+        const string PP5200Drawer = "Posiflex Printer-Driven Cash Drawer Series";
         const string CR4200 = @"\\?\hid#vid_0d3a&pid_0201#6&1a2b3c4d&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}";
         const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
 
         static T Get<T>(MainForm form, string field) { return (T)typeof(MainForm).GetField(field, Any).GetValue(form); }
         static DataTable Table(MainForm form, string name) { return Get<DataSet>(form, "deviceParaDataSet").Tables[name]; }
 
-        // Lets the form's worker threads reach the window until the status bar says the work is done.
-        static void WaitFor(MainForm form, string status)
+        // Lets the form's worker threads reach the window until the status bar says the work is done; the message
+        // boxes they show meanwhile are answered, their texts kept in messages.
+        static void WaitFor(MainForm form, string status, List<string> messages = null)
         {
             DateTime end = DateTime.Now.AddSeconds(20);
             while (!Get<StatusBar>(form, "statusBar").Panels[0].Text.StartsWith(status, StringComparison.Ordinal))
             {
                 if (DateTime.Now > end)
                     throw new TimeoutException("Waiting for '" + status + "', status is '" + Get<StatusBar>(form, "statusBar").Panels[0].Text + "'");
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => messages != null && f.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    messages.Add((string)box.GetType().GetField("msgbox_text", Any).GetValue(box));
+                    box.Invoke((MethodInvoker)box.Close);
+                }
                 Application.DoEvents();
                 Thread.Sleep(20);
             }
@@ -135,27 +143,53 @@ namespace Tests
             }
         }
 
+        // LPT1, named as the service objects take it, holds the PP5200 with its plug-and-play drawer: adding that
+        // drawer is refused, the PP7000's drawer service object is added beside it, checked and removed.
         [Fact]
         public void HealthCheckOfTheAddedDeviceRunsItsServiceObject()
         {
-            using (MainForm form = StartWithDrawerOnCom1())
+            using (MainForm form = Start())
             {
-                Select(form, "COM1");
+                Assert.Contains("LPT1", Get<ComboBox>(form, "PortCmb").Items.Cast<string>());
+                var messages = new List<string>();
+                foreach (string so in new[] { PP5200Drawer, Drawer })
+                {
+                    Get<ComboBox>(form, "SoNameCmb").SelectedItem = so;
+                    Get<ComboBox>(form, "PortCmb").SelectedItem = "LPT1";
+                    Get<Button>(form, "AddDeviceButton").PerformClick();
+                    WaitFor(form, so == Drawer ? "Device added" : "Device not added", messages);
+                }
+                Assert.Equal(new[] { "The device already exists: LPT1" }, messages);
+                Assert.NotNull(Listed("LPT1"));
+                ListBox classes = Get<ListBox>(form, "DeviceClassListBox"), ports = Get<ListBox>(form, "PortListBox");
+                classes.SelectedIndex = Enumerable.Range(0, ports.Items.Count).Single(i => (string)ports.Items[i] == "LPT1" && (string)classes.Items[i] == Drawer);
+                WaitFor(form, "Info retrieved");
+
+                string record = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "pp5200.txt");
+                long length = File.Exists(record) ? new FileInfo(record).Length : 0;
                 string shown = null;
                 var closer = new System.Windows.Forms.Timer { Interval = 100 };
                 closer.Tick += delegate
                 {
                     foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f != form).ToList())
                     {
-                        shown = box.Text;
+                        shown = box.Text + ": " + box.GetType().GetField("msgbox_text", Any).GetValue(box);
                         box.Close();
                     }
                 };
                 closer.Start();
                 Get<Button>(form, "HealthCheckButton").PerformClick();
                 closer.Stop();
-                Assert.Equal("Health Check Result", shown);
+                Assert.Equal("Health Check Result: Success", shown);
                 Assert.Equal("Done", Get<StatusBar>(form, "statusBar").Panels[0].Text);
+                Assert.Contains("[drawer kick", File.ReadAllText(record).Substring((int)length));
+
+                Get<Button>(form, "RemoveButton").PerformClick();
+                WaitFor(form, "Device successfully removed");
+                Assert.Null(Listed("LPT1"));
+                // Both LPT1 rows read the same: the port list takes off the first, its selection moves up a row and
+                // the form shows that device.
+                WaitFor(form, "Info retrieved");
             }
         }
 
@@ -169,6 +203,15 @@ namespace Tests
                 Get<ComboBox>(form, "SoNameCmb").SelectedItem = Drawer;
                 Assert.NotNull(picture.Image);
                 Assert.NotSame(before, picture.Image);
+                // The printers' pictures, chosen by the names their service objects carry.
+                Get<ComboBox>(form, "DeviceClassCmb").SelectedItem = "PosPrinter";
+                WaitFor(form, "Found all PosPrinters");
+                foreach (string printer in new[] { "Posiflex PP7000 USB POS Printer", "Posiflex PP5200 Parallel POS Printer" })
+                {
+                    before = picture.Image;
+                    Get<ComboBox>(form, "SoNameCmb").SelectedItem = printer;
+                    Assert.NotSame(before, picture.Image);
+                }
             }
         }
 

@@ -2,7 +2,7 @@ using System;
 
 namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 {
-    [ServiceObject(DeviceType.PosPrinter, "Posiflex PP7000 Series POS Printer", "Service Object for Posiflex PP7000 POS Printer", 1, 8)]
+    [ServiceObject(DeviceType.PosPrinter, "Posiflex PP7000 USB POS Printer", "Service Object for Posiflex PP7000 POS Printer", 1, 8)]
     [HardwareId("FTDIBUS\\COMPORT&VID_0D3A&PID_0300")]
     [HardwareId("FTDIBUS\\COMPORT&VID_0D3A&PID_0310")]
     [HardwareId("USB\\Vid_0d3a&Pid_0330")]
@@ -12,7 +12,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         private SerialPortPP7000PosPrinterBase m_Printer;
 
         public PosiflexPP7000SeriesPrinter()
-            : base("Posiflex PP7000 Series POS Printer")
+            : base("Posiflex PP7000 USB POS Printer")
         {
             m_Printer = new SerialPortPP7000PosPrinterBase(new SerialPortPP7000PosPrinterBase.PrinterStatusReceived(OnPrinterStatus));
             Attach(m_Printer, m_Printer.Epson);

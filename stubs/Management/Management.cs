@@ -238,7 +238,7 @@ namespace System.Management
 				var keys = new Dictionary<string, object> { { "Path", d.HardwarePath }, { "SoName", so.Name }, { "Type", so.Type.ToString() } };
 				if (string.Equals(className, "POSDevice", StringComparison.OrdinalIgnoreCase))
 					list.Add(new Dictionary<string, object>(keys) {
-						{ "IsPlugNPlay", hardware.ContainsKey(d.HardwarePath) }, { "IsLegacy", false },
+						{ "IsPlugNPlay", PosConfiguration.PlugNPlay(so, d.HardwarePath, hardware) }, { "IsLegacy", false },
 						{ "Enabled", device == null || device.GetAttribute("Enabled") != "no" },
 						{ "HardwareId", d.HardwareId }, { "HardwareDescription", d.Description } });
 				else if (device != null)
@@ -285,7 +285,7 @@ namespace System.Management
 				case "AddDevice":
 					if (Instances("POSDevice").Any(d => Same(d["SoName"], so.Name) && Same(d["Path"], path)))
 						throw new ManagementException("The device already exists: " + path);
-					PosConfiguration.AddDevice(doc, so, path, PosConfiguration.Hardware().ContainsKey(path));
+					PosConfiguration.AddDevice(doc, so, path, PosConfiguration.PlugNPlay(so, path, PosConfiguration.Hardware()));
 					break;
 				case "DeleteDevice":
 					if (device == null || device.GetAttribute("PnP") == "yes")
@@ -296,7 +296,7 @@ namespace System.Management
 					PosConfiguration.SetProperty(so, path, name, (string)args["Value"]);
 					return;
 				case "AddName":
-					device = PosConfiguration.AddDevice(doc, so, path, PosConfiguration.Hardware().ContainsKey(path));
+					device = PosConfiguration.AddDevice(doc, so, path, PosConfiguration.PlugNPlay(so, path, PosConfiguration.Hardware()));
 					if (!device.SelectNodes("LogicalName").Cast<XmlElement>().Any(e => e.GetAttribute("Name") == name))
 					{
 						XmlElement logicalName = doc.CreateElement("LogicalName");

@@ -181,7 +181,7 @@ namespace Microsoft.PointOfService
 		public static void SetProperty(ServiceObjectInfo so, string hardwarePath, string name, string value)
 		{
 			XmlDocument doc = Load();
-			XmlElement device = AddDevice(doc, so, hardwarePath, Hardware().ContainsKey(hardwarePath));
+			XmlElement device = AddDevice(doc, so, hardwarePath, PlugNPlay(so, hardwarePath, Hardware()));
 			var p = (XmlElement)device.SelectSingleNode("Property[@Name=" + XPathLiteral(name) + "]");
 			if (p == null)
 			{
@@ -196,6 +196,13 @@ namespace Microsoft.PointOfService
 		static bool Matches(ServiceObjectInfo so, string hardwareId)
 		{
 			return Array.Exists(so.HardwareIds, id => string.Equals(id, hardwareId, StringComparison.OrdinalIgnoreCase));
+		}
+
+		// A device is plug and play where its own service object names the id of the hardware attached at its path.
+		public static bool PlugNPlay(ServiceObjectInfo so, string hardwarePath, Dictionary<string, string> hardware)
+		{
+			string id;
+			return hardware.TryGetValue(hardwarePath, out id) && Matches(so, id);
 		}
 
 		// Every device a service object serves: attached hardware whose id it names, and the enabled
@@ -218,7 +225,7 @@ namespace Microsoft.PointOfService
 				foreach (XmlElement device in doc.SelectNodes("/PointOfServiceConfig/ServiceObject[@Name=" + XPathLiteral(so.Name) + "]/Device"))
 				{
 					string path = device.GetAttribute("HardwarePath");
-					if ((disabledToo || device.GetAttribute("Enabled") != "no") && device.GetAttribute("PnP") != "yes" && !hardware.ContainsKey(path))
+					if ((disabledToo || device.GetAttribute("Enabled") != "no") && device.GetAttribute("PnP") != "yes" && !PlugNPlay(so, path, hardware))
 						list.Add(new DeviceInfo(so, so.HardwareIds.Length > 0 ? so.HardwareIds[0] : "", path, LogicalName(device)));
 				}
 			}

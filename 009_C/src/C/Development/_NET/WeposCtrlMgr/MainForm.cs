@@ -149,7 +149,8 @@ namespace WeposCtrlMgr
 				string[] regEntries = rk.GetValueNames();
 				foreach(string subKey in regEntries)
 				{
-					PortCmb.Items.Add(rk.GetValue(subKey));
+					string port = (string)rk.GetValue(subKey);	// \DosDevices\LPT1
+					PortCmb.Items.Add(port.Substring(port.LastIndexOf('\\') + 1));
 				}				
 			}
 

@@ -83,8 +83,24 @@ namespace Tests
         public void PrintsABarCodeNamedAsTheProgramNamesIt(string serviceObject, string name, string data, string symbology)
         {
             BarCodeSymbology type = (BarCodeSymbology)Enum.Parse(typeof(BarCodeSymbology), name);
-            string printed = Print(serviceObject, p => p.PrintBarCode(PrinterStation.Receipt, data, type, 50, 2, -2, BarCodeTextPosition.Below));
-            Assert.Contains("[barcode height 50][barcode width 2][hri position 50]\n[barcode " + symbology + " " + data + "]\n", printed);
+            string printed = Print(serviceObject, p =>
+            {
+                p.PrintBarCode(PrinterStation.Receipt, data, type, 50, 2, -2, BarCodeTextPosition.Below);
+                // A refused bar code leaves the printer as it found it: the next line prints left.
+                Assert.Throws<PosControlException>(() => p.PrintBarCode(PrinterStation.Receipt, "12345", type, 50, 2, -2, BarCodeTextPosition.Below));
+                p.PrintNormal(PrinterStation.Receipt, "left\n");
+                // Text rotated: a bar code turns with it only when its flag asks it, and the text after it stays rotated.
+                p.RotatePrint(PrinterStation.Receipt, PrintRotation.Rotate180);
+                p.PrintBarCode(PrinterStation.Receipt, data, type, 50, 2, -1, BarCodeTextPosition.Below);
+                p.RotatePrint(PrinterStation.Receipt, PrintRotation.BarcodeRotate180);
+                p.PrintBarCode(PrinterStation.Receipt, data, type, 50, 2, -1, BarCodeTextPosition.Below);
+                p.PrintNormal(PrinterStation.Receipt, "rotated\n");
+            });
+            string code = "[barcode height 50][barcode width 2][hri position 50]\n[barcode " + symbology + " " + data + "]\n";
+            Assert.Contains("[align 49][upside down 0]" + code, printed);
+            Assert.Contains("[hri position 50][upside down 0][align 48]left\n", printed);
+            Assert.Contains("[upside down 1][align 48][upside down 0]" + code + "[upside down 1][align 48]", printed);
+            Assert.Contains("[align 48][upside down 1]" + code + "[upside down 1][align 48]rotated\n", printed);
         }
 
         [Theory]
@@ -143,7 +159,7 @@ namespace Tests
         [Theory]
         [InlineData(PP5200)]
         [InlineData(PP7000)]
-        public void ReportsTheCoverOpenedAndClosed(string serviceObject)
+        public void ReportsTheCoverAndThePaperSensors(string serviceObject)
         {
             string status = PortServerFile(serviceObject, ".status");
             List<int> updates = new List<int>();
@@ -162,6 +178,22 @@ namespace Tests
                 }
                 WaitFor(() => { lock (updates) return updates.Contains(PosPrinter.StatusCoverOK); });
                 Assert.False(p.CoverOpen);
+                // Paper near end, then empty (the near-end sensor clear), then paper again: each change is reported.
+                try
+                {
+                    File.WriteAllText(status, "near-end");
+                    WaitFor(() => p.RecNearEnd);
+                    Assert.True(p.RecNearEnd);
+                    File.WriteAllText(status, "paper-empty");
+                    WaitFor(() => p.RecEmpty);
+                    Assert.Equal(new[] { true, false }, new[] { p.RecEmpty, p.RecNearEnd });
+                }
+                finally
+                {
+                    File.Delete(status);
+                }
+                WaitFor(() => !p.RecEmpty);
+                Assert.False(p.RecEmpty || p.RecNearEnd);
             });
         }
 

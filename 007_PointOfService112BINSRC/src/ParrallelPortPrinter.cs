@@ -514,7 +514,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_COVER_OPEN, false, true);
                 else
                     PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_COVER_OK, false, false);
-                _LastStatus[2] = (byte)((_NewStatus[2] & 0x0f));
+                _LastStatus[2] = (byte)((_LastStatus[2] & 0x0C) | (_NewStatus[2] & 0x03));
             }
             if ((_NewStatus[2] & 12) != (_LastStatus[2] & 12))
             {
@@ -522,7 +522,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_REC_PAPEROK, false, true);
                 else
                     PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_COVER_OK, false, false);
-                _LastStatus[2] = (byte)((_NewStatus[2] & 0x0f));
+                _LastStatus[2] = (byte)((_LastStatus[2] & 0x03) | (_NewStatus[2] & 0x0C));
             }
         }
 

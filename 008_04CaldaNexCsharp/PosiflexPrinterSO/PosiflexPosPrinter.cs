@@ -31,6 +31,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         private bool m_Immediate;
         private string[] m_Logos = { "", "", "" };
         private Dictionary<int, object[]> m_Bitmaps = new Dictionary<int, object[]>();
+        private PrintRotation m_Rotation = PrintRotation.Normal;
         private String _CheckHealthText = "";
 
         protected PosiflexPosPrinter(string description)
@@ -136,6 +137,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 try
                 {
                     Epson.InitializePrinter();
+                    m_Rotation = PrintRotation.Normal;
                     this.Properties.RecLineChars = 42;
                     this.Properties.RecLineHeight = 24;
                     this.Properties.RecLineSpacing = 30;
@@ -332,31 +334,37 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         protected override void PrintBarCodeImpl(PrinterStation station, string data, BarCodeSymbology symbology, int height, int width, int alignment, BarCodeTextPosition textPosition)
         {
             Epson.SetJustification(alignment);
-            Epson.UpsideDownPrint(this.RotateSpecial == Rotation.Rotate180);
-            int other = symbology - BarCodeSymbology.Other;
-            if (other == 2 || other == 3)		// QR code model 1 or 2
+            Epson.UpsideDownPrint(UpsideDown(PrintRotation.Barcode));
+            try
             {
-                Epson.SetQRCodeSymbolMode(other == 2 ? PrinterEpsonCommands.QRCODE_MODE_1 : PrinterEpsonCommands.QRCODE_MODE_2);
-                Epson.SetQRCodeSymbolModuleSize((byte)Math.Max(1, Math.Min(16, width)));
-                Epson.SetQRCodeErrorCorrectionLevel(PrinterEpsonCommands.QRCODE_ERROR_CORRECTION_LEVEL_M);
-                Epson.SendQRCodeSymbolData(data);
-                Epson.PrintQRCode();
+                int other = symbology - BarCodeSymbology.Other;
+                if (other == 2 || other == 3)		// QR code model 1 or 2
+                {
+                    Epson.SetQRCodeSymbolMode(other == 2 ? PrinterEpsonCommands.QRCODE_MODE_1 : PrinterEpsonCommands.QRCODE_MODE_2);
+                    Epson.SetQRCodeSymbolModuleSize((byte)Math.Max(1, Math.Min(16, width)));
+                    Epson.SetQRCodeErrorCorrectionLevel(PrinterEpsonCommands.QRCODE_ERROR_CORRECTION_LEVEL_M);
+                    Epson.SendQRCodeSymbolData(data);
+                    Epson.PrintQRCode();
+                }
+                else if (symbology == BarCodeSymbology.Pdf417)
+                {
+                    Epson.SetModuleWidth_PDF417((byte)Math.Max(2, Math.Min(8, width)));
+                    Epson.SendPDF417SymbolData(data);
+                    Epson.PrintPDF417();
+                }
+                else
+                {
+                    Epson.SetBarCodeHeight(height);
+                    Epson.SetBarCodeWidth(Math.Max(2, Math.Min(6, width)));
+                    Epson.SelectHriCharPosition(textPosition);
+                    Epson.PrintBarCode(data, symbology);
+                }
             }
-            else if (symbology == BarCodeSymbology.Pdf417)
+            finally
             {
-                Epson.SetModuleWidth_PDF417((byte)Math.Max(2, Math.Min(8, width)));
-                Epson.SendPDF417SymbolData(data);
-                Epson.PrintPDF417();
+                Epson.UpsideDownPrint(UpsideDown(0));
+                Epson.SetJustification(-1);
             }
-            else
-            {
-                Epson.SetBarCodeHeight(height);
-                Epson.SetBarCodeWidth(Math.Max(2, Math.Min(6, width)));
-                Epson.SelectHriCharPosition(textPosition);
-                Epson.PrintBarCode(data, symbology);
-            }
-            Epson.UpsideDownPrint(false);
-            Epson.SetJustification(-1);
         }
 
         protected override void PrintBitmapImpl(PrinterStation station, string fileName, int width, int alignment)
@@ -364,10 +372,26 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             if (!File.Exists(fileName))
                 throw new PosControlException("The bitmap file " + fileName + " does not exist", ErrorCode.NoExist);
             Epson.SetJustification(alignment);
-            Epson.UpsideDownPrint(this.RotateSpecial == Rotation.Rotate180);
-            Epson.Printbmp(fileName, width);
-            Epson.UpsideDownPrint(false);
-            Epson.SetJustification(-1);
+            Epson.UpsideDownPrint(UpsideDown(PrintRotation.Bitmap));
+            try
+            {
+                Epson.Printbmp(fileName, width);
+            }
+            finally
+            {
+                Epson.UpsideDownPrint(UpsideDown(0));
+                Epson.SetJustification(-1);
+            }
+        }
+
+        // Text (kind 0) prints upside down while RotatePrint asks Rotate180; a bar code or bitmap (kind Barcode or
+        // Bitmap) when RotateSpecial asks it, or RotatePrint asks Rotate180 with the kind's flag.
+        private bool UpsideDown(PrintRotation kind)
+        {
+            if (kind != 0 && this.RotateSpecial == Rotation.Rotate180)
+                return true;
+            return (kind == 0 || (m_Rotation & kind) != 0) &&
+                (m_Rotation & ~(PrintRotation.Barcode | PrintRotation.Bitmap)) == PrintRotation.Rotate180;
         }
 
         protected override void SetBitmapImpl(int bitmapNumber, PrinterStation station, string fileName, int width, int alignment)
@@ -389,6 +413,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             PrintRotation direction = rotation & ~(PrintRotation.Barcode | PrintRotation.Bitmap);
             if (direction == PrintRotation.Left90)
                 throw new PosControlException("The printer does not print rotated left", ErrorCode.Illegal);
+            m_Rotation = rotation;
             Epson.ClockwiseRotate(direction == PrintRotation.Right90);
             Epson.UpsideDownPrint(direction == PrintRotation.Rotate180);
         }

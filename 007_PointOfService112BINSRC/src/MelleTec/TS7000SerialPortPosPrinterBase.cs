@@ -478,7 +478,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 else
                     PrinterStatusReceivedDelegate(StatusReceiptPaperOK, false, false);
 
-                _LastStatus[2] = (byte)(_NewStatus[2] & 0x0F);
+                _LastStatus[2] = (byte)((_LastStatus[2] & 0x0C) | (_NewStatus[2] & 0x03));
 
             }
 
@@ -490,7 +490,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 else
                     PrinterStatusReceivedDelegate(StatusReceiptPaperOK, false, false);
 
-                _LastStatus[2] = (byte)(_NewStatus[2] & 0x0F);
+                _LastStatus[2] = (byte)((_LastStatus[2] & 0x03) | (_NewStatus[2] & 0x0C));
             }
         }
 

@@ -58,13 +58,15 @@ namespace Tests
             }
 
             // What the printer printed since Start, once the port server has written it: the record has grown and
-            // then stayed the same for 300 ms (or 5 s have passed).
+            // then stayed the same for 300 ms (or 5 s have passed); nothing if the printer has printed nothing yet.
             public string Printed
             {
                 get
                 {
                     for (long length = -1, i = 0; i < 16 && (length != Length || length == recordStart); i++, Pump(300))
                         length = Length;
+                    if (!File.Exists(record))
+                        return "";
                     using (FileStream file = new FileStream(record, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     {
                         file.Seek(recordStart, SeekOrigin.Begin);

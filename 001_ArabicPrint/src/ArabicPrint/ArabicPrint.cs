@@ -75,7 +75,7 @@ namespace ArabicPrint
 			chars.Add(Int32.Parse("0627", System.Globalization.NumberStyles.HexNumber), new UnicodeShape((byte)0xC7, (byte)0xA8, (byte)0xC7,  (byte)0xA8, 1575, true, false)); // Alef alone
 			chars.Add(Int32.Parse("0623", System.Globalization.NumberStyles.HexNumber), new UnicodeShape((byte)0xC3, (byte)0xA5, (byte)0xC3,  (byte)0xA5, 1571, true, false)); // Alef with Hamza from up
 			chars.Add(Int32.Parse("0625", System.Globalization.NumberStyles.HexNumber), new UnicodeShape((byte)0xC7, (byte)0xA8, (byte)0xC7,  (byte)0xA8, 1573, true, false)); // Alef with Hamza from below
-			chars.Add(Int32.Parse("0622", System.Globalization.NumberStyles.HexNumber), new UnicodeShape((byte)0xC2, (byte)0xA2, (byte)0xC2,  (byte)0xA8, 1570, true, false)); // Alef with ALMad
+			chars.Add(Int32.Parse("0622", System.Globalization.NumberStyles.HexNumber), new UnicodeShape((byte)0xC2, (byte)0xA2, (byte)0xC2,  (byte)0xA2, 1570, true, false)); // Alef with ALMad
             chars.Add(Int32.Parse("0628", System.Globalization.NumberStyles.HexNumber), new UnicodeShape((byte)0xA9, (byte)0xA9, (byte)0xC8, (byte)0xC8, 1576, true, true)); // Ba
 			chars.Add(Int32.Parse("062A", System.Globalization.NumberStyles.HexNumber), new UnicodeShape((byte)0xAA, (byte)0xAA, (byte)0xCA, (byte)0xCA, 1578, true, true)); // Ta
 			chars.Add(Int32.Parse("062B", System.Globalization.NumberStyles.HexNumber), new UnicodeShape((byte)0xAB, (byte)0xAB, (byte)0xCB, (byte)0xCB, 1579, true, true)); // Tsa
@@ -128,7 +128,7 @@ namespace ArabicPrint
 			chars.Add(Int32.Parse("0667", System.Globalization.NumberStyles.HexNumber), new UnicodeShape((byte)0xB7, (byte)0xB7, (byte)0xB7,  (byte)0xB7, 1639, true, false)); // ٧
 			chars.Add(Int32.Parse("0668", System.Globalization.NumberStyles.HexNumber), new UnicodeShape((byte)0xB8, (byte)0xB8, (byte)0xB8,  (byte)0xB8, 1640, true, false)); // ٨
 			chars.Add(Int32.Parse("0669", System.Globalization.NumberStyles.HexNumber), new UnicodeShape((byte)0xB9, (byte)0xB9, (byte)0xB9,  (byte)0xB9, 1641, true, false)); // ٩
-			chars.Add(Int32.Parse("003D", System.Globalization.NumberStyles.HexNumber), new UnicodeShape((byte)0x3D, (byte)0x3D, (byte)0x3D,  (byte)0x05, 61  , false, false)); //=
+			chars.Add(Int32.Parse("003D", System.Globalization.NumberStyles.HexNumber), new UnicodeShape((byte)0x3D, (byte)0x3D, (byte)0x3D,  (byte)0x3D, 61  , false, false)); //=
 			chars.Add(Int32.Parse("061B", System.Globalization.NumberStyles.HexNumber), new UnicodeShape((byte)0xBB, (byte)0xBB, (byte)0xBB,  (byte)0xBB, 1563, true, false)); // ؛
 		}
 		
@@ -208,11 +208,11 @@ namespace ArabicPrint
 		public static String encode(String str)
 		{
             UnicodeTable ut = new UnicodeTable();
+            str = removeTashkeel(str);
             str = handleTwoSubsequentNewLines(str);
             str = handlePanuo(str);
             str = handleLamAlef(str);
             str = handleWrap(str);
-            str = removeTashkeel(str);
             return ut.convertTo864(str);
 		}
 
@@ -224,6 +224,7 @@ namespace ArabicPrint
                 if(str.Length-i>1 && str[i] == '\n' && str[i + 1] == '\n')
                 {
                     sb.Append("\n");                    
+                    i++;
                 }
                 else
                     sb.Append(str[i]);

@@ -18,14 +18,14 @@ namespace ArabicPrint
             
             StringBuilder returnString = new StringBuilder();
             char[] newLine = { '\n' };
-            char tmpCh = str[0];
+            char tmpCh = str.Length > 0 ? str[0] : '\0';
             if (tmpCh == '\n')
             {
                 str = str.Substring(1);
             }
             else if (tmpCh == '\r')
             {
-                str = str.Substring(2);
+                str = str.Substring(str.Length > 1 && str[1] == '\n' ? 2 : 1);
             }
             String[] strs = str.Split(newLine);
 

@@ -184,6 +184,11 @@ namespace Tests
                 display.BlinkRate = 370;
                 display.DisplayTextAt(0, 0, "blink", DisplayTextMode.Blink);
                 Assert.Equal("10", Setting("blink"));
+                // blink asked by its escape sequence, after one the display does not know
+                display.DisplayTextAt(0, 0, "\u001b|bCsale", DisplayTextMode.Normal);
+                Assert.Equal("0", Setting("blink"));
+                display.DisplayTextAt(0, 0, "\u001b|bCsale\u001b|kC", DisplayTextMode.Normal);
+                Assert.Equal("10", Setting("blink"));
                 display.DeviceBrightness = 30;
                 Assert.Equal("2", Setting("brightness"));
                 display.CursorType = DisplayCursors.Underline;
@@ -231,6 +236,29 @@ namespace Tests
             }
             finally
             {
+                display.Close();
+            }
+        }
+
+        // Each claim that times out while another application holds the display gives its device handle
+        // back: more tries than the device stand-in has handles, and the display is still claimed after.
+        [Fact]
+        public void ClaimTimesOutWhileAnotherHoldsTheDisplay()
+        {
+            LineDisplay display = Open();
+            var other = (LineDisplay)Setup.Create(DeviceType.LineDisplay, d => d.HardwareId.IndexOf("Vid_0d3a") != -1);
+            other.Open();
+            try
+            {
+                for (int i = 0; i < 64; i++)
+                    Assert.Equal(ErrorCode.Timeout, Assert.Throws<PosControlException>(() => other.Claim(0)).ErrorCode);
+                display.Release();
+                other.Claim(1000);
+                Assert.True(other.Claimed);
+            }
+            finally
+            {
+                other.Close();
                 display.Close();
             }
         }

@@ -182,11 +182,15 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
               public override void UpdateStatistics(Statistic[] statistics)
               {
-                     object[] oldVal = new object[statistics.Length];
+                     // an empty name stands for the statistics the device updates: each keeps its own old value
+                     Statistic[] saved = statistics;
+                     if (statistics[0].Name == "" && statistics.Length == 1)
+                            saved = new Statistic[] { new Statistic("CommunicationErrorCount", null), new Statistic("HoursPoweredCount", null), new Statistic("OnlineTransitionCount", null) };
+                     object[] oldVal = new object[saved.Length];
 
                      // saves old values
-                     for (int i = 0; i < statistics.Length; i++)
-                            oldVal[i] = RetrieveXMLNodeVal(statistics[i].Name);
+                     for (int i = 0; i < saved.Length; i++)
+                            oldVal[i] = RetrieveXMLNodeVal(saved[i].Name);
 
                      // set new values
                      base.UpdateStatistics(statistics);
@@ -206,9 +210,9 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                      }
                      catch (Exception e)
                      {
-                            for (int i = 0; i < statistics.Length; i++)
-                                   statistics[i].Value = oldVal[i];
-                            base.UpdateStatistics(statistics);
+                            for (int i = 0; i < saved.Length; i++)
+                                   saved[i].Value = oldVal[i];
+                            base.UpdateStatistics(saved);
                             throw e;
                      }
               }
@@ -306,7 +310,15 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
                             }
 
-                            base.Claim(timeout);
+                            try
+                            {
+                                   base.Claim(timeout);
+                            }
+                            catch
+                            {
+                                   _USB.CloseDevice();
+                                   throw;
+                            }
 
                             _USB.Epson.InitDisplay();
                             System.Threading.Thread.Sleep(20);
@@ -460,10 +472,11 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                      int x = -1;
                      int i;
                      bool found = false;
+                     int start = 0;
 
                      do
                      {
-                            i = input.IndexOf(((char)0x1b).ToString());
+                            i = input.IndexOf(((char)0x1b).ToString(), start);
                             if (i < 0)
                                    found = false;
                             else
@@ -479,8 +492,10 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                                                  break;
                                           }
                                    }
+                                   if (!found)
+                                          start = i + 1; // an escape sequence this display does not know stays in the text
                             }
-                     } while (found);
+                     } while (i >= 0);
 
                      SeqNo = x;
 

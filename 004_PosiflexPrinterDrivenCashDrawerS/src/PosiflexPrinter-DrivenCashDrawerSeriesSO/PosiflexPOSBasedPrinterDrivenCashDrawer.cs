@@ -242,10 +242,14 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     throw new PosControlException("Please enter Unsigned Integers as inputs for the statistics", ErrorCode.Illegal);
                 }
             }
-            Object[] valsOld = new Object[statistics.Length];
-            for (int i = 0; i < statistics.Length; i++)
+            // an empty name stands for the statistics the device updates: each keeps its own old value
+            Statistic[] saved = statistics;
+            if (statistics[0].Name == "" && statistics.Length == 1)
+                saved = new Statistic[] { new Statistic("HoursPoweredCount", null), new Statistic("CommunicationErrorCount", null) };
+            Object[] valsOld = new Object[saved.Length];
+            for (int i = 0; i < saved.Length; i++)
             {
-                valsOld[i] = RetrieveXMLNodeVal(statistics[i].Name);
+                valsOld[i] = RetrieveXMLNodeVal(saved[i].Name);
             }
             base.UpdateStatistics(statistics);
             try
@@ -266,11 +270,11 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             }
             catch (Exception e)
             {
-                for (int i = 0; i < statistics.Length; i++)
+                for (int i = 0; i < saved.Length; i++)
                 {
-                    statistics[i].Value = valsOld[i];
+                    saved[i].Value = valsOld[i];
                 }
-                base.UpdateStatistics(statistics);
+                base.UpdateStatistics(saved);
                 throw e;
             }
         }

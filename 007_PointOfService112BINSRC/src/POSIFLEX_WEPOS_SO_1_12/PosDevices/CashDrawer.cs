@@ -50,8 +50,14 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
         public void UnInitCashDrawer()
         {
-            StoreStat();
-            CloseDevice();
+            try
+            {
+                StoreStat();
+            }
+            finally
+            {
+                CloseDevice();
+            }
         }
 
         #region Staticitcs
@@ -83,7 +89,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             {
                 staticitcsRet = staticitcsRet.ToUpper();
                 if (staticitcsRet == "POS PRINTER")
-                    staticitcsRet = "PosPrinter";
+                    staticitcsRet = "CashDrawer";
             }
             if (stat == "ManufactureDate" || stat == "InstallationDate")
             {

@@ -65,8 +65,14 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
         public void UnInitCashDrawer()
         {
-            StoreStat();
-            CloseDevice();
+            try
+            {
+                StoreStat();
+            }
+            finally
+            {
+                CloseDevice();
+            }
         }
         
         #endregion
@@ -124,7 +130,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             {
                 infoText = infoText.ToUpper();
                 if (infoText == "POS PRINTER")
-                    infoText = "PosPrinter";
+                    infoText = "CashDrawer";
             }
             if (stat == "ManufactureDate" || stat == "InstallationDate")
             {

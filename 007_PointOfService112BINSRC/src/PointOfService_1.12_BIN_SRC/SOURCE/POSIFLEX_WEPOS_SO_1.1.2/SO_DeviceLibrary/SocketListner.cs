@@ -66,6 +66,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 						break;
 					}
 				}
+				software.Close();
 			}
 			catch
 			{
@@ -90,6 +91,8 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 					m_largestSocketValue = m_getPortValueInteger;
 					m_Cient = new ClientSocket(m_getPortValueInteger, new ClientSocket.FireDataEvent(this.OnDataReceivedSocketListner));
 					m_setProcessName = (string)software.GetValue("ServerName");
+					software.Close();
+					regKey.Close();
 				}
 				catch
 				{
@@ -111,6 +114,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 						RegistryKey regKey = registry.OpenSubKey("SOFTWARE\\Posiflex Inc.\\Posiflex_OPOS.NET_ServiceObjects\\Common\\Servers\\" + m_keyName + "\\");
 						
 						m_processNamePath = (string)regKey.GetValue("ServerPath");
+						regKey.Close();
 
 						process.StartInfo.FileName = m_processNamePath;
 						process.StartInfo.Arguments = m_getPortValueString;
@@ -119,6 +123,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 						m_rightServerISConnected = true;
 						if (!process.Start())
 							return false;
+						process.Dispose();
 					}
 					catch
 					{
@@ -164,6 +169,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 					m_pfFireDataEvent = dataeve;
 					if (m_hInitialized.WaitOne(5000, true))
 						return true;
+					m_Cient.Disconnect();
 
 				}
 				

@@ -37,13 +37,22 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 			//2)Get the hidCaps structure
 			IntPtr lpData = new IntPtr();
 			if(!NativeMethods.HidD_GetPreparsedData(m_HidHandle, ref lpData))
+			{
+				NativeMethods.CloseHandle(m_HidHandle);
+				m_HidHandle = NativeMethods.INVALID_HANDLE_VALUE;
 				return false;
+			}
 
 			NativeMethods.HIDP_CAPS hidCaps = new NativeMethods.HIDP_CAPS();
 
 			Int32 result = NativeMethods.HidP_GetCaps(lpData, ref hidCaps);
 			if (result < 0)
+			{
+				NativeMethods.HidD_FreePreparsedData(lpData);
+				NativeMethods.CloseHandle(m_HidHandle);
+				m_HidHandle = NativeMethods.INVALID_HANDLE_VALUE;
 				return false;
+			}
 
 			m_InputReportByteLength = hidCaps.InputReportByteLength;
 			m_FeatureReportByteLength = hidCaps.FeatureReportByteLength;
@@ -196,6 +205,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 			byte[] mirror = PrepareMirroredBytes(data);
 			if (mirror == null)
 			{
+				throw new PosControlException("Specified Statistic value cannot be Updated to the device as it is negative. ", ErrorCode.Illegal, ErrorCodeExtended.WEPOS_E_FAILURE);
 			}
 			else
 			{
@@ -255,6 +265,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 			while (CycCtr > 0)
 			{
 				buff[0] = GetStaticticIndex(stat);
+				ctr = 3;
 				while (ctr > 0)
 				{
 					if (RetriveStat(ref buff))
@@ -276,7 +287,8 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
 		public void StoreStat()
 		{
-			this.SaveRam();
+			if (!this.SaveRam())
+				throw new PosControlException("Unable to Store the Statistic values to the device", ErrorCode.Illegal, ErrorCodeExtended.WEPOS_E_FAILURE);
 		}
 
 		public bool WriteDataToDevice(byte[] buff, int count)

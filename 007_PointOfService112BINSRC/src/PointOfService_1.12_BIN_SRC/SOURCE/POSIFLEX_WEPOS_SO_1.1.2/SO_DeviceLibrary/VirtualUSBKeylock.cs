@@ -155,7 +155,10 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 			if(OpenRequiredDevice(devicePath, new OnDataTransmission(this.OnDataReceived), KEYLOCK_DEVICE_TYPE))
 				return true;
 			else
+			{
+				UninstallKeyLockHook();
 				return false;
+			}
 		}
 		public void CloseTheKeylock()
 		{

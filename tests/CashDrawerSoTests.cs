@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Xml;
 using Microsoft.PointOfService;
+using Microsoft.PointOfService.POSIFLEX_WEPOS_SO;
 using Xunit;
 
 namespace Tests
@@ -94,6 +95,21 @@ namespace Tests
             drawer = OpenEnabled(serviceObject);
             Assert.Equal("0", Setup.Value(drawer, "CommunicationErrorCount"));
             drawer.Close();
+        }
+
+        // The drivers under the service objects give the drawer's category, not that of its printer.
+        [Fact]
+        public void DriversGiveTheDrawersCategory()
+        {
+            Setup.Install();
+            var pp5200 = new ParrallelPortCashDrawer(opened => { });
+            Assert.True(pp5200.Init("LPT1"));
+            Assert.Equal("CashDrawer", pp5200.GetHardwareInfo("DeviceCategory"));
+            pp5200.UnInitCashDrawer();
+            var pp7000 = new SerialPortPP7000CashDrawerBase(opened => { });
+            Assert.True(pp7000.InitCashDrawer("COM3", 19200, "N"));
+            Assert.Equal("CashDrawer", pp7000.GetHardwareInfo("DeviceCategory"));
+            pp7000.UnInitCashDrawer();
         }
 
         static ErrorCode Error(Action action)

@@ -69,6 +69,8 @@ namespace Tests
 		{
 			Setup.Install();
 			Environment.SetEnvironmentVariable("POSDEVICES_KEYLOCK_POS", "1");
+			// A keylock that is not plugged in does not open, and leaves the keylock hook to the next one.
+			Assert.False(new VirtualUSBKeylock(position => { }).Init(KeylockPath.Replace("3c4d5e6f", "3c4d5e70")));
 			BlockingCollection<int> positions = new BlockingCollection<int>();
 			VirtualUSBKeylock keylock = new VirtualUSBKeylock(position => positions.Add(position));
 			Assert.True(keylock.Init(KeylockPath));

@@ -242,6 +242,7 @@ namespace Tests
             LineDisplay display = Open();
             Assert.Contains("<Value>PD2300000001</Value>", display.RetrieveStatistic("SerialNumber"));
             display.UpdateStatistic("HoursPoweredCount", 7);
+            Illegal(() => display.UpdateStatistic("HoursPoweredCount", -1));
             display.Release();
             Assert.False(display.Claimed);
             display.Close();

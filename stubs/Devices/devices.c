@@ -5,7 +5,7 @@
  * the devices by the path given to CreateFile:
  *   \\?\hid#vid_0d3a&pid_0201#...  CR4200 cash drawer (drawer id 1)
  *   \\?\hid#vid_0d3a&pid_0200#...  PD2300 pole display (pd2300.c)
- *   \\?\hid#vid_0d3a&pid_0100#...  USB keylock
+ *   \\?\hid#vid_0d3a&pid_0100#6&3c4d5e6f&0&0000#...  USB keylock (none at another path)
  *   \\?\hid#vid_0d3a&pid_0105#...  SP1200 signature pad
  *   LPT1                           parallel port
  * Environment: POSDEVICES_DIR (folder of pd2300.txt, pd2300.log, sp1200.log, lpt1.out; default: the folder
@@ -344,7 +344,7 @@ intptr_t CreateFile(const char *name, uint32_t access, uint32_t share, void *sec
 	static const struct { const char *prefix; int kind; } paths[] = {
 		{ "\\\\?\\hid#vid_0d3a&pid_0201#", DRAWER },
 		{ "\\\\?\\hid#vid_0d3a&pid_0200#", DISPLAY },
-		{ "\\\\?\\hid#vid_0d3a&pid_0100#", KEYLOCK },
+		{ "\\\\?\\hid#vid_0d3a&pid_0100#6&3c4d5e6f&0&0000#", KEYLOCK },
 		{ "\\\\?\\hid#vid_0d3a&pid_0105#", PAD },
 	};
 	int kind = FREE, i;

@@ -248,6 +248,7 @@ namespace Tests
                 app.Choose("comboDirectIOCommand", "MOVE_CURSER_SPECIFIED");
                 app.Type("txtParam2", "6,1");
                 app.Click("btnDirectIO");
+                Assert.Equal("out: 1F 24 07 02", File.ReadAllLines(Path.Combine(Dir, "pd2300.log")).Last());
                 app.Choose("comboDirectIOCommand", "BYTE_ARRAY");
                 app.Type("txtParam2", "65,66");
                 app.Click("btnDirectIO");

@@ -211,6 +211,10 @@ namespace Tests
                 Assert.Equal("                    ", Line(0));
                 display.DirectIO(22, 3, Encoding.ASCII.GetBytes("raw"));
                 Assert.Equal("raw", Line(0).Substring(0, 3));
+                Illegal(() => display.DirectIO(22, 5, Encoding.ASCII.GetBytes("raw")));
+                Illegal(() => display.DirectIO(27, 0, null));               // display counter: hour and minutes
+                Illegal(() => display.DirectIO(27, 0, new byte[] { 12 }));
+                Illegal(() => display.DirectIO(33, 0x41, new byte[] { 1, 2 }));    // user character: 5 bytes
             }
             finally
             {

@@ -47,6 +47,8 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 				case 22:
                     if (databuff == null)
                         return;
+                    if (data > databuff.Length)
+                        throw new PosControlException("Invalid parameter", ErrorCode.Illegal);
                     WriteDataToDisplay(databuff, data);
 					break;
 				case MOVE_CURSER_LEFT:
@@ -133,6 +135,10 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 					ClearMark();
 					break;
 				case SET_DISPLAY_COUNTER:
+					if (databuff == null || databuff.Length < 2)
+					{
+						throw new PosControlException("Invalid parameter", ErrorCode.Illegal);
+					}
 					SetDisplayCounter((byte)databuff[0],(byte)databuff[1]);
 					break;
 				case DISPLAY_COUNTER:
@@ -272,7 +278,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 			buff[2] = (byte)(x+1);
 			buff[3] = (byte)(y+1);
 
-            WriteDataToDisplay(buff, 5);
+            WriteDataToDisplay(buff, 4);
 		}
 		
 		// Description : open cursor, Equal  US 'C', arg2	
@@ -450,6 +456,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 			byte[] buff = new byte[8];
 
 			if(location < CANCEL_USRDEF_CHAR) throw new PosControlException("Invalid character location", ErrorCode.Illegal);
+			if(data.Length < 5) throw new PosControlException("Invalid parameter", ErrorCode.Illegal);
 
 			buff[0] = SET_DISPLAY_COUNTER;
 			buff[1] = (byte)'&';

@@ -130,6 +130,11 @@ namespace Tests
 			Assert.Contains(log, l => l.StartsWith("C7 0A 00 14 00 2C 01 DC 00"));	// sign area (10,20)-(300,220)
 			Assert.Equal(new[] { "C6 01", "F1", "F2", "C6 00", "F0" },	// touch on, good, failed, touch off, save
 				log.Where(l => l.StartsWith("C6") || l.StartsWith("F")).Select(l => l.Substring(0, l.StartsWith("C6") ? 5 : 2)).ToArray());
+
+			Assert.False(pad.LoadBitmap(form));		// the pad is closed: the form does not load
+			Assert.True(pad.OpenSP1200Device(PadPath, (e, xHi, xLo, yHi, yLo) => { }));
+			Assert.True(pad.LoadBitmap(form));		// the form file is free again
+			pad.CloseTheSignaturePad();
 		}
 
 		[Fact]
@@ -139,10 +144,14 @@ namespace Tests
 			long before = File.Exists(port) ? new FileInfo(port).Length : 0;
 			BlockingCollection<int[]> events = new BlockingCollection<int[]>();
 			LPT lpt = new LPT();
+			File.WriteAllBytes(DeviceFile("lpt1.in"), Bytes(1500, 0));		// the printer sends 1500 bytes back at once
 
-			Assert.True(lpt.Init("LPT1", 50, (buff, count, kind) => events.Add(new[] { kind, buff[0] })));
-			Assert.Equal(new[] { 2, 0x02 }, Take(events));		// cover closed
-			Assert.Equal(new[] { 2, 0x01 }, Take(events));		// port ready
+			Assert.True(lpt.Init("LPT1", 50, (buff, count, kind) => events.Add(new[] { kind, buff[0], count })));
+			Assert.Equal(new[] { 2, 0x02, 1 }, Take(events));		// cover closed
+			Assert.Equal(new[] { 2, 0x01, 1 }, Take(events));		// port ready
+			Assert.Equal(new[] { 1, 0, 1024 }, Take(events));		// a full receive buffer
+			Assert.Equal(new[] { 1, 0, 476 }, Take(events));		// the rest
+			File.Delete(DeviceFile("lpt1.in"));
 			byte[] data = { 0x1B, 0x40, (byte)'L', (byte)'P', (byte)'T', 0x0A };
 			Assert.True(lpt.Write(data, data.Length));
 			Assert.Equal(0x18, lpt.status(1));

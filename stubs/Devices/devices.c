@@ -8,9 +8,9 @@
  *   \\?\hid#vid_0d3a&pid_0100#...  USB keylock
  *   \\?\hid#vid_0d3a&pid_0105#...  SP1200 signature pad
  *   LPT1                           parallel port
- * Environment: POSDEVICES_DIR (folder of pd2300.txt, pd2300.log, sp1200.log, lpt1.out; default: the folder
- * of this library), POSDEVICES_DRAWER_CLOSE_MS (default 3000), POSDEVICES_KEYLOCK_POS (default 1),
- * POSDEVICES_SP1200_PEN ("x,y;x,y;..."; 0,0 = pen lifted).
+ * Environment: POSDEVICES_DIR (folder of pd2300.txt, pd2300.log, sp1200.log, lpt1.out, lpt1.in (what LPT1
+ * sends back); default: the folder of this library), POSDEVICES_DRAWER_CLOSE_MS (default 3000),
+ * POSDEVICES_KEYLOCK_POS (default 1), POSDEVICES_SP1200_PEN ("x,y;x,y;..."; 0,0 = pen lifted).
  * Mono reads errno as the Win32 last error: errors are set in errno.
  */
 #define _GNU_SOURCE
@@ -77,6 +77,7 @@ struct handle {
 	int wait_len;
 	void *wait_event;
 	struct comm_timeouts timeouts;
+	long in_pos;			/* LPT: bytes of lpt1.in read */
 };
 
 /* Statistics: a string or a counter; an index with neither is unknown (reply L = 0). */
@@ -336,6 +337,24 @@ static void pad_log_feature(const unsigned char *r, int length)
 	fclose(f);
 }
 
+/* LPT1: what the printer sends back, the bytes of lpt1.in that this handle has not read yet. */
+static int lpt_read(struct handle *h, unsigned char *buffer, uint32_t count)
+{
+	char path[4096];
+	FILE *f;
+	int n = 0;
+
+	device_file(path, sizeof path, "lpt1.in");
+	f = fopen(path, "rb");
+	if (f) {
+		if (fseek(f, h->in_pos, SEEK_SET) == 0)
+			n = fread(buffer, 1, count, f);
+		fclose(f);
+	}
+	h->in_pos += n;
+	return n;
+}
+
 /* ---- kernel32 ---- */
 
 intptr_t CreateFile(const char *name, uint32_t access, uint32_t share, void *security,
@@ -442,10 +461,14 @@ int ReadFile(intptr_t handle, unsigned char *buffer, uint32_t count, uint32_t *r
 		pthread_mutex_unlock(&lock);
 		return fail(ERROR_INVALID_HANDLE);
 	}
-	if (h->kind == LPT) {		/* nothing comes back: wait out the read timeout, 0 bytes */
+	if (h->kind == LPT) {		/* the next bytes of lpt1.in, else wait out the read timeout, 0 bytes */
+		n = lpt_read(h, buffer, count);
 		t = h->timeouts;
 		pthread_mutex_unlock(&lock);
-		usleep((t.read_constant + t.read_multiplier * count) * 1000);
+		if (n)
+			*read = n;
+		else
+			usleep((t.read_constant + t.read_multiplier * count) * 1000);
 		return 1;
 	}
 	if (h->kind == DRAWER && h->input_len) {

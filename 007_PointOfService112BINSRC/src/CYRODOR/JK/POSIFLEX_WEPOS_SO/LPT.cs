@@ -96,13 +96,13 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		private uint m_TimeGapBetweenPackets;
 		private Thread m_hThread;
 		private Thread m_hTimer;
-		private bool m_bIsthreadActive;
-		private bool m_bIsTimerActive;
+		private volatile bool m_bIsthreadActive;
+		private volatile bool m_bIsTimerActive;
 		private uint m_dwBytesWritten;
 		private byte m_ucPortStatus;
 		private ManualResetEvent m_hTxEmpty = new ManualResetEvent(true);
-		private Boolean m_bIsthreadExitted = false;
-		private Boolean m_bIsTimerExitted = false;
+		private volatile Boolean m_bIsthreadExitted = true;
+		private volatile Boolean m_bIsTimerExitted = true;
 		private int m_TimerCounter = 0;
 
 		#region Constructor and destructor
@@ -119,7 +119,6 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
 		private void Receiver()
 		{
-			m_bIsthreadActive = true;
 			m_bIsTimerActive = true;
 			byte[] readbuff = new byte[1];
 			uint count = 0;
@@ -151,6 +150,11 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 					m_lpReadBuffer[count] = readbuff[0];
 					count++;
 					tmrCounter = 0;
+					if (count == m_lpReadBuffer.Length)
+					{
+						OnComm(m_lpReadBuffer, (int)count, 1);
+						count = 0;
+					}
 				}
 
 			}
@@ -159,7 +163,6 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
 		private void TimerFun()
 		{
-			m_bIsTimerActive = true;
 			m_TimerCounter = 0;
 			System.Diagnostics.Debug.WriteLine("LPT : Timer started !");
 			while (m_bIsTimerActive)
@@ -186,7 +189,12 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 			m_hPort = CreateFile(port, GENERIC_READ + GENERIC_WRITE, 0, IntPtr.Zero, OPEN_EXISTING, 0, IntPtr.Zero);
             
 			if (m_hPort == (IntPtr)(-1)) return false;
-			if (!GetCommTimeouts(m_hPort, out lpCommTimeouts)) return false;
+			if (!GetCommTimeouts(m_hPort, out lpCommTimeouts))
+			{
+				CloseHandle(m_hPort);
+				m_hPort = (IntPtr)(-1);
+				return false;
+			}
 			lpCommTimeouts.ReadIntervalTimeout = 1000;
 			lpCommTimeouts.ReadTotalTimeoutConstant = 100;
 			lpCommTimeouts.ReadTotalTimeoutMultiplier = 100;
@@ -194,7 +202,11 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 			lpCommTimeouts.WriteTotalTimeoutMultiplier = 100;
 			OnComm = callback;
 			if (!SetCommTimeouts(m_hPort, ref lpCommTimeouts))
+			{
+				CloseHandle(m_hPort);
+				m_hPort = (IntPtr)(-1);
 				return false;
+			}
 
 			m_ucPortStatus = INIT_STATUS;
 			System.Diagnostics.Debug.WriteLine(" Sending initial status! ");
@@ -229,14 +241,14 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 			//start Receiver Thread
 			m_bIsthreadExitted = false;
 			m_bIsTimerExitted = false;
-			m_bIsthreadActive = false;
+			m_bIsthreadActive = true;
 			m_hThread = new Thread(Receiver);
 			m_hThread.Priority = ThreadPriority.Normal;
 			m_hThread.Start();
 			m_hThread.IsBackground = true;
             
             //Start Timer function
-            m_bIsTimerActive = false;
+            m_bIsTimerActive = true;
             m_hTimer = new Thread(TimerFun);
             m_hTimer.Priority = ThreadPriority.Normal;
             m_hTimer.Start();
@@ -248,9 +260,9 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		public bool UnInit()
 		{
 			m_bIsthreadActive = false;
-			while (m_bIsthreadExitted == true) Thread.Sleep(100);
+			while (m_bIsthreadExitted == false) Thread.Sleep(100);
 			m_bIsTimerActive = false;
-			while (m_bIsTimerExitted == true) Thread.Sleep(100);
+			while (m_bIsTimerExitted == false) Thread.Sleep(100);
 			System.Diagnostics.Debug.WriteLine("LPT:Status @ CloseHandle ....");
 			setStatus();
 			if (m_hPort != (IntPtr)(-1) && m_hPort != IntPtr.Zero)

@@ -48,8 +48,11 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         internal static extern int SleepMode(IntPtr m_handle);
         [DllImport("PosifleSP1200SignatureGetIndexString.dll", SetLastError = true)]
         internal static extern int ResetDevice(IntPtr m_handle);
+        [DllImport("kernel32.dll")]
+        internal static extern bool CancelIo(IntPtr hFile);
 
-        private ManualResetEvent[] m_IOCompleteEvent = new ManualResetEvent[2];
+        //1 event is for thread stop and 2nd event for receive data.
+        private ManualResetEvent[] m_IOCompleteEvent = { new ManualResetEvent(false), new ManualResetEvent(false) };
         
         public PosiflexSP1200Interface()
         {}
@@ -359,9 +362,10 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         {
             int entry = 62;    //for starting the bitmap.
             byte[] outData = new byte[m_FeatureReportByteLength];
+            System.IO.FileStream fileLoc = null;
             try
             {
-                System.IO.FileStream fileLoc = System.IO.File.Open(bitmapName, FileMode.Open);
+                fileLoc = System.IO.File.Open(bitmapName, FileMode.Open);
                 byte[] data = new byte[fileLoc.Length];
                 fileLoc.Read(data, 0, (int)fileLoc.Length);
                 // for 320*240 bitmap
@@ -384,12 +388,16 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                         return false;
                     }
                 }
-                fileLoc.Close();
             }
             catch (Exception)
             {
                  throw new PosControlException("The Configuration tool does not setup the given bitmap correctly to load it",
                         ErrorCode.NoExist);
+            }
+            finally
+            {
+                if (fileLoc != null)
+                    fileLoc.Close();
             }
             return true;
         }
@@ -444,9 +452,6 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             int numberOfBytesRead = 0;
             bool success = false;
 
-            //1 event is for thread stop and 2nd event for receive data.
-            m_IOCompleteEvent[0] = new ManualResetEvent (false);
-            m_IOCompleteEvent[1] = new ManualResetEvent (false);
             NativeMethods.OVERLAPPED hidOverlapped = new NativeMethods.OVERLAPPED();
             hidOverlapped.hEvent = m_IOCompleteEvent[1].Handle;
             hidOverlapped.Offset = 0;
@@ -470,6 +475,8 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                             if (m_IOCompleteEvent[0].WaitOne(1, true))
                             {
                                 m_IOCompleteEvent[0].Reset();
+                                CancelIo(m_HidHandle);
+                                NativeMethods.GetOverlappedResult(m_HidHandle, ref hidOverlapped, out numberOfBytesRead, true);
                                 break;
                             }
                             if (m_IOCompleteEvent[1].WaitOne(1, true))
@@ -522,11 +529,12 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         /// <param name="formName">string: form name</param>
         /// <returns>bool</returns>
         public bool FormSetting(string formName) {
+            RegistryKey rk = null;
             try
             {
                 object lValue;
                 RegistryKey registry = Registry.LocalMachine;
-                RegistryKey rk = registry.OpenSubKey("SOFTWARE\\Posiflex Inc.\\Posiflex_OPOS.NET_ServiceObjects\\SignatureCapture\\SignaturePadType\\SP1200\\" + formName + "\\");
+                rk = registry.OpenSubKey("SOFTWARE\\Posiflex Inc.\\Posiflex_OPOS.NET_ServiceObjects\\SignatureCapture\\SignaturePadType\\SP1200\\" + formName + "\\");
 
                 m_FormPath = (string)rk.GetValue("BmpPath");
                 if (!LoadBitmap(m_FormPath))
@@ -561,11 +569,20 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
                 return true;
             }
+            catch (PosControlException)
+            {
+                throw;
+            }
             catch (Exception e)
             {
                 Debug.WriteLine(e.Message);
                 throw new PosControlException("Unable to perform the operation Since Installtion hasn't done Properly",
                             ErrorCode.NoExist);
+            }
+            finally
+            {
+                if (rk != null)
+                    rk.Close();
             }
         }
         
@@ -619,7 +636,9 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             if (OpenDeviceWithFileAttributes(path))
             {
                 m_FireEventSP1200Interface = fn;
-                m_bIsThreadActive = false;
+                m_bIsThreadActive = true;
+                m_IOCompleteEvent[0].Reset();
+                m_IOCompleteEvent[1].Reset();
                 m_hThread = new Thread(new ThreadStart(this.ReceiveData));
                 m_hThread.Priority = System.Threading.ThreadPriority.Normal;
                 m_hThread.Start();

@@ -53,6 +53,9 @@ namespace Tests
             {
                 printer.Close();
             }
+            // The port server writes what it was sent in its own time: the record has stayed the same for 300 ms.
+            for (long length = -1, i = 0; i < 16 && length != new FileInfo(record).Length; i++, System.Threading.Thread.Sleep(300))
+                length = new FileInfo(record).Length;
             using (FileStream file = File.OpenRead(record))
             {
                 file.Seek(start, SeekOrigin.Begin);

@@ -45,6 +45,25 @@ namespace Tests
             }
         }
 
+        // Clicks a button whose handler shows message boxes on the form's thread; they are answered, their texts returned.
+        static List<string> ClickAnswering(MainForm form, string button)
+        {
+            var messages = new List<string>();
+            var closer = new System.Windows.Forms.Timer { Interval = 100 };
+            closer.Tick += delegate
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    messages.Add((string)box.GetType().GetField("msgbox_text", Any).GetValue(box));
+                    box.Close();
+                }
+            };
+            closer.Start();
+            Get<Button>(form, button).PerformClick();
+            closer.Stop();
+            return messages;
+        }
+
         static DeviceInfo Listed(string path)
         {
             return new PosExplorer().GetDevices(DeviceType.CashDrawer).Cast<DeviceInfo>().FirstOrDefault(d => d.ServiceObjectName == Drawer && d.HardwarePath == path);
@@ -97,6 +116,8 @@ namespace Tests
                 var expected = new[] { "BaudRate=9600", "BeepTimeout=500", "Name=Back till", "Parity=Even", "Port=COM1" };
                 Assert.Equal(expected, PosConfiguration.Properties(PosConfiguration.Find(Drawer), "COM1").Select(p => p.Key + "=" + p.Value).OrderBy(p => p));
                 Assert.Equal("BackDrawer", new PosExplorer().CreateInstance(device).DeviceName);
+                Assert.Equal("Logical Names (1)", Get<Label>(form, "logicalNamesLabel").Text);
+                Assert.Equal("Properties (1)", Get<Label>(form, "propertiesLabel").Text);
             }
         }
 
@@ -109,6 +130,10 @@ namespace Tests
                 Assert.Equal("9600", Get<ComboBox>(form, "BaudCmb").SelectedItem);
                 Assert.Equal(new[] { "BackDrawer" }, Table(form, "Logical Names").Rows.Cast<DataRow>().Select(r => r[0]));
                 Assert.Equal(5, Table(form, "Properties").Rows.Count);
+                Assert.Equal("Logical Names (1)", Get<Label>(form, "logicalNamesLabel").Text);
+                // What the form does once the update is written runs on the form's thread.
+                var threads = new List<Thread>();
+                Get<GroupBox>(form, "edit").EnabledChanged += delegate { threads.Add(Thread.CurrentThread); };
 
                 Get<ComboBox>(form, "BaudCmb").SelectedItem = "19200";
                 var menu = Get<ContextMenu>(form, "RowDeleteContextMenu");
@@ -126,6 +151,69 @@ namespace Tests
                 Assert.Equal("19200", props["BaudRate"]);
                 Assert.False(props.ContainsKey("BeepTimeout"));
                 Assert.Equal("Till2", new PosExplorer().CreateInstance(Listed("COM1")).DeviceName);
+                Assert.NotEmpty(threads);
+                Assert.All(threads, t => Assert.Same(Thread.CurrentThread, t));
+
+                // An update the form cannot prepare (the baud rate changed in its box and in the grid) is refused
+                // once, and the configuration file is left as it was.
+                Get<ComboBox>(form, "BaudCmb").SelectedItem = "38400";
+                Table(form, "Properties").Rows.Find("BaudRate")["Property Value"] = "38400";
+                List<string> messages = ClickAnswering(form, "AddDeviceButton");
+                Assert.Single(messages);
+                Assert.Equal("Device not updated", Get<StatusBar>(form, "statusBar").Panels[0].Text);
+                Assert.Equal("19200", PosConfiguration.Properties(PosConfiguration.Find(Drawer), "COM1")["BaudRate"]);
+            }
+        }
+
+        // A printer added with name, baud rate, parity and character set; first with the baud rate typed in the grid
+        // too, which the form refuses and stays usable.
+        [Fact]
+        public void PrinterIsAddedWithAllItsSettings()
+        {
+            using (MainForm form = Start())
+            {
+                Get<ComboBox>(form, "DeviceClassCmb").SelectedItem = "PosPrinter";
+                WaitFor(form, "Found all PosPrinters");
+                Get<ComboBox>(form, "SoNameCmb").SelectedItem = "Posiflex PP7000 USB POS Printer";
+                Get<ComboBox>(form, "PortCmb").SelectedItem = "COM1";
+                Get<ComboBox>(form, "BaudCmb").SelectedItem = "9600";
+                Get<ComboBox>(form, "ParityCmb").SelectedItem = "None";
+                Get<ComboBox>(form, "CharacterSetCmb").SelectedIndex = 2;	// CP850
+                Get<TextBox>(form, "NameTxtb").Text = "Kitchen";
+                Table(form, "Properties").Rows.Add("BaudRate", "9600");
+                Assert.Single(ClickAnswering(form, "AddDeviceButton"));
+                Assert.Equal("Device not added", Get<StatusBar>(form, "statusBar").Panels[0].Text);
+                Assert.True(Get<GroupBox>(form, "edit").Enabled && Get<GroupBox>(form, "info").Enabled);
+
+                Table(form, "Properties").Clear();
+                Table(form, "Logical Names").Rows.Add("Kitchen");
+                Get<Button>(form, "AddDeviceButton").PerformClick();
+                WaitFor(form, "Device added");
+                var expected = new[] { "BaudRate=9600", "DefaultCodePage=850", "Name=Kitchen", "Parity=None", "Port=COM1" };
+                Assert.Equal(expected, PosConfiguration.Properties(PosConfiguration.Find("Posiflex PP7000 USB POS Printer"), "COM1").Select(p => p.Key + "=" + p.Value).OrderBy(p => p));
+            }
+        }
+
+        // A configuration file the WMI provider cannot read: listing the devices of a class shows the error and
+        // gives the form back.
+        [Fact]
+        public void DevicesThatCannotBeListedAreReported()
+        {
+            using (MainForm form = Start())
+            {
+                try
+                {
+                    File.WriteAllText(PosConfiguration.File, "<PointOfServiceConfig>");
+                    var messages = new List<string>();
+                    Get<ComboBox>(form, "DeviceClassCmb").SelectedItem = "PosPrinter";
+                    WaitFor(form, "Device list not refreshed", messages);
+                    Assert.Single(messages);
+                    Assert.True(Get<GroupBox>(form, "edit").Enabled);
+                }
+                finally
+                {
+                    File.Delete(PosConfiguration.File);
+                }
             }
         }
 
@@ -193,6 +281,26 @@ namespace Tests
             }
         }
 
+        // A health check that fails (another application holds the printer) gives the button back: once the printer
+        // is free, the check is made again.
+        [Fact]
+        public void HealthCheckIsMadeAgainAfterItFails()
+        {
+            using (MainForm form = Start())
+            {
+                Get<ComboBox>(form, "DeviceClassCmb").SelectedItem = "PosPrinter";
+                WaitFor(form, "Found all PosPrinters");
+                Select(form, "COM3");
+                PosCommon printer = Setup.Create(DeviceType.PosPrinter, d => d.HardwarePath == "COM3");
+                printer.Open();
+                printer.Claim(0);
+                Assert.Equal(2, ClickAnswering(form, "HealthCheckButton").Count);
+                Assert.Equal("Check health failed!!", Get<StatusBar>(form, "statusBar").Panels[0].Text);
+                printer.Close();
+                Assert.Equal(new[] { "External HCheck: Successful" }, ClickAnswering(form, "HealthCheckButton"));
+            }
+        }
+
         [Fact]
         public void SelectedServiceObjectShowsItsProductPicture()
         {
@@ -206,12 +314,16 @@ namespace Tests
                 // The printers' pictures, chosen by the names their service objects carry.
                 Get<ComboBox>(form, "DeviceClassCmb").SelectedItem = "PosPrinter";
                 WaitFor(form, "Found all PosPrinters");
-                foreach (string printer in new[] { "Posiflex PP7000 USB POS Printer", "Posiflex PP5200 Parallel POS Printer" })
+                var shown = new List<System.Drawing.Image>();
+                foreach (string printer in new[] { "Posiflex PP7000 USB POS Printer", "Posiflex PP5200 Parallel POS Printer", "Posiflex PP7000 USB POS Printer" })
                 {
                     before = picture.Image;
                     Get<ComboBox>(form, "SoNameCmb").SelectedItem = printer;
                     Assert.NotSame(before, picture.Image);
+                    shown.Add(picture.Image);
                 }
+                // Chosen again, a printer shows the picture the form already holds.
+                Assert.Same(shown[0], shown[2]);
             }
         }
 

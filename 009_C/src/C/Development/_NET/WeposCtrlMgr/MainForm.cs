@@ -96,6 +96,8 @@ namespace WeposCtrlMgr
 		private POSdeviceClass POSdevice = new POSdeviceClass();
 		private System.Windows.Forms.ComboBox CharacterSetCmb;
 		private System.Windows.Forms.Label label6;
+		private System.Reflection.Assembly imageAssembly = null;
+		private System.Drawing.Image image1, image2, image3, image4, image5, image6, image7, image8, image9, image10;
 		
 		private System.ComponentModel.IContainer components;
 
@@ -142,6 +144,7 @@ namespace WeposCtrlMgr
 				{
 					PortCmb.Items.Add(rk.GetValue(subKey));
 				}
+				rk.Close();
 			}
 			rk = Registry.LocalMachine.OpenSubKey("HARDWARE\\DEVICEMAP\\PARALLEL PORTS");
 			if(rk != null)
@@ -152,6 +155,7 @@ namespace WeposCtrlMgr
 					string port = (string)rk.GetValue(subKey);	// \DosDevices\LPT1
 					PortCmb.Items.Add(port.Substring(port.LastIndexOf('\\') + 1));
 				}				
+				rk.Close();
 			}
 
 			rk = Registry.LocalMachine.OpenSubKey("SOFTWARE\\POSfor.NET");
@@ -162,6 +166,7 @@ namespace WeposCtrlMgr
 					string ConfigLocation = (string)rk.GetValue("Configuration");
 					if(!File.Exists(ConfigLocation))
 					{						
+						rk.Close();
 						rk = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Caldanex Inc.\\Caldanex_OPOS.NET_ServiceObjects");
 						if(rk != null)
 						{
@@ -177,6 +182,8 @@ namespace WeposCtrlMgr
 					}
 				}
 			}
+			if(rk != null)
+				rk.Close();
 			ParityCmb.Items.AddRange(new Object[]{"None","Even","Odd"});
 		
 			deviceParaDataSet.Tables["Logical Names"].ColumnChanged += new System.Data.DataColumnChangeEventHandler(this.LogicalNameColumnChanged);
@@ -994,7 +1001,16 @@ namespace WeposCtrlMgr
 		{
 			System.Diagnostics.Debug.WriteLine("In EndInvoke");
 			GetDeviceDelegate caller = (GetDeviceDelegate)((System.Runtime.Remoting.Messaging.AsyncResult)ar).AsyncDelegate;
-			caller.EndInvoke(ar);			
+			try
+			{
+				caller.EndInvoke(ar);
+			}
+			catch(Exception err)
+			{
+				MessageBox.Show(err.Message,"Error While Refreshing Device List",MessageBoxButtons.OK,MessageBoxIcon.Hand);
+				this.Invoke(new GotDevicesDelegate(this.GotDevices));
+				this.Invoke(new SetStatusDelegate(SetStatus),new object[]{(byte)0,"Device list not refreshed"});
+			}
 		}
 
 		void refreshDeviceList()
@@ -1226,6 +1242,7 @@ namespace WeposCtrlMgr
 			info.Update();
 			RegistryKey rk = Registry.LocalMachine.OpenSubKey("SOFTWARE\\POSfor.NET");
 			string ConfigFile = (string) rk.GetValue("Configuration");
+			rk.Close();
 			if(success)
 			{
 				statusBar.Panels[0].Text = "Device updated";
@@ -1249,7 +1266,7 @@ namespace WeposCtrlMgr
 		{
 			UpdatePropsAndLogicalNamesDelegate caller = (UpdatePropsAndLogicalNamesDelegate)((System.Runtime.Remoting.Messaging.AsyncResult)ar).AsyncDelegate;
 			caller.EndInvoke(ar);			
-			listBoxDeviceClass_SelectedIndexChanged(null,null);
+			this.Invoke(new EventHandler(listBoxDeviceClass_SelectedIndexChanged),new object[]{null,null});
 		}
 
 		void CheckSpecialPropChanges(String PropName, String NewPropValue)
@@ -1288,6 +1305,7 @@ namespace WeposCtrlMgr
 				this.progressBar.Value = 0;	
 				RegistryKey rk = Registry.LocalMachine.OpenSubKey("SOFTWARE\\POSfor.NET");
 				string ConfigFileLoc = (string) rk.GetValue("Configuration");
+				rk.Close();
 
 				if(AddDeviceButton.Text == "Add Device")
 					statusBar.Panels[0].Text = "Adding device...";
@@ -1373,8 +1391,9 @@ namespace WeposCtrlMgr
 					catch(Exception err)
 					{
 						MessageBox.Show(err.Message,"Error While Updating Device ",MessageBoxButtons.OK,MessageBoxIcon.Hand);
+						if(File.Exists("Configuration.bak"))
+							File.Copy("Configuration.bak",ConfigFileLoc,true);
 						this.FinishUIUpdateDevice(false);
-						File.Copy("Configuration.bak",ConfigFileLoc,true);
 					}
 				}
 				else //add
@@ -1383,7 +1402,7 @@ namespace WeposCtrlMgr
 					{
 						statusBar.Panels[0].Text = "Adding device...";
 						statusBar.Panels[1].Text = "Task 1/3";
-						progressBar.Maximum = deviceParaDataSet.Tables["Logical Names"].Rows.Count + deviceParaDataSet.Tables["Properties"].Rows.Count + 4;
+						progressBar.Maximum = deviceParaDataSet.Tables["Logical Names"].Rows.Count + deviceParaDataSet.Tables["Properties"].Rows.Count + 5;
 						//Hash Table thats needed to pass on the properties to be set
 						PropertiesHashTable.Clear();
 						LogicalNamesAL.Clear();
@@ -1428,6 +1447,7 @@ namespace WeposCtrlMgr
 					catch(Exception err)
 					{
 						MessageBox.Show(err.Message,"Error while Adding a New Device",MessageBoxButtons.OK,MessageBoxIcon.Hand);
+						this.FinishUIAddDevice(false);
 					}
 				}
 			}
@@ -1788,31 +1808,22 @@ namespace WeposCtrlMgr
 					this.RedrawUI();
 
 					System.Resources.ResourceManager myManager;
-					System.Reflection.Assembly imageAssembly = null; 
-					System.Drawing.Image image1;
-					System.Drawing.Image image2;
-					System.Drawing.Image image3; 
-					System.Drawing.Image image4;
-					System.Drawing.Image image5;
-					System.Drawing.Image image6;
-					System.Drawing.Image image7;
-					System.Drawing.Image image8;
-					System.Drawing.Image image9;
-					System.Drawing.Image image10;
 			try {
 					if (imageAssembly == null)
+					{
 						imageAssembly = System.Reflection.Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"ImageResx.dll"));
-					myManager = new System.Resources.ResourceManager("ImageResx.ImageResx",imageAssembly);
-					image1 = ((System.Drawing.Image)(myManager.GetObject("PD302")));
-					image2 = ((System.Drawing.Image)(myManager.GetObject("PD2601")));
-					image3 = ((System.Drawing.Image)(myManager.GetObject("pd2300UUSC")));
-					image4 = ((System.Drawing.Image)(myManager.GetObject("SD300")));
-					image5 = ((System.Drawing.Image)(myManager.GetObject("PP7000")));
-					image6 = ((System.Drawing.Image)(myManager.GetObject("CR4200")));
-					image7 = ((System.Drawing.Image)(myManager.GetObject("CR3100")));
-					image8 = ((System.Drawing.Image)(myManager.GetObject("PP5200")));
-					image9 = ((System.Drawing.Image)(myManager.GetObject("KB6600")));
-					image10 = ((System.Drawing.Image)(myManager.GetObject("SP1200")));
+						myManager = new System.Resources.ResourceManager("ImageResx.ImageResx",imageAssembly);
+						image1 = ((System.Drawing.Image)(myManager.GetObject("PD302")));
+						image2 = ((System.Drawing.Image)(myManager.GetObject("PD2601")));
+						image3 = ((System.Drawing.Image)(myManager.GetObject("pd2300UUSC")));
+						image4 = ((System.Drawing.Image)(myManager.GetObject("SD300")));
+						image5 = ((System.Drawing.Image)(myManager.GetObject("PP7000")));
+						image6 = ((System.Drawing.Image)(myManager.GetObject("CR4200")));
+						image7 = ((System.Drawing.Image)(myManager.GetObject("CR3100")));
+						image8 = ((System.Drawing.Image)(myManager.GetObject("PP5200")));
+						image9 = ((System.Drawing.Image)(myManager.GetObject("KB6600")));
+						image10 = ((System.Drawing.Image)(myManager.GetObject("SP1200")));
+					}
 			}
 			catch (Exception)
 			{
@@ -1964,7 +1975,7 @@ namespace WeposCtrlMgr
 		{
 			if(e.Action == DataRowAction.Add) //this gets called after typing _ANY_ value
 			{				
-				logicalNamesLabel.Text = "Logical Names (" + (e.Row.Table.Rows.Count+1) + ")";
+				logicalNamesLabel.Text = "Logical Names (" + e.Row.Table.Rows.Count + ")";
 			}
 			else if(e.Action == DataRowAction.Change)
 			{
@@ -1991,7 +2002,7 @@ namespace WeposCtrlMgr
 
 			if(e.Action == DataRowAction.Add) //this gets called after typing _ANY_ value
 			{
-				propertiesLabel.Text = "Properties (" + (e.Row.Table.Rows.Count+1) + ")";
+				propertiesLabel.Text = "Properties (" + e.Row.Table.Rows.Count + ")";
 			}
 			else if(e.Action == DataRowAction.Change)
 			{
@@ -2174,6 +2185,12 @@ namespace WeposCtrlMgr
 							MessageBoxIcon.Hand);
 				}
 				statusBar.Panels[0].Text = "Check health failed!!";
+			}
+			finally
+			{
+				if(device != null && device.State != ControlState.Closed)
+					device.Close();
+				HealthCheckButton.Enabled = true;
 			}
 		}
 

@@ -12,6 +12,7 @@ namespace Tests
     {
         const string PP7000 = "Posiflex Printer Driven Cash Drawer Series";
         const string PP5200 = "Posiflex Printer-Driven Cash Drawer Series";
+        const string CR4200 = "Posiflex USB Cash Drawer Series";
 
         class App : FormDriver<CashDrawerApp.MainForm>
         {
@@ -55,6 +56,47 @@ namespace Tests
                 Assert.Contains(PP7000, app.Listed);
                 Assert.Equal(all.OrderBy(n => n), app.Listed.OrderBy(n => n));
                 Assert.True(app.Get<Button>("btnOpen").Enabled);
+            }
+        }
+
+        // A drawer pulled out or plugged in while the form runs comes to the list from the explorer's watcher
+        // thread, whose calls to the form's controls throw here as they do under a debugger.
+        [Fact]
+        public void ListFollowsTheDrawersPluggedInAndOut()
+        {
+            Control.CheckForIllegalCrossThreadCalls = true;
+            try
+            {
+                using (App app = new App())
+                {
+                    App.Plug(Installer.Program.Hardware[0, 0], null);
+                    app.PumpUntil(() => !app.Listed.Contains(CR4200));
+                    Assert.DoesNotContain(CR4200, app.Listed);
+                    App.Plug(Installer.Program.Hardware[0, 0], Installer.Program.Hardware[0, 1]);
+                    app.PumpUntil(() => app.Listed.Contains(CR4200));
+                    Assert.Contains(CR4200, app.Listed);
+                }
+            }
+            finally
+            {
+                App.Plug(Installer.Program.Hardware[0, 0], Installer.Program.Hardware[0, 1]);
+                Control.CheckForIllegalCrossThreadCalls = false;
+            }
+        }
+
+        // Released, the drawer stays open: Open waits for Close.
+        [Fact]
+        public void OpenWaitsForCloseAfterRelease()
+        {
+            using (App app = new App())
+            {
+                CashDrawer drawer = app.Start(PP7000);
+                app.Click("btnRelease");
+                app.Click("btnOpen");
+                Assert.Same(drawer, app.Get<CashDrawer>("selectedCaDr"));
+                app.Click("btnClose");
+                Assert.True(app.Get<Button>("btnOpen").Enabled);
+                Assert.Empty(app.Messages);
             }
         }
 

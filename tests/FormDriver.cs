@@ -73,6 +73,25 @@ namespace Tests
                 Application.DoEvents();
         }
 
+        // Pumps until done holds, 5 s at most.
+        public void PumpUntil(Func<bool> done)
+        {
+            for (int i = 0; i < 250 && !done(); i++)
+                Pump(20);
+        }
+
+        // Plugs in (id given) or pulls out (id null) the plug-and-play hardware at a device path, as the installer
+        // stand-in lists it; a running PosExplorer reports it within a second, from its watcher thread.
+        public static void Plug(string path, string id)
+        {
+            lock (Microsoft.Win32.Registry.LocalMachine)
+                using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\POSfor.NET\Hardware"))
+                    if (id == null)
+                        key.DeleteValue(path, false);
+                    else
+                        key.SetValue(path, id);
+        }
+
         // The closed form's PosExplorer would go on watching the devices, reading the registry and the configuration
         // file every second (beside the later tests that change them) and reporting to the closed form from its timer
         // thread; the program never takes its handlers off, the driver does, and the watch stops.

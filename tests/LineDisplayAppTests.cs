@@ -54,6 +54,38 @@ namespace Tests
             }
         }
 
+        // With two displays attached Open stays enabled for the one selected; a display pulled out or plugged in
+        // while the form runs comes to the list from the explorer's watcher thread, whose calls to the form's
+        // controls throw here as they do under a debugger.
+        [Fact]
+        public void ListFollowsTheDisplaysPluggedInAndOut()
+        {
+            string second = Installer.Program.Hardware[1, 0].Replace("2b3c4d5e", "3c4d5e6f"), id = Installer.Program.Hardware[1, 1];
+            Control.CheckForIllegalCrossThreadCalls = true;
+            try
+            {
+                App.Plug(second, id);
+                using (App app = new App())
+                {
+                    TreeView tree = app.Get<TreeView>("trvLineDisplay");
+                    Assert.Equal(2, tree.Nodes.Count);
+                    Assert.True(app.Get<Button>("btnOpen").Enabled);
+                    App.Plug(second, null);
+                    app.PumpUntil(() => tree.Nodes.Count == 1);
+                    Assert.Equal(1, tree.Nodes.Count);
+                    App.Plug(second, id);
+                    app.PumpUntil(() => tree.Nodes.Count == 2);
+                    Assert.Equal(2, tree.Nodes.Count);
+                    Assert.Empty(app.Messages);
+                }
+            }
+            finally
+            {
+                App.Plug(second, null);
+                Control.CheckForIllegalCrossThreadCalls = false;
+            }
+        }
+
         // CRLF becomes a line feed, CR a carriage return, ESC the escape byte that starts a device command.
         [Fact]
         public void DisplayTextTurnsTheTokensIntoControlCharacters()

@@ -15,6 +15,7 @@ namespace Tests
     {
         const string PP5200 = "Posiflex PP5200 Parallel POS Printer";
         const string PP7000 = "Posiflex PP7000 USB POS Printer";
+        const string Unsupported = "Specified barcode system is not supported";
 
         class App : FormDriver<PosPrinterApp.MainForm>
         {
@@ -94,6 +95,32 @@ namespace Tests
             }
         }
 
+        // A printer pulled out or plugged in while the form runs comes to the list from the explorer's watcher
+        // thread, whose calls to the form's controls throw here as they do under a debugger.
+        [Fact]
+        public void ListFollowsThePrintersPluggedInAndOut()
+        {
+            Control.CheckForIllegalCrossThreadCalls = true;
+            try
+            {
+                using (App app = new App())
+                {
+                    TreeView tree = app.Get<TreeView>("trvPosPrn");
+                    App.Plug("LPT1", null);
+                    app.PumpUntil(() => tree.Nodes.Count == 1);
+                    Assert.Equal(new[] { PP7000 }, tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
+                    App.Plug("LPT1", Installer.Program.Hardware[3, 1]);
+                    app.PumpUntil(() => tree.Nodes.Count == 2);
+                    Assert.Equal(2, tree.Nodes.Count);
+                }
+            }
+            finally
+            {
+                App.Plug("LPT1", Installer.Program.Hardware[3, 1]);
+                Control.CheckForIllegalCrossThreadCalls = false;
+            }
+        }
+
         [Fact]
         public void PrintNormalTakesTypedEscAsTheEscapeCharacterAndFeedsALine()
         {
@@ -127,19 +154,23 @@ namespace Tests
             }
         }
 
+        // The form's default " Unknown" and its list's "UnKnown" name no symbology the printer prints: it says so.
         [Fact]
         public void ARefusedBarCodeShowsWhy()
         {
             using (App app = new App())
             {
                 app.Start(PP5200);
+                app.Click("btnBarCode");
+                app.Get<ComboBox>("comBarCode").SelectedIndex = 0;
+                app.Click("btnBarCode");
                 app.Get<ComboBox>("comBarCode").Text = "EanJan13";
                 app.Type("txtToPrint", "ABC");
                 app.Click("btnBarCode");
                 app.Get<ComboBox>("comBarCode").Text = "Code39";
                 app.Type("txtWidth", "wide");
                 app.Click("btnBarCode");
-                Assert.Equal(new[] { "Input string is not in correct format", "Width parameter is invalid." }, app.Messages);
+                Assert.Equal(new[] { Unsupported, Unsupported, "Input string is not in correct format", "Width parameter is invalid." }, app.Messages);
                 Assert.DoesNotContain("[barcode", app.Printed);
             }
         }
@@ -193,6 +224,33 @@ namespace Tests
                 Assert.Empty(app.Messages);
                 Assert.Contains("[drawer kick pin 2]\n[drawer kick pin 5]\n", app.Printed);
                 System.Threading.Thread.Sleep(3500);	// the drawer closes by itself again, for the next test
+            }
+        }
+
+        // A default code page the printer does not take (CP1256, as the Device Manager offers it) fails the enable:
+        // the box stays unchecked, and a default is not set while the printer is disabled; both say why.
+        [Fact]
+        public void ARefusedEnableOrDefaultCharacterSetShowsWhy()
+        {
+            ServiceObjectInfo so = PosConfiguration.Find(PP5200);
+            using (App app = new App())
+            {
+                try
+                {
+                    PosConfiguration.SetProperty(so, "LPT1", "DefaultCodePage", "1256");
+                    app.Start(PP5200);
+                    CheckBox enabled = app.Get<CheckBox>("chkDeviceEnabled");
+                    enabled.Checked = true;
+                    app.Call("chkDeviceEnabled_Click");
+                    Assert.False(enabled.Checked);
+                    Assert.False(app.Printer.DeviceEnabled);
+                    app.Click("btnSetDefaultCharacterSet");
+                    Assert.Equal(new[] { "The specified code page is not supported by the service object", "The device is not enabled" }, app.Messages);
+                }
+                finally
+                {
+                    PosConfiguration.SetProperty(so, "LPT1", "DefaultCodePage", "437");
+                }
             }
         }
 

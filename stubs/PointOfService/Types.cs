@@ -57,7 +57,7 @@ namespace Microsoft.PointOfService
 
 	public enum BarCodeSymbology
 	{
-		Upca = 101, Upce = 102, EanJan8 = 103, Ean8 = 103, EanJan13 = 104, Ean13 = 104, Itf = 106, Codabar = 107,
+		Unknown = 0, Upca = 101, Upce = 102, EanJan8 = 103, Ean8 = 103, EanJan13 = 104, Ean13 = 104, Itf = 106, Codabar = 107,
 		Code39 = 108, Code93 = 109, Code128 = 110, Code128Parsed = 123, Pdf417 = 201, Other = 501
 	}
 

@@ -603,11 +603,13 @@ namespace CashDrawerApp
 		/// </summary>
 		private void posExpl_DeviceAddedEvent(object sender, DeviceChangedEventArgs e)
 		{
+			if (this.InvokeRequired) { this.BeginInvoke(new DeviceChangedEventHandler(this.posExpl_DeviceAddedEvent), sender, e); return; }
 			posExpl.Refresh();
 			this.PopulateDeviceTree();
 		}
 		private void posExpl_DeviceRemovedEvent(object sender, DeviceChangedEventArgs e)
 		{
+			if (this.InvokeRequired) { this.BeginInvoke(new DeviceChangedEventHandler(this.posExpl_DeviceRemovedEvent), sender, e); return; }
 			posExpl.Refresh();
 			this.PopulateDeviceTree();
 		}
@@ -699,7 +701,7 @@ namespace CashDrawerApp
 					btnOpenDrawer.Enabled = false;
 					btnWait4DrClose.Enabled = false;
 					btnExternalCheck.Enabled = false;
-					btnOpen.Enabled = true;
+					btnOpen.Enabled = false;
 					btnClaim.Enabled = true;
 				}
 			}

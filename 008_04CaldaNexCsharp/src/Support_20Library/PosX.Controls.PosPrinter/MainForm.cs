@@ -1137,12 +1137,14 @@ namespace PosPrinterApp
 		
 		private void posExpl_DeviceAddedEvent(object sender, DeviceChangedEventArgs e)
 		{
+			if (InvokeRequired) { BeginInvoke(new DeviceChangedEventHandler(posExpl_DeviceAddedEvent), sender, e); return; }
 			posExpl.Refresh();
 			PopulateDeviceTree();
 		}
 		
 		private void posExpl_DeviceRemovedEvent(object sender, DeviceChangedEventArgs e)
 		{
+			if (InvokeRequired) { BeginInvoke(new DeviceChangedEventHandler(posExpl_DeviceRemovedEvent), sender, e); return; }
 			posExpl.Refresh();
 			PopulateDeviceTree();
 		}
@@ -1274,9 +1276,14 @@ namespace PosPrinterApp
 		
 		private void chkDeviceEnabled_Click(object sender, EventArgs e)
 		{
-			selectedPosPrinter.DeviceEnabled = chkDeviceEnabled.Checked;
-			if (selectedPosPrinter.DeviceEnabled) {
-				comCharList.SelectedIndex = CodePageNumber_to_Index(selectedPosPrinter.CharacterSet);
+			try {
+				selectedPosPrinter.DeviceEnabled = chkDeviceEnabled.Checked;
+				if (selectedPosPrinter.DeviceEnabled) {
+					comCharList.SelectedIndex = CodePageNumber_to_Index(selectedPosPrinter.CharacterSet);
+				}
+			} catch (Exception ex) {
+				chkDeviceEnabled.Checked = selectedPosPrinter.DeviceEnabled;
+				MessageBox.Show(ex.Message, "Caldanex - Exception");
 			}
 		}	//end of function chkDeviceEnabled_Click
 		
@@ -1403,7 +1410,7 @@ namespace PosPrinterApp
 					}
 					else
 					{
-						barCodeType = (BarCodeSymbology)Enum.Parse(typeof(BarCodeSymbology), comBarCode.Text);
+						barCodeType = (BarCodeSymbology)Enum.Parse(typeof(BarCodeSymbology), comBarCode.Text, true);
 					}
 				} catch {
 					throw new Exception("Barcode type parameter is invalid.");
@@ -1749,7 +1756,11 @@ namespace PosPrinterApp
 		}
 		private void btnSetDefaultCharacterSet_Click(object sender, EventArgs e)
 		{
-			selectedPosPrinter.UpdateStatistic("DefaultCodePage",selectedPosPrinter.CharacterSet.ToString());
+			try{
+				selectedPosPrinter.UpdateStatistic("DefaultCodePage",selectedPosPrinter.CharacterSet.ToString());
+			}catch(Exception ex){
+				MessageBox.Show(ex.Message, "Caldanex-Exception");
+			}
 		}
 		
 		private int CodePageNumber_to_Index(int CodePage)

@@ -1621,7 +1621,7 @@ namespace LineDisplayApp
             else
             {
 				if(trvLineDisplay.Nodes.Count > 1)
-					btnOpen.Enabled = false;   
+					btnOpen.Enabled = true;   
              	trvLineDisplay.Select();
             }			
 		}
@@ -1642,12 +1642,14 @@ namespace LineDisplayApp
 
 		private void posExpl_DeviceAddedEvent(object sender, DeviceChangedEventArgs e)
 		{
+			if (InvokeRequired) { BeginInvoke(new DeviceChangedEventHandler(posExpl_DeviceAddedEvent), sender, e); return; }
 			posExpl.Refresh();
 			PopulateDeviceTree();
 		}
 
 		private void posExpl_DeviceRemovedEvent(object sender, DeviceChangedEventArgs e)
 		{
+			if (InvokeRequired) { BeginInvoke(new DeviceChangedEventHandler(posExpl_DeviceRemovedEvent), sender, e); return; }
 			posExpl.Refresh();
 			PopulateDeviceTree();
 		}

@@ -53,8 +53,8 @@ namespace Tests
             {
                 printer.Close();
             }
-            // The port server writes what it was sent in its own time: the record has stayed the same for 300 ms.
-            for (long length = -1, i = 0; i < 16 && length != new FileInfo(record).Length; i++, System.Threading.Thread.Sleep(300))
+            // The port server writes what it was sent in its own time: the record has stayed the same for a second.
+            for (long length = -1, i = 0; i < 8 && length != new FileInfo(record).Length; i++, System.Threading.Thread.Sleep(1000))
                 length = new FileInfo(record).Length;
             using (FileStream file = File.OpenRead(record))
             {

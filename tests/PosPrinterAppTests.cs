@@ -110,6 +110,7 @@ namespace Tests
         [Theory]
         [InlineData("EanJan13", "4901234567894", "[align 49][upside down 0][barcode height 50][barcode width 2][hri position 50]\n[barcode EAN13 4901234567894]\n")]
         [InlineData("QRCode2", "caldanex", "[align 49][upside down 0]\n[qrcode caldanex]\n")]
+        [InlineData("Code128Parsed", "{A12{C12", "[hri position 50]\n[barcode CODE128 {A12{C\f]\n")]
         public void PrintsTheBarCodeNamedInTheForm(string symbology, string data, string printed)
         {
             using (App app = new App())

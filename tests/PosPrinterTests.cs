@@ -117,7 +117,14 @@ namespace Tests
                     bitmap.SetPixel(i, i, Color.Black);
                 bitmap.Save(file, ImageFormat.Bmp);
             }
-            string printed = Print(serviceObject, p => p.PrintBitmap(PrinterStation.Receipt, file, 16, -1));
+            string printed = Print(serviceObject, p =>
+            {
+                p.PrintBitmap(PrinterStation.Receipt, file, 16, -1);
+                // 65536 dots high: more than the two height bytes of the raster command hold.
+                using (Bitmap tall = new Bitmap(8, 65536))
+                    tall.Save(file, ImageFormat.Bmp);
+                Assert.Equal(ErrorCode.Illegal, Error(() => p.PrintBitmap(PrinterStation.Receipt, file, 8, -1)));
+            });
             Assert.Contains("[bitmap 16x8]\n", printed);
         }
 
@@ -163,8 +170,14 @@ namespace Tests
         {
             string status = PortServerFile(serviceObject, ".status");
             List<int> updates = new List<int>();
+            File.WriteAllText(status, "near-end");
             Print(serviceObject, p =>
             {
+                // Near its paper end already when it was enabled.
+                bool nearEnd = p.RecNearEnd;
+                File.Delete(status);
+                Assert.True(nearEnd);
+                WaitFor(() => !p.RecNearEnd);
                 p.StatusUpdateEvent += (s, e) => { lock (updates) updates.Add(e.Status); };
                 try
                 {
@@ -195,6 +208,45 @@ namespace Tests
                 WaitFor(() => !p.RecEmpty);
                 Assert.False(p.RecEmpty || p.RecNearEnd);
             });
+        }
+
+        // Unplugged while enabled: a call on another thread fails, and the same call here then gets the printer's error too.
+        [Theory]
+        [InlineData(PP5200)]
+        [InlineData(PP7000)]
+        public void EveryThreadGetsTheErrorOfAnUnpluggedPrinter(string serviceObject)
+        {
+            string status = PortServerFile(serviceObject, ".status");
+            PosPrinter printer = Create(serviceObject);
+            printer.Open();
+            printer.Claim(1000);
+            try
+            {
+                printer.DeviceEnabled = true;
+                File.WriteAllText(status, "unplugged");
+                Thread other = new Thread(() => WaitFor(() => Failed(() => printer.UpdateStatistic("HoursPoweredCount", 1))));
+                other.Start();
+                other.Join();
+                Assert.Equal(ErrorCode.Failure, Error(() => printer.UpdateStatistic("HoursPoweredCount", 1)));
+            }
+            finally
+            {
+                File.Delete(status);
+                printer.Release();
+            }
+        }
+
+        static bool Failed(Action action)
+        {
+            try
+            {
+                action();
+                return false;
+            }
+            catch (PosControlException)
+            {
+                return true;
+            }
         }
 
         [Theory]

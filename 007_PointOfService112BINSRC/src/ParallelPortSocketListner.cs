@@ -78,8 +78,14 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     Debug.WriteLine("Mutex cannot be obtained for write functions");
                     return "";
                 }
-                WriteCommEx(buff, _Index, (int)PortDataType.TYPE_PARALLEL);
-                _StatusRequestBlockedbyParrallelDevices.ReleaseMutex();
+                try
+                {
+                    WriteCommEx(buff, _Index, (int)PortDataType.TYPE_PARALLEL);
+                }
+                finally
+                {
+                    _StatusRequestBlockedbyParrallelDevices.ReleaseMutex();
+                }
 
                 if (m_StatRequestEvent.WaitOne(1000, true))
                 {
@@ -254,9 +260,14 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             }
             else
             {
-                bool ret = WriteCommEx(buff, count, dataType);
-                _StatusRequestBlockedbyParrallelDevices.ReleaseMutex();
-                return ret;
+                try
+                {
+                    return WriteCommEx(buff, count, dataType);
+                }
+                finally
+                {
+                    _StatusRequestBlockedbyParrallelDevices.ReleaseMutex();
+                }
             }
         }
 
@@ -292,7 +303,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
                 if (count <= 1024)
                 {
-                    return (Write(buff, count, dataType));
+                    return (ret & Write(buff, count, dataType));
                 }
                 else
                 {

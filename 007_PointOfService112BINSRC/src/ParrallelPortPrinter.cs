@@ -67,8 +67,14 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         /// </summary>
         public void UnInitPrinter()
         {
-            StoreStat();
-            CloseDevice();
+            try
+            {
+                StoreStat();
+            }
+            finally
+            {
+                CloseDevice();
+            }
         }
         #region DeviceStatistics Related Methods
         // device statistics handling 
@@ -456,7 +462,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     }
                     else if (RxData[0] == 0x02)
                     {
-                        PrinterStatusReceivedDelegate(AsteriskDevice.ERROR_CLOSE_COVER, false, true);
+                        PrinterStatusReceivedDelegate(AsteriskDevice.ERROR_CLOSE_COVER, false, false);
                         Debug.WriteLine("Cover closed");
                     }
                 }
@@ -547,7 +553,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_COVER_OK, false, true);
             if ((state[3] & 0x60) != 0)
                 PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_REC_PAPEROK, false, true);
-            else
+            else if ((state[3] & 0x0C) == 0)
                 PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_COVER_OK, false, true);
             // event is to be fired
             _InitialStatusGot.Set();

@@ -5,7 +5,8 @@
 // [codepage n], ...). Formatting notes stay in the line they belong to; paper moves end the line.
 // The drawer opens on ESC p and closes by itself after PORTSERVER_DRAWER_CLOSE_MS ms (default 3000).
 // Printer status for tests: the words cover-open, paper-empty, near-end in <PORTSERVER_DIR>/<name>.status
-// (no file = all well); the server reads the file every 100 ms and tells the clients of a change.
+// (no file = all well); the server reads the file every 100 ms and tells the clients of a change. The word
+// unplugged: the server tells the printer's clients that the device is gone.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -52,7 +53,7 @@ namespace PortServer
 		Encoding encoding = Encoding.GetEncoding(28591);
 		int skip;											// bitmap bytes still to come
 		int lineChars;										// characters in the line
-		bool unlocked, changed, drawerOpen, coverOpen, paperEmpty, nearEnd;
+		bool unlocked, changed, drawerOpen, coverOpen, paperEmpty, nearEnd, unplugged;
 		DateTime drawerCloses;
 		string statusText = "";
 
@@ -77,6 +78,8 @@ namespace PortServer
 		}
 
 		public bool Busy { get { return coverOpen || paperEmpty; } }
+
+		public bool Unplugged { get { return unplugged; } }
 
 		// Automatic status back: [0] 0x04 drawer closed, 0x08 offline, 0x20 cover open; [2] 0x03 paper near end, 0x0C paper end.
 		public byte[] AutomaticStatus()
@@ -157,6 +160,7 @@ namespace PortServer
 				coverOpen = text.Contains("cover-open");
 				paperEmpty = text.Contains("paper-empty");
 				nearEnd = text.Contains("near-end");
+				unplugged = text.Contains("unplugged");
 				changed = true;
 			}
 			bool was = changed;

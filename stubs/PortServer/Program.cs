@@ -12,6 +12,7 @@
 //   client 1 or 7 data       -> the printer takes it; a printer client gets reply 4: 1 byte, 0 = done, 1 = busy
 //   client 8 (with 0x20)     -> the client leaves
 //   server 2                 -> automatic status, 4 bytes (ASB), to every client of the printer on each change
+//   server 8                 -> instead of the status while the printer is unplugged: the device is gone
 // A second server on a taken port exits at once; a server exits 10 s after its last client left.
 using System;
 using System.Collections.Generic;
@@ -120,7 +121,7 @@ namespace PortServer
 			byte[] status = printer.AutomaticStatus();
 			for (int i = 0; i < Clients.Count; i++)
 				if (Clients[i] == printer)
-					server.SendData(status, status.Length, (int)PortHedder.EVENT_PRINTER_STATUS_CHANGE, i);
+					server.SendData(status, status.Length, printer.Unplugged ? (int)DataType.DeviceDisconnect : (int)PortHedder.EVENT_PRINTER_STATUS_CHANGE, i);
 		}
 	}
 }

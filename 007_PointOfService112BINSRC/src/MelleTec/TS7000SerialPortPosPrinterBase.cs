@@ -372,8 +372,14 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         }
         public void UnInitPrinter()
         {
-            base.StoreStat();
-            CloseDevice();
+            try
+            {
+                base.StoreStat();
+            }
+            finally
+            {
+                CloseDevice();
+            }
         }
 
         bool WriteCommEpson(byte[] buff, int count)
@@ -518,7 +524,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
             if ((state[3] & 0x60) != 0)
                 PrinterStatusReceivedDelegate(StatusReceiptEmpty, false, true);
-            else
+            else if ((state[3] & 0x0C) == 0)
                 PrinterStatusReceivedDelegate(StatusReceiptPaperOK, false, true);
 
             _InitialStatusGotPP7000.Set();

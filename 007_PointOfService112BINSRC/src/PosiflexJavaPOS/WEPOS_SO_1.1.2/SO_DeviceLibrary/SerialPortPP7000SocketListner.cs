@@ -142,11 +142,14 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 				return false;
 			}
 			
-			bool result = WriteCommEx(buff, count, dataType);
-
-			_StatusRequestBlocked.ReleaseMutex();
-
-			return result;
+			try
+			{
+				return WriteCommEx(buff, count, dataType);
+			}
+			finally
+			{
+				_StatusRequestBlocked.ReleaseMutex();
+			}
 		}
 
 		public bool WriteCommEx(byte[] buff, int count, int dataType) //by default POS_TYPE = 0 
@@ -165,7 +168,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 				}
 				if (count <= 1024)
 				{
-					return Write(buff, count, dataType);//POS_TYPE = 0 default
+					return result & Write(buff, count, dataType);//POS_TYPE = 0 default
 				}
 				result &= Write(buff, 1024, dataType);
 				ctr++;

@@ -272,6 +272,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     Regex r=new Regex("(?<={[C])(?<Data>.*?)((?={[A,B,C])|\\z)",RegexOptions.Compiled|
                     RegexOptions.IgnorePatternWhitespace);
                     MatchCollection matches=r.Matches(data);
+                    int shift=0;
 
                     foreach(Match m in matches)
                     {
@@ -285,7 +286,8 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                             for(int i=0;i<replace.Length/2;i++)
                                 result[i]=(char)(((byte)replace[2*i]-0x30)*10+((byte)replace[2*i+1]-0x30));
                             replace=new string(result);
-                            data=data.Replace(matchStr,replace);
+                            data=data.Remove(m.Index-shift,matchStr.Length).Insert(m.Index-shift,replace);
+                            shift+=matchStr.Length-replace.Length;
                         }
                     }
 
@@ -528,6 +530,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             Rectangle zoomedReactangle
                 = new Rectangle(0, 0, zoomedBitmap.Width, zoomedBitmap.Height);
             g.DrawImage(bmp, zoomedReactangle, originalReactangle, GraphicsUnit.Pixel);
+            g.Dispose();
             return zoomedBitmap;
         }
         private Byte[] BitmapToByteArray(string filename,ref int Width,
@@ -538,7 +541,11 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 			if(zoom==-11)
         		zoom=mp.Size.Width;
 			if(zoom!=mp.Size.Width && zoom!=0 && 2*mp.Size.Width!=zoom)
-				mp=ZoomBitmap(mp,zoom);
+			{
+				Bitmap zoomed=ZoomBitmap(mp,zoom);
+				mp.Dispose();
+				mp=zoomed;
+			}
 			if(2*mp.Size.Width==zoom)
 				zoom=-1;
 			
@@ -594,6 +601,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 				Width=Width2/8;
 				Height=Height2;
 			}
+			mp.Dispose();
 			return bytebmp;
 
         }
@@ -644,7 +652,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 			BitmapToByteArray(filename, ref Width, ref Height, false, ref zoom);
 			if(Width>64) 	// k: bitmap width
 				return true;
-			if(Height>65792) //256*256+2
+			if(Height>65535) //256*256-1
 				return true;
 			return false;
         }
@@ -664,7 +672,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 "Specified width is not supported ", 
                 ErrorCode.Illegal, 206);
             }
-            if (Height > 65792)
+            if (Height > 65535)
             {
                 throw new PosControlException(
                 "Specified width is not supported ",
@@ -755,7 +763,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
             byte[] command = new byte[Header.Length + DataLen];
             Header.CopyTo(command, 0);
-            DataBuf.CopyTo(command, 8);
+            Array.Copy(DataBuf, 0, command, 8, DataLen);
             return WriteToPrinter(command, command.Length);
         }
 
@@ -927,7 +935,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
             byte[] command = new byte[Header.Length + DataLen];
             Header.CopyTo(command, 0);
-            DataBuf.CopyTo(command, 8);
+            Array.Copy(DataBuf, 0, command, 8, DataLen);
             return WriteToPrinter(command, command.Length);
         }
 

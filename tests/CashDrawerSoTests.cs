@@ -112,6 +112,27 @@ namespace Tests
             pp7000.UnInitCashDrawer();
         }
 
+        // The printer unplugged while its drawer is enabled: the drawer's calls fail, and the drawer still closes.
+        [Theory]
+        [InlineData(PP5200)]
+        [InlineData(PP7000)]
+        public void DrawerClosesAfterItsPrinterIsUnplugged(string serviceObject)
+        {
+            string status = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, (serviceObject == PP5200 ? "pp5200" : "pp7000") + ".status");
+            CashDrawer drawer = OpenEnabled(serviceObject);
+            try
+            {
+                System.IO.File.WriteAllText(status, "unplugged");
+                WaitFor(() => { try { drawer.UpdateStatistic("HoursPoweredCount", 1); return false; } catch (PosControlException) { return true; } });
+                try { drawer.Close(); } catch (PosControlException) { }
+                Assert.Equal(ControlState.Closed, drawer.State);
+            }
+            finally
+            {
+                System.IO.File.Delete(status);
+            }
+        }
+
         static ErrorCode Error(Action action)
         {
             return Assert.Throws<PosControlException>(action).ErrorCode;

@@ -213,7 +213,8 @@ namespace Tests
             });
         }
 
-        // Unplugged while enabled: a call on another thread fails, and the same call here then gets the printer's error too.
+        // Unplugged while enabled: a call on another thread fails, and the same call here then gets the printer's error too;
+        // the printer still closes.
         [Theory]
         [InlineData(PP5200)]
         [InlineData(PP7000)]
@@ -231,11 +232,14 @@ namespace Tests
                 other.Start();
                 other.Join();
                 Assert.Equal(ErrorCode.Failure, Error(() => printer.UpdateStatistic("HoursPoweredCount", 1)));
+                // Closed even though the statistics can no longer be stored.
+                printer.Release();
+                Failed(printer.Close);
+                Assert.Equal(ControlState.Closed, printer.State);
             }
             finally
             {
                 File.Delete(status);
-                printer.Release();
             }
         }
 

@@ -161,8 +161,14 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         {
             if (this.DeviceEnabled)
                 this.DeviceEnabled = false;
-            UnInitPrinter();
-            base.Close();
+            try
+            {
+                UnInitPrinter();
+            }
+            finally
+            {
+                base.Close();
+            }
         }
 
         public override string CheckHealth(HealthCheckLevel level)

@@ -89,9 +89,15 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         {
             if (this.DeviceEnabled)
                 this.DeviceEnabled = false;
-            m_Darwer.UnInitCashDrawer();
-            base.Close();
-            m_Darwer.Dispose();
+            try
+            {
+                m_Darwer.UnInitCashDrawer();
+            }
+            finally
+            {
+                base.Close();
+                m_Darwer.Dispose();
+            }
         }
 
         protected override void OpenDrawerImpl()

@@ -125,6 +125,42 @@ namespace Tests
             }
         }
 
+        // Two service objects of the drawer: each reports the counters the device keeps, whoever opened it;
+        // and the first, refused the drawer while the second reads its statistics, still follows the drawer
+        // that the second opens.
+        [Fact]
+        public void TwoServiceObjectsShareTheDrawer()
+        {
+            CashDrawer first = OpenEnabled(false), second = OpenEnabled(false);
+            List<int> updates = new List<int>();
+            first.StatusUpdateEvent += (s, e) => { lock (updates) updates.Add(e.Status); };
+            try
+            {
+                first.OpenDrawer();
+                first.WaitForDrawerClose(5000, 1000, 100, 1000);
+                string all = second.RetrieveStatistics();
+                Assert.Contains("<Name>DrawerGoodOpenCount</Name><Value>" + Setup.Value(second, "DrawerGoodOpenCount") + "</Value>", all);
+
+                Thread reading = new Thread(() => second.RetrieveStatistics());
+                reading.Start();
+                Thread.Sleep(1000);
+                first.OpenDrawer();
+                reading.Join();
+                lock (updates)
+                    updates.Clear();
+                second.OpenDrawer();
+                for (int i = 0; i < 60 && updates.Count < 2; i++)
+                    Thread.Sleep(50);
+                lock (updates)
+                    Assert.Equal(new[] { CashDrawer.StatusOpen, CashDrawer.StatusClosed }, updates.ToArray());
+            }
+            finally
+            {
+                first.Close();
+                second.Close();
+            }
+        }
+
         [Fact]
         public void WaitForDrawerCloseNamesTheNegativeBeepValues()
         {

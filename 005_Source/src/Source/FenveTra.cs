@@ -263,9 +263,9 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 if (MasterF)
                 {
                     Master.ReleaseMutex();
-                    Master.Close();
                     MasterF=false;
                 }
+                Master.Close();
 
             }
             catch
@@ -543,6 +543,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         void SetUPOSStats()
         {
             int counter = 3;
+            IsHoursPoweredGot = IsCommunicationErrorGot = IsGoodOpenCountGot = IsFailedOpenCountGot = false;
             while (counter > 0)
             {
                 if (!IsHoursPoweredGot)
@@ -1128,19 +1129,16 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             }
             catch (Exception e)//setting the statistics to previous value when error occured
             {
-                if (e.Message == "Statistic Names given are incorrect " || e.Message == "Statistic Values given are incorrect " || e.Message == "Statistic Values given are out of range  ")
+                if (UsbPortOpen)
                 {
-                    if (UsbPortOpen)
-                    {
-                        newUSBDriver.CloseUSBDevice();
-                        USBPortOpen = false;
-                    }
-                    if (MutexHold)
-                    {
-                        MutexUsbFree.ReleaseMutex();
-                        Debug.WriteLine("Releasing the Mutex");
-                        MutexHold = false;
-                    }
+                    newUSBDriver.CloseUSBDevice();
+                    USBPortOpen = false;
+                }
+                if (MutexHold)
+                {
+                    MutexUsbFree.ReleaseMutex();
+                    Debug.WriteLine("Releasing the Mutex");
+                    MutexHold = false;
                 }
                 for (int i = 0; i < statistics.Length; i++)
                     statistics[i].Value = prevVal[i];
@@ -1476,6 +1474,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         private void DrawerMonitor()
         {
             TimerInUse.Reset();
+            bool MasterFromOpen = MasterF;
             Debug.WriteLine("Drawer Timer enter");
 
             do
@@ -1557,12 +1556,15 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                         Debug.WriteLine("Drawer Releasing the Mutex");
                         MutexHold = false;
                     }
-                    this.TimerInUse.Set();
-                    throw new PosControlException(e.ToString(), ErrorCode.Illegal);
                 }
 
                 Thread.Sleep(400);
             } while (IsThreadRunning);
+            if (MasterF && !MasterFromOpen)
+            {
+                Master.ReleaseMutex();
+                MasterF=false;
+            }
             TimerInUse.Set();
             Debug.WriteLine("Drawer Timer Exit");
         }
@@ -1646,6 +1648,10 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     MutexHold = false;
                 }
                 throw new PosControlException(e.Message, ErrorCode.Illegal);
+            }
+            finally
+            {
+                DrawerMonitorResume.Set();
             }
         }
 

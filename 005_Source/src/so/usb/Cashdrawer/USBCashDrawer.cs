@@ -111,13 +111,13 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         {
             if (!this.IsOpened)
                 return false;
+            var data = PrepareMirroredBytes(val);
             CashDrawerInUse = true;
             var index = GetStaticticIndex(name);
             var len = GetStatisticLength(index);
 
 
             var header = new Byte[4] { DrawerId, 0xE0, index, len };
-            var data = PrepareMirroredBytes(val);
             var cmd = new Byte[120];
             header.CopyTo(cmd, 0);
             data.CopyTo(cmd, 4);

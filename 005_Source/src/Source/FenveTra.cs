@@ -1071,9 +1071,13 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             bool MutexHold = false;
             bool UsbPortOpen = false;
             int retval;
-            object[] prevVal = new object[statistics.Length];
-            for (int i = 0; i < statistics.Length; i++)
-                prevVal[i] = RetrieveXMLNodeVal(statistics[i].Name);
+            // an empty name stands for all the drawer's statistics: each keeps its own old value
+            Statistic[] saved = statistics;
+            if (statistics[0].Name == "" && statistics.Length == 1)
+                saved = new Statistic[] { new Statistic("HoursPoweredCount", null), new Statistic("DrawerGoodOpenCount", null), new Statistic("DrawerFailedOpenCount", null), new Statistic("CommunicationErrorCount", null) };
+            object[] prevVal = new object[saved.Length];
+            for (int i = 0; i < saved.Length; i++)
+                prevVal[i] = RetrieveXMLNodeVal(saved[i].Name);
             base.UpdateStatistics(statistics);
             string val = "";
             
@@ -1140,9 +1144,9 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     Debug.WriteLine("Releasing the Mutex");
                     MutexHold = false;
                 }
-                for (int i = 0; i < statistics.Length; i++)
-                    statistics[i].Value = prevVal[i];
-                base.UpdateStatistics(statistics);
+                for (int i = 0; i < saved.Length; i++)
+                    saved[i].Value = prevVal[i];
+                base.UpdateStatistics(saved);
                 if (e.Message == "Statistic Names given are incorrect " || e.Message == "Statistic Values given are out of range  ")
                     throw new PosControlException(e.Message.ToString(), ErrorCode.Illegal);
                 throw new PosControlException("Statistic Values given are incorrect ", ErrorCode.Illegal);

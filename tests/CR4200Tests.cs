@@ -126,7 +126,7 @@ namespace Tests
         }
 
         // Two service objects of the drawer: each reports the counters the device keeps, whoever opened it;
-        // and the first, refused the drawer while the second reads its statistics, still follows the drawer
+        // and the first, refused the drawer (an error) while the second reads its statistics, still follows the drawer
         // that the second opens.
         [Fact]
         public void TwoServiceObjectsShareTheDrawer()
@@ -144,7 +144,7 @@ namespace Tests
                 Thread reading = new Thread(() => second.RetrieveStatistics());
                 reading.Start();
                 Thread.Sleep(1000);
-                first.OpenDrawer();
+                Assert.Throws<PosControlException>(() => first.OpenDrawer());
                 reading.Join();
                 lock (updates)
                     updates.Clear();

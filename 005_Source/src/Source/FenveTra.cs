@@ -1634,6 +1634,8 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     Debug.WriteLine("After Waiting for Drawer Monitor Event " + signaled);
 
                 }
+                else
+                    throw new PosControlException("The drawer is in use by another application", ErrorCode.Busy);
 
             }
             catch (Exception e)

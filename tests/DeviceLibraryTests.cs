@@ -189,7 +189,7 @@ namespace Tests
 			Assert.Equal(new[] { 1, 0, 0 }.Concat(Enumerable.Range(1, 20)), Take(atServer));
 			b.SetClientType(2);		// a keylock client announces itself
 			Assert.Equal(new[] { 0, 2, 1, 2 }, Take(atServer));
-			Assert.Equal(1, server.CheckDeviceAndSendData()[0]);
+			Assert.Equal(new[] { 1 }, server.CheckDeviceAndSendData());	// the instances of the keylock clients
 			Assert.True(server.SendData(Bytes(17, 100), 17, (int)DataType.InputTransmit, 1));
 			Assert.Equal(new byte[] { 12 }.Concat(Bytes(17, 100)), Take(atB));
 			Assert.True(server.SendDataAll(Bytes(3, 7), 3, (int)DataType.StatusInfo));
@@ -222,6 +222,56 @@ namespace Tests
 			a.SendData(Bytes(9, 0), 9, (int)DataType.Normal);
 			Assert.Equal(9, Take(atServer));
 			a.Disconnect();
+		}
+
+		[Fact]
+		public void SocketServerTakesAPacketThatComesInPiecesAndClosesTheConnectionOfAClientThatLeaves()
+		{
+			int port = FreePort();
+			BlockingCollection<int[]> atServer = new BlockingCollection<int[]>();
+			SocketServer server = new SocketServer(port, (data, count, type, device, instance) =>
+				atServer.Add(data == null ? new int[0] : data.Take(count).Select(x => (int)x).ToArray()));
+			Assert.True(server.StartListen());
+			TcpClient client = new TcpClient("127.0.0.1", port);
+			client.NoDelay = true;
+			byte[] packet = { 0x41, 3, 7, 8, 9, 0, 0, 0, 0, 0 };		// a whole message of type 1: 7 8 9
+			client.Client.Send(packet, 0, 4, SocketFlags.None);
+			Thread.Sleep(200);
+			client.Client.Send(packet, 4, 6, SocketFlags.None);
+			Assert.Equal(new[] { 7, 8, 9 }, Take(atServer));
+
+			client.Client.Shutdown(SocketShutdown.Send);		// the client is done: the server closes its side too
+			client.Client.ReceiveTimeout = 5000;
+			Assert.Equal(0, client.Client.Receive(new byte[10]));
+			Assert.Empty(Take(atServer));		// the last client has gone
+			client.Close();
+		}
+
+		// A client in the middle of a message holds the others' messages back, here longer than the server's
+		// 10 s wait, until it finishes or drops; then each message that waited arrives whole.
+		[Fact]
+		public void SocketServerKeepsTheMessagesOfClientsThatSendAtOnceWhole()
+		{
+			int port = FreePort();
+			BlockingCollection<int[]> atServer = new BlockingCollection<int[]>();
+			SocketServer server = new SocketServer(port, (data, count, type, device, instance) =>
+				atServer.Add(data == null ? new int[0] : data.Take(count).Select(x => (int)x).ToArray()));
+			Assert.True(server.StartListen());
+			TcpClient a = new TcpClient("127.0.0.1", port);
+			a.Client.Send(new byte[] { 1, 8, 1, 2, 3, 4, 5, 6, 7, 8 });		// the first packet of a longer message
+			Thread.Sleep(200);
+			ClientSocket b = new ClientSocket(port, (data, count, type) => { });
+			ClientSocket c = new ClientSocket(port, (data, count, type) => { });
+			Assert.True(b.Connect() && c.Connect());
+			b.SendData(Bytes(40, 100), 40, (int)DataType.Normal);
+			c.SendData(Bytes(40, 200), 40, (int)DataType.Normal);
+			Thread.Sleep(11000);
+			a.Close();		// its process ended in the middle of the message
+
+			int[][] got = { Take(atServer), Take(atServer) };
+			Assert.Equal(new[] { Enumerable.Range(100, 40), Enumerable.Range(200, 40) }, got.OrderBy(m => m[0]));
+			b.Disconnect();
+			c.Disconnect();
 		}
 	}
 }

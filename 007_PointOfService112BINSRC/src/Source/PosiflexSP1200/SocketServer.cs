@@ -18,6 +18,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             public int Instance;
             public int DeviceType;
             public byte[] dataBuffer = new byte[10];
+            public int Received;//bytes of the packet in dataBuffer so far
         }
 
         //private member variables
@@ -32,8 +33,8 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         private ArrayList m_workerSockets;
         private FireData pfnFireDataEvent;
         //Data used for receiving PosKeyboard Data
-        private ManualResetEvent m_WaitForOtherWriteOperations = new ManualResetEvent(true);
-        private int m_CurrentClientInstance;
+        private AutoResetEvent m_WaitForOtherWriteOperations = new AutoResetEvent(true);
+        private SocketPacket m_CurrentClient;
         private int m_BytesCopyied = 0;
         #endregion
 
@@ -78,6 +79,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             }
             catch (SocketException)
             {
+                m_mainSocket.Close();
                 return false;
             }
         }
@@ -95,18 +97,23 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
                 SocketPacket socketPacket = new SocketPacket();
                 socketPacket.m_currentSocket = currentSocket;
-                socketPacket.Instance = m_clientCount;
-                socketPacket.DeviceType = 0;//Undefined at first
-                m_workerSockets.Add(socketPacket);
+                lock (m_workerSockets)
+                {
+                    socketPacket.Instance = m_clientCount;
+                    socketPacket.DeviceType = 0;//Undefined at first
+                    m_workerSockets.Add(socketPacket);
+                    m_clientCount++;
+                    m_TotalClientCount++;
+                }
 
-                WaitForData((SocketPacket)m_workerSockets[m_clientCount]);
-                m_clientCount++;
-                m_TotalClientCount++;
+                WaitForData(socketPacket);
                 m_mainSocket.BeginAccept(new AsyncCallback(OnClientConnect), null);
             }
             catch (Exception se)
             {
                 Debug.WriteLine(se.Message);
+                if (!(se is ObjectDisposedException))
+                    m_mainSocket.BeginAccept(new AsyncCallback(OnClientConnect), null);
             }
         }
         #endregion
@@ -124,7 +131,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 {
                     pfnWorkerCallBack = new AsyncCallback(OnDataReceived);
                 }
-                theSocPkt.m_currentSocket.BeginReceive(theSocPkt.dataBuffer, 0, theSocPkt.dataBuffer.Length, SocketFlags.None, pfnWorkerCallBack, theSocPkt);
+                theSocPkt.m_currentSocket.BeginReceive(theSocPkt.dataBuffer, theSocPkt.Received, theSocPkt.dataBuffer.Length - theSocPkt.Received, SocketFlags.None, pfnWorkerCallBack, theSocPkt);
             }
             catch (Exception se)
             {
@@ -143,25 +150,37 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             try
             {
                 bool lResult;
-                if (m_CurrentClientInstance == theSockId.Instance) lResult = true; 
-                else lResult =m_WaitForOtherWriteOperations.WaitOne(10000, true);
+                if (m_CurrentClient == theSockId) lResult = true; 
+                else while (!(lResult = m_WaitForOtherWriteOperations.WaitOne(10000, true)))
+                    Debug.WriteLine("Busy");//another client is in the middle of a message: this packet waits on
                 if (lResult)
                 {
-                    m_CurrentClientInstance = theSockId.Instance;
+                    m_CurrentClient = theSockId;
                     m_WaitForOtherWriteOperations.Reset();
                     int iRx = 0;
                     iRx = theSockId.m_currentSocket.EndReceive(asyn);
                     if (iRx <= 0)
                     {
+                        m_BytesCopyied = 0;
+                        m_CurrentClient = null;
                         m_WaitForOtherWriteOperations.Set();
-                        RemoveSocket(theSockId.Instance);
+                        RemoveSocket(theSockId);
+                        theSockId.m_currentSocket.Close();
                         return;
                     }
+                    theSockId.Received += iRx;
+                    if (theSockId.Received < theSockId.dataBuffer.Length)
+                    {//the rest of the packet is still to come
+                        WaitForData(theSockId);
+                        return;
+                    }
+                    theSockId.Received = 0;
                     //Get the data in a temporary buffer first, until EOF of data is received 
                     int dataLength = theSockId.dataBuffer[1];
                     if (dataLength > theSockId.dataBuffer.Length - 2 || m_BytesCopyied + dataLength > m_ReceivedData.Length)
                     {
                         m_BytesCopyied = 0;
+                        m_CurrentClient = null;
                         m_WaitForOtherWriteOperations.Set();
                         WaitForData(theSockId);
                         return;
@@ -184,30 +203,43 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                         }
 
                         m_BytesCopyied = 0;
+                        m_CurrentClient = null;
                         m_WaitForOtherWriteOperations.Set();
                     }
 
                     if ((theSockId.dataBuffer[0] & 0x20) == 0x20)
                     {
-                        m_WaitForOtherWriteOperations.Set();
-                        RemoveSocket(theSockId.Instance);
+                        if (m_CurrentClient == theSockId)
+                        {//left in the middle of a message
+                            m_BytesCopyied = 0;
+                            m_CurrentClient = null;
+                            m_WaitForOtherWriteOperations.Set();
+                        }
+                        RemoveSocket(theSockId);
                         theSockId.m_currentSocket.Shutdown(SocketShutdown.Both);
+                        theSockId.m_currentSocket.Close();
                     }
                     else WaitForData(theSockId);
                 }
-                else throw new Exception("Busy");
             }
-            catch (SocketException se)
+            catch (SocketException)
             {
-                m_WaitForOtherWriteOperations.Set();
-                if (se.ErrorCode == 10054)
+                if (m_CurrentClient == theSockId)
                 {
-                    RemoveSocket(theSockId.Instance);
+                    m_BytesCopyied = 0;
+                    m_CurrentClient = null;
+                    m_WaitForOtherWriteOperations.Set();
                 }
+                RemoveSocket(theSockId);
+                theSockId.m_currentSocket.Close();
             }
             catch (Exception se)
             {
-                m_WaitForOtherWriteOperations.Set();
+                if (m_CurrentClient == theSockId)
+                {
+                    m_CurrentClient = null;
+                    m_WaitForOtherWriteOperations.Set();
+                }
                 Debug.WriteLine(se.Message);
             }
 
@@ -216,15 +248,20 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         /// <summary>
         /// handles the clients that are disconnected on in OnDataReceived event
         /// </summary>
-        /// <param name="index"></param>
-        private void RemoveSocket(int index)
+        /// <param name="theSocPkt"></param>
+        private void RemoveSocket(SocketPacket theSocPkt)
         {
-
-            //Adjust the instance on next sockets
-            for (int i = index + 1; i < m_workerSockets.Count; i++)
-                ((SocketPacket)m_workerSockets[i]).Instance--;
-            m_workerSockets.RemoveAt(index);
-            m_clientCount--;
+            lock (m_workerSockets)
+            {
+                int index = m_workerSockets.IndexOf(theSocPkt);
+                if (index < 0)
+                    return;//already removed
+                //Adjust the instance on next sockets
+                for (int i = index + 1; i < m_workerSockets.Count; i++)
+                    ((SocketPacket)m_workerSockets[i]).Instance--;
+                m_workerSockets.RemoveAt(index);
+                m_clientCount--;
+            }
 
             if (m_clientCount == 0)
                 pfnFireDataEvent(null, 0, 0, 0, -1);
@@ -248,20 +285,23 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             try
             {
                 sent = false;
-                for (int i = 0; i < m_clientCount; i++)
+                lock (m_workerSockets)
                 {
-                    theSocPkt = ((SocketPacket)m_workerSockets[i]);
-                    if (theSocPkt.DeviceType == 4)//posdevice.DEVICE_JPOS_DEVICE_TYPE Constant from OPOS library
+                    for (int i = 0; i < m_clientCount; i++)
                     {
-                        if (!sent)
+                        theSocPkt = ((SocketPacket)m_workerSockets[i]);
+                        if (theSocPkt.DeviceType == 4)//posdevice.DEVICE_JPOS_DEVICE_TYPE Constant from OPOS library
+                        {
+                            if (!sent)
+                            {
+                                SendData(data, count, hedder, i);
+                                sent = true;
+                            }
+                        }
+                        else
                         {
                             SendData(data, count, hedder, i);
-                            sent = true;
                         }
-                    }
-                    else
-                    {
-                        SendData(data, count, hedder, i);
                     }
                 }
                 return true;
@@ -281,24 +321,28 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         {
             int[] ids;
             int found = 0;
-            if (m_workerSockets.Count < 1)
-            {//PosKeyboard has not yet connected to SocketServer
-                ids = new int[1];
-                ids[0] = -1;
-                return ids;
-            }else{
-                ids = new int[m_workerSockets.Count];
-                foreach (SocketPacket theSocPkt in m_workerSockets)
-                {
-                    if(theSocPkt.DeviceType == 2)
-                    {//PosKeyboard device has been idenfied
-                        ids[found] = theSocPkt.Instance;
-                        found++;
-                    }
-                }
-                if (found == 0)
+            lock (m_workerSockets)
+            {
+                if (m_workerSockets.Count < 1)
+                {//PosKeyboard has not yet connected to SocketServer
+                    ids = new int[1];
                     ids[0] = -1;
-                return ids;
+                    return ids;
+                }else{
+                    ids = new int[m_workerSockets.Count];
+                    foreach (SocketPacket theSocPkt in m_workerSockets)
+                    {
+                        if(theSocPkt.DeviceType == 2)
+                        {//PosKeyboard device has been idenfied
+                            ids[found] = theSocPkt.Instance;
+                            found++;
+                        }
+                    }
+                    Array.Resize(ref ids, Math.Max(found, 1));
+                    if (found == 0)
+                        ids[0] = -1;
+                    return ids;
+                }
             }
         }
 
@@ -314,6 +358,9 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         {
             try
             {
+                Socket socket;
+                lock (m_workerSockets)
+                    socket = ((SocketPacket)m_workerSockets[client]).m_currentSocket;
                 // Send in packets of 8 bytes
                 int packs = count / 8;
                 int l = count % 8;
@@ -327,7 +374,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     for (int j = 0; j < 8; j++)
                         PacketBytes[j + 2] = data[(i * 8) + j];
 
-                    ((SocketPacket)m_workerSockets[client]).m_currentSocket.Send(PacketBytes);
+                    socket.Send(PacketBytes);
                 }
 
                 PacketBytes[0] = (byte)(hedder | 0x40);
@@ -336,7 +383,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 for (int j = 0; j < l; j++)
                     PacketBytes[j + 2] = data[(packs * 8) + j];
 
-                ((SocketPacket)m_workerSockets[client]).m_currentSocket.Send(PacketBytes);
+                socket.Send(PacketBytes);
 
                 return true;
             }

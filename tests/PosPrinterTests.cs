@@ -197,6 +197,26 @@ namespace Tests
             });
         }
 
+        // Paper near its end when the printer is enabled: the status asked at enable reports it, and only it.
+        [Theory]
+        [InlineData(PP7000)]
+        public void ReportsPaperNearEndFoundAtEnable(string serviceObject)
+        {
+            string status = PortServerFile(serviceObject, ".status");
+            bool[] paper = null;
+            File.WriteAllText(status, "near-end");
+            try
+            {
+                Thread.Sleep(300);      // the port server reads the file every 100 ms
+                Print(serviceObject, p => paper = new[] { p.RecNearEnd, p.RecEmpty });
+            }
+            finally
+            {
+                File.Delete(status);
+            }
+            Assert.Equal(new[] { true, false }, paper);
+        }
+
         [Theory]
         [InlineData(PP5200, "PP5200")]
         [InlineData(PP7000, "PP7000")]

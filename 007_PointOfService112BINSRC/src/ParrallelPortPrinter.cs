@@ -533,11 +533,11 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             if ((state[0] & 8) != 0)		// paper absent		8
                 PrinterStatusReceivedDelegate(AsteriskDevice.EXTENDED_ERROR_RECEIPT_PAPER_EMPTY, false, true);
             else
-                PrinterStatusReceivedDelegate(AsteriskDevice.EXTENDED_ORMAL, false, true);
+                PrinterStatusReceivedDelegate(AsteriskDevice.EXTENDED_ORMAL, false, false);
             if ((state[1] & 4) != 0)		// cover open
                 PrinterStatusReceivedDelegate(AsteriskDevice.BASE_ERROR + AsteriskDevice.ERROR_CLOSE_COVER, false, true);
             else
-                PrinterStatusReceivedDelegate(AsteriskDevice.ERROR_CLOSE_COVER, false, true);
+                PrinterStatusReceivedDelegate(AsteriskDevice.ERROR_CLOSE_COVER, false, false);
             if ((state[2] & 237) != 0) // 1110 1101
                 PrinterStatusReceivedDelegate(AsteriskDevice.EXTENDED_ERROR_RECEIPT_PAPER_EMPTY, false, true);
 

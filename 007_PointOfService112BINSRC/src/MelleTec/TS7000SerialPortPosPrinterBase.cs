@@ -501,12 +501,12 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             if ((state[0] & 0x08) != 0)
                 PrinterStatusReceivedDelegate(StatusOffOffline, false, true);
             else
-                PrinterStatusReceivedDelegate(StatusOnline, false, true);
+                PrinterStatusReceivedDelegate(StatusOnline, false, false);
 
             if ((state[1] & 0x04) != 0)
                 PrinterStatusReceivedDelegate(StatusCoverOpen, false, true);
             else
-                PrinterStatusReceivedDelegate(StatusCoverOK, false, true);
+                PrinterStatusReceivedDelegate(StatusCoverOK, false, false);
 
             if ((state[2] & 0xED) != 0)
                 PrinterStatusReceivedDelegate(StatusOffOffline, false, true);
@@ -514,12 +514,12 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             if ((state[3] & 0x0C) != 0)
                 PrinterStatusReceivedDelegate(StatusReceiptNearEmpty, false, true);
             else
-                PrinterStatusReceivedDelegate(StatusReceiptPaperOK, false, true);
+                PrinterStatusReceivedDelegate(StatusReceiptPaperOK, false, false);
 
             if ((state[3] & 0x60) != 0)
                 PrinterStatusReceivedDelegate(StatusReceiptEmpty, false, true);
-            else
-                PrinterStatusReceivedDelegate(StatusReceiptPaperOK, false, true);
+            else if ((state[3] & 0x0C) == 0)
+                PrinterStatusReceivedDelegate(StatusReceiptPaperOK, false, false);
 
             _InitialStatusGotPP7000.Set();
 

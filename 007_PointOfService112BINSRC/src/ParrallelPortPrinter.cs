@@ -550,11 +550,11 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             if ((state[3] & 0x0C) != 0)
                 PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_COVER_OPEN, false, true);
             else
-                PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_COVER_OK, false, true);
+                PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_COVER_OK, false, false);
             if ((state[3] & 0x60) != 0)
                 PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_REC_PAPEROK, false, true);
             else if ((state[3] & 0x0C) == 0)
-                PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_COVER_OK, false, true);
+                PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_COVER_OK, false, false);
             // event is to be fired
             _InitialStatusGot.Set();
         }

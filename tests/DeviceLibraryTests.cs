@@ -236,6 +236,39 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ClientSocketLosesNothingItSentBeforeItLeaves()
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int received = 0;
+			Thread server = new Thread(() =>
+			{
+				using (Socket socket = listener.AcceptSocket())
+				{
+					socket.Send(new byte[] { 0x47, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0x47, 1, 0, 0, 0, 0, 0, 0, 0, 0 });	// two answers
+					Thread.Sleep(1000);		// busy: what the client sends meanwhile waits
+					byte[] buffer = new byte[65536];
+					try
+					{
+						for (int n; (n = socket.Receive(buffer)) > 0; )
+							received += n;
+					}
+					catch (SocketException) { }
+				}
+			});
+			server.Start();
+			int answers = 0;
+			ClientSocket client = new ClientSocket(((IPEndPoint)listener.LocalEndpoint).Port, (data, count, type) => Thread.Sleep(answers++ == 0 ? 1500 : 0));	// slow over the first answer
+			Assert.True(client.Connect());
+			for (int i = 0; i < 20000; i++)
+				client.SendData(Bytes(8, 0), 8, (int)DataType.Normal);
+			client.Disconnect();	// the second answer still unread
+			server.Join();
+			listener.Stop();
+			Assert.Equal((20000 * 2 + 1) * 10, received);
+		}
+
+		[Fact]
 		public void SocketServerTakesAPacketThatComesInPiecesAndClosesTheConnectionOfAClientThatLeaves()
 		{
 			int port = FreePort();

@@ -74,12 +74,24 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		}
 
 		/// <summary>
-		/// Tells the server that this client leaves (an empty last DeviceDisconnect packet) and closes.
+		/// Tells the server that this client leaves (an empty last DeviceDisconnect packet) and closes once the
+		/// server has closed its end: closing with the server's answers still unread resets the connection, and
+		/// what the server has not read yet is lost.
 		/// </summary>
 		public void Disconnect()
 		{
 			m_Disconnecting = true;
 			SendPacket((byte)(0x60 | (int)DataType.DeviceDisconnect), null, 0, 0);
+			try
+			{
+				m_Socket.Shutdown(SocketShutdown.Send);
+				if (m_ReceiveThread != Thread.CurrentThread)
+					m_ReceiveThread.Join(5000);
+			}
+			catch (Exception e)
+			{
+				Debug.WriteLine("ClientSocket: " + e.Message);
+			}
 			Dispose();
 		}
 

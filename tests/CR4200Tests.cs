@@ -144,7 +144,7 @@ namespace Tests
                 Thread reading = new Thread(() => second.RetrieveStatistics());
                 reading.Start();
                 Thread.Sleep(1000);
-                Assert.Throws<PosControlException>(() => first.OpenDrawer());
+                Assert.Equal(ErrorCode.Busy, Assert.Throws<PosControlException>(() => first.OpenDrawer()).ErrorCode);
                 reading.Join();
                 lock (updates)
                     updates.Clear();

@@ -1653,7 +1653,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     Debug.WriteLine("Set the Drawer Resume Event" + System.DateTime.Now);
                     MutexHold = false;
                 }
-                throw new PosControlException(e.Message, ErrorCode.Illegal);
+                throw new PosControlException(e.Message, e is PosControlException ? ((PosControlException)e).ErrorCode : ErrorCode.Illegal);
             }
             finally
             {

@@ -210,7 +210,7 @@ namespace ArabicPrint
             UnicodeTable ut = new UnicodeTable();
             str = removeTashkeel(str);
             str = handleTwoSubsequentNewLines(str);
-            str = handlePanuo(str);
+            str = handleWordEndTails(str);
             str = handleLamAlef(str);
             str = handleWrap(str);
             return ut.convertTo864(str);
@@ -260,7 +260,7 @@ namespace ArabicPrint
             return sb.ToString();
         }
 
-        private static String handlePanuo(String str)
+        private static String handleWordEndTails(String str)
         {
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < str.Length; )
@@ -297,7 +297,7 @@ namespace ArabicPrint
         {
             int ROW_MAX = 40;
             int row_cnt = 0;
-            int row_cnt_2 = 0;
+            int wrap_cnt = 0;
 
             char[] bounder = { (char)0x20, (char)0x2C, (char)0x2E };
             int last_bound = 0;
@@ -330,19 +330,19 @@ namespace ArabicPrint
                     if((i-last_bound) >= ROW_MAX)
                     {
                         sb.Append('\n');
-                        row_cnt_2++;
+                        wrap_cnt++;
                         row_cnt = 0;
                     }
                     else
                     {
-                        if(last_bound + row_cnt_2 < sb.Length)
+                        if(last_bound + wrap_cnt < sb.Length)
                         {
-                            sb.Insert(last_bound + row_cnt_2, '\n');
+                            sb.Insert(last_bound + wrap_cnt, '\n');
                         }
                         else
                             sb.Append('\n');
 
-                        row_cnt_2++;
+                        wrap_cnt++;
                         row_cnt = (i - last_bound);
                     }
                 }

@@ -29,8 +29,7 @@ namespace ArabicPrint
             }
             String[] strs = str.Split(newLine);
 
-            foreach( String mystr in strs) {
-                String myString = mystr.ToString();
+            foreach( String myString in strs) {
 
                 StringBuilder reverseSubString = new StringBuilder();
                 bool reverse=true;

@@ -6,7 +6,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
     [HardwareId("LPTENUM\\PosiflexPP5200E106")]
     public class PosiflexPrinterDrivenCashDrawer5200Series : Microsoft.PointOfService.BaseServiceObjects.CashDrawerBase
     {
-        private ParrallelPortCashDrawer m_Darwer;
+        private ParrallelPortCashDrawer m_Drawer;
         private bool _StatisticUnifiedPOSVersion = false;
         private bool _StatisticManufacturerName = false;
         private bool _StatisticModelName = false;
@@ -18,7 +18,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
         public PosiflexPrinterDrivenCashDrawer5200Series()
         {
-            m_Darwer = new ParrallelPortCashDrawer(new ParrallelPortCashDrawer.DrawerStatusChanged(OnCashDrawerStatusChanged));
+            m_Drawer = new ParrallelPortCashDrawer(new ParrallelPortCashDrawer.DrawerStatusChanged(OnCashDrawerStatusChanged));
             this.Properties.DeviceDescription = "Posiflex Printer-Driven Cash Drawer Series";
             this.Properties.CapStatus = true;
             this.Properties.CapStatusMultiDrawerDetect= false;
@@ -34,17 +34,17 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             System.Threading.Thread.Sleep(100);            
             if (!_StatisticUnifiedPOSVersion)
             {
-                this.SetStatisticValue("UnifiedPOSVersion", m_Darwer.GetHardwareInfo("UnifiedPOSVersion"));
+                this.SetStatisticValue("UnifiedPOSVersion", m_Drawer.GetHardwareInfo("UnifiedPOSVersion"));
                 _StatisticUnifiedPOSVersion = true;
             }
             if (!_StatisticManufacturerName)
             {                
-                this.SetStatisticValue("ManufacturerName", m_Darwer.GetHardwareInfo("ManufacturerName"));
+                this.SetStatisticValue("ManufacturerName", m_Drawer.GetHardwareInfo("ManufacturerName"));
                 _StatisticManufacturerName = true;
             }
             if (!_StatisticModelName)
             {
-                this.SetStatisticValue("ModelName", m_Darwer.GetHardwareInfo("ModelName"));
+                this.SetStatisticValue("ModelName", m_Drawer.GetHardwareInfo("ModelName"));
                 _StatisticModelName = true;
             }
             this.SetStatisticValue("SerialNumber", _SerialNumber);
@@ -52,19 +52,19 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             this.SetStatisticValue("MechanicalRevision", _MechanicalRevision);
             if (!_StatisticFirmwareRevision)
             {
-                this.SetStatisticValue("FirmwareRevision", m_Darwer.GetHardwareInfo("FirmwareRevision"));
+                this.SetStatisticValue("FirmwareRevision", m_Drawer.GetHardwareInfo("FirmwareRevision"));
                 _StatisticFirmwareRevision = true;
             }
-            this.SetStatisticValue("HoursPoweredCount", m_Darwer.GetHardwareInfo("HoursPoweredCount"));
-            this.SetStatisticValue("CommunicationErrorCount", m_Darwer.GetHardwareInfo("CommunicationErrorCount"));
+            this.SetStatisticValue("HoursPoweredCount", m_Drawer.GetHardwareInfo("HoursPoweredCount"));
+            this.SetStatisticValue("CommunicationErrorCount", m_Drawer.GetHardwareInfo("CommunicationErrorCount"));
         }
         
         public override void Open()
         {
             base.Open();
-            m_Darwer.StartServer(this.DevicePath);
+            m_Drawer.StartServer(this.DevicePath);
             System.Threading.Thread.Sleep(300);
-            m_Darwer.Init(this.DevicePath);
+            m_Drawer.Init(this.DevicePath);
         }
 
         public override bool DeviceEnabled
@@ -91,18 +91,18 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 this.DeviceEnabled = false;
             try
             {
-                m_Darwer.UnInitCashDrawer();
+                m_Drawer.UnInitCashDrawer();
             }
             finally
             {
                 base.Close();
-                m_Darwer.Dispose();
+                m_Drawer.Dispose();
             }
         }
 
         protected override void OpenDrawerImpl()
         {
-            m_Darwer.OpenDrawer();
+            m_Drawer.OpenDrawer();
             for (int i = 0; i < 20; i++)
             {
                 if (this.Properties.DrawerOpened)
@@ -177,7 +177,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         {
             this.VerifyState(false, true);
             base.ResetStatistics();
-            m_Darwer.ResetStat();
+            m_Drawer.ResetStat();
         }
 
         public override void ResetStatistic(string statistic)
@@ -186,7 +186,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             base.ResetStatistic(statistic);
             if (!(statistic == "DrawerGoodOpenCount" || statistic == "DrawerFailedOpenCount"))
             {
-                m_Darwer.ResetStat(statistic);
+                m_Drawer.ResetStat(statistic);
             }
 
         }
@@ -197,7 +197,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             base.ResetStatistics(statistics);
             if (statistics == StatisticCategories.All || statistics == StatisticCategories.Upos)
             {
-                m_Darwer.ResetStat();
+                m_Drawer.ResetStat();
             }
         }
 
@@ -209,7 +209,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             {
                 if (!(statistics[i] == "DrawerGoodOpenCount" || statistics[i] == "DrawerFailedOpenCount"))
                 {
-                    m_Darwer.ResetStat(statistics[i]);
+                    m_Drawer.ResetStat(statistics[i]);
                 }
             }
         }
@@ -225,7 +225,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 {
                     if (!(name == "DrawerGoodOpenCount" || name == "DrawerFailedOpenCount"))
                     {
-                        m_Darwer.UpdateStat(name, value);
+                        m_Drawer.UpdateStat(name, value);
                     }
                 }
                 catch (Exception e)
@@ -265,12 +265,12 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     if (statistics[0].Name == "" && statistics.Length == 1)
                     {
                         System.Diagnostics.Debug.WriteLine("statistics: Name ");
-                        m_Darwer.UpdateStat(statistics[0].Value);
+                        m_Drawer.UpdateStat(statistics[0].Value);
                     }
                     else
                     {
                         System.Diagnostics.Debug.WriteLine("statistics: Name & Value");
-                        m_Darwer.UpdateStat(statistics[i].Name, statistics[i].Value);
+                        m_Drawer.UpdateStat(statistics[i].Name, statistics[i].Value);
                     }
                 }
             }
@@ -298,7 +298,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 {
                     if (statistics == StatisticCategories.All || statistics == StatisticCategories.Upos)
                     {
-                        m_Darwer.UpdateStat(value);
+                        m_Drawer.UpdateStat(value);
                     }
                 }
                 catch (Exception e)

@@ -9,7 +9,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
     [HardwareId("USB\\Vid_0d3a&Pid_0368")]
     public class PosiflexPrinterDrivenCashDrawerPP7000Series : Microsoft.PointOfService.BaseServiceObjects.CashDrawerBase
     {
-        private SerialPortPP7000CashDrawerBase m_Darwer;
+        private SerialPortPP7000CashDrawerBase m_Drawer;
         private bool _StatisticUnifiedPOSVersion = false;
         private bool _StatisticManufacturerName = false;
         private bool _StatisticModelName = false;
@@ -21,7 +21,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
         public PosiflexPrinterDrivenCashDrawerPP7000Series()
         {
-            m_Darwer = new SerialPortPP7000CashDrawerBase(new SerialPortPP7000CashDrawerBase.DrawerStatusChanged(OnCashDrawerStatusChanged));
+            m_Drawer = new SerialPortPP7000CashDrawerBase(new SerialPortPP7000CashDrawerBase.DrawerStatusChanged(OnCashDrawerStatusChanged));
             this.Properties.DeviceDescription = "Posiflex Printer-Driven Cash Drawer Series";
             this.Properties.CapStatus = true;
             this.Properties.CapStatusMultiDrawerDetect = false;
@@ -37,47 +37,47 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             System.Threading.Thread.Sleep(100);
             if (!_StatisticUnifiedPOSVersion)
             {
-                this.SetStatisticValue("UnifiedPOSVersion", m_Darwer.GetHardwareInfo("UnifiedPOSVersion"));
+                this.SetStatisticValue("UnifiedPOSVersion", m_Drawer.GetHardwareInfo("UnifiedPOSVersion"));
                 _StatisticUnifiedPOSVersion = true;
             }
             if (!_StatisticManufacturerName)
             {
-                this.SetStatisticValue("ManufacturerName", m_Darwer.GetHardwareInfo("ManufacturerName"));
+                this.SetStatisticValue("ManufacturerName", m_Drawer.GetHardwareInfo("ManufacturerName"));
                 _StatisticManufacturerName = true;
             }
             if (!_StatisticModelName)
             {
-                this.SetStatisticValue("ModelName", m_Darwer.GetHardwareInfo("ModelName"));
+                this.SetStatisticValue("ModelName", m_Drawer.GetHardwareInfo("ModelName"));
                 _StatisticModelName = true;
             }
             if (!_StatisticSerialNumber)
             {
-                this.SetStatisticValue("SerialNumber", m_Darwer.GetHardwareInfo("SerialNumber"));
+                this.SetStatisticValue("SerialNumber", m_Drawer.GetHardwareInfo("SerialNumber"));
                 _StatisticSerialNumber = true;
             }
             if (!_StatisticManufactureDate)
             {
-                this.SetStatisticValue("ManufactureDate", m_Darwer.GetHardwareInfo("ManufactureDate"));
+                this.SetStatisticValue("ManufactureDate", m_Drawer.GetHardwareInfo("ManufactureDate"));
                 _StatisticManufactureDate = true;
             }
             if (!_StatisticMechanicalRevision)
             {
-                this.SetStatisticValue("MechanicalRevision", m_Darwer.GetHardwareInfo("MechanicalRevision"));
+                this.SetStatisticValue("MechanicalRevision", m_Drawer.GetHardwareInfo("MechanicalRevision"));
                 _StatisticMechanicalRevision = true;
             }
             if (!_StatisticFirmwareRevision)
             {
-                this.SetStatisticValue("FirmwareRevision", m_Darwer.GetHardwareInfo("FirmwareRevision"));
+                this.SetStatisticValue("FirmwareRevision", m_Drawer.GetHardwareInfo("FirmwareRevision"));
                 _StatisticFirmwareRevision = true;
             }
-            this.SetStatisticValue("HoursPoweredCount", m_Darwer.GetHardwareInfo("HoursPoweredCount"));
-            this.SetStatisticValue("CommunicationErrorCount", m_Darwer.GetHardwareInfo("CommunicationErrorCount"));
+            this.SetStatisticValue("HoursPoweredCount", m_Drawer.GetHardwareInfo("HoursPoweredCount"));
+            this.SetStatisticValue("CommunicationErrorCount", m_Drawer.GetHardwareInfo("CommunicationErrorCount"));
         }
 
         public override void Open()
         {
             base.Open();
-            m_Darwer.StartServer(this.DevicePath);
+            m_Drawer.StartServer(this.DevicePath);
             System.Threading.Thread.Sleep(300);
             int baudrate = 19200;
             try
@@ -87,7 +87,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             catch { baudrate = 19200; }
             if (baudrate <= 0)
                 baudrate = 19200;
-            m_Darwer.InitCashDrawer(this.DevicePath, baudrate, "N");
+            m_Drawer.InitCashDrawer(this.DevicePath, baudrate, "N");
         }
 
         public override bool DeviceEnabled
@@ -114,18 +114,18 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 this.DeviceEnabled = false;
             try
             {
-                m_Darwer.UnInitCashDrawer();
+                m_Drawer.UnInitCashDrawer();
             }
             finally
             {
                 base.Close();
-                m_Darwer.Dispose();
+                m_Drawer.Dispose();
             }
         }
 
         protected override void OpenDrawerImpl()
         {
-            m_Darwer.OpenDrawer();
+            m_Drawer.OpenDrawer();
             for (int i = 0; i < 20; i++)
             {
                 if (this.Properties.DrawerOpened)
@@ -201,7 +201,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         {
             this.VerifyState(false, true);
             base.ResetStatistics();
-            m_Darwer.ResetStat();
+            m_Drawer.ResetStat();
         }
 
         public override void ResetStatistic(string statistic)
@@ -210,7 +210,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             base.ResetStatistic(statistic);
             if (!(statistic == "DrawerGoodOpenCount" || statistic == "DrawerFailedOpenCount"))
             {
-                m_Darwer.ResetStat(statistic);
+                m_Drawer.ResetStat(statistic);
             }
 
         }
@@ -221,7 +221,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             base.ResetStatistics(statistics);
             if (statistics == StatisticCategories.All || statistics == StatisticCategories.Upos)
             {
-                m_Darwer.ResetStat();
+                m_Drawer.ResetStat();
             }
         }
 
@@ -233,7 +233,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             {
                 if (!(statistics[i] == "DrawerGoodOpenCount" || statistics[i] == "DrawerFailedOpenCount"))
                 {
-                    m_Darwer.ResetStat(statistics[i]);
+                    m_Drawer.ResetStat(statistics[i]);
                 }
             }
         }
@@ -249,7 +249,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 {
                     if (!(name == "DrawerGoodOpenCount" || name == "DrawerFailedOpenCount"))
                     {
-                        m_Darwer.UpdateStat(name, value);
+                        m_Drawer.UpdateStat(name, value);
                     }
                 }
                 catch (Exception e)
@@ -289,12 +289,12 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     if (statistics[0].Name == "" && statistics.Length == 1)
                     {
                         System.Diagnostics.Debug.WriteLine("statistics: Name ");
-                        m_Darwer.UpdateStat(statistics[0].Value);
+                        m_Drawer.UpdateStat(statistics[0].Value);
                     }
                     else
                     {
                         System.Diagnostics.Debug.WriteLine("statistics: Name & Value");
-                        m_Darwer.UpdateStat(statistics[i].Name, statistics[i].Value);
+                        m_Drawer.UpdateStat(statistics[i].Name, statistics[i].Value);
                     }
                 }
             }
@@ -322,7 +322,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 {
                     if (statistics == StatisticCategories.All || statistics == StatisticCategories.Upos)
                     {
-                        m_Darwer.UpdateStat(value);
+                        m_Drawer.UpdateStat(value);
                     }
                 }
                 catch (Exception e)

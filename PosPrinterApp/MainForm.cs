@@ -1531,7 +1531,7 @@ namespace PosPrinterApp
 						alignment = int.Parse(comAlignment.Text);
 					
 					int bitMapNumber = int.Parse(txtData.Text);
-					selectedPosPrinter.SetBitmap(int.Parse(txtData.Text), currentStation, fileDia.FileName, int.Parse(txtWidth.Text), alignment);
+					selectedPosPrinter.SetBitmap(bitMapNumber, currentStation, fileDia.FileName, int.Parse(txtWidth.Text), alignment);
 				}
 			}catch(Exception ex){
 				MessageBox.Show(ex.Message, "Caldanex-Exception");

@@ -97,7 +97,7 @@ namespace WeposCtrlMgr
 		private System.Windows.Forms.ComboBox CharacterSetCmb;
 		private System.Windows.Forms.Label label6;
 		private System.Reflection.Assembly imageAssembly = null;
-		private System.Drawing.Image image1, image2, image3, image4, image5, image6, image7, image8, image9, image10;
+		private System.Drawing.Image imagePD302, imagePD2601, imagePD2300UUSC, imageSD300, imagePP7000, imageCR4200, imageCR3100, imagePP5200, imageKB6600, imageSP1200;
 		
 		private System.ComponentModel.IContainer components;
 
@@ -1813,16 +1813,16 @@ namespace WeposCtrlMgr
 					{
 						imageAssembly = System.Reflection.Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"ImageResx.dll"));
 						myManager = new System.Resources.ResourceManager("ImageResx.ImageResx",imageAssembly);
-						image1 = ((System.Drawing.Image)(myManager.GetObject("PD302")));
-						image2 = ((System.Drawing.Image)(myManager.GetObject("PD2601")));
-						image3 = ((System.Drawing.Image)(myManager.GetObject("pd2300UUSC")));
-						image4 = ((System.Drawing.Image)(myManager.GetObject("SD300")));
-						image5 = ((System.Drawing.Image)(myManager.GetObject("PP7000")));
-						image6 = ((System.Drawing.Image)(myManager.GetObject("CR4200")));
-						image7 = ((System.Drawing.Image)(myManager.GetObject("CR3100")));
-						image8 = ((System.Drawing.Image)(myManager.GetObject("PP5200")));
-						image9 = ((System.Drawing.Image)(myManager.GetObject("KB6600")));
-						image10 = ((System.Drawing.Image)(myManager.GetObject("SP1200")));
+						imagePD302 = ((System.Drawing.Image)(myManager.GetObject("PD302")));
+						imagePD2601 = ((System.Drawing.Image)(myManager.GetObject("PD2601")));
+						imagePD2300UUSC = ((System.Drawing.Image)(myManager.GetObject("pd2300UUSC")));
+						imageSD300 = ((System.Drawing.Image)(myManager.GetObject("SD300")));
+						imagePP7000 = ((System.Drawing.Image)(myManager.GetObject("PP7000")));
+						imageCR4200 = ((System.Drawing.Image)(myManager.GetObject("CR4200")));
+						imageCR3100 = ((System.Drawing.Image)(myManager.GetObject("CR3100")));
+						imagePP5200 = ((System.Drawing.Image)(myManager.GetObject("PP5200")));
+						imageKB6600 = ((System.Drawing.Image)(myManager.GetObject("KB6600")));
+						imageSP1200 = ((System.Drawing.Image)(myManager.GetObject("SP1200")));
 					}
 			}
 			catch (Exception)
@@ -1833,34 +1833,34 @@ namespace WeposCtrlMgr
 					switch(SoNameCmb.SelectedItem.ToString().Replace("Posiflex","Caldanex").Replace("Printer Driven","Printer-Driven"))
 					{
 						case "PD302" :
-							pictureBox.Image = image1;
+							pictureBox.Image = imagePD302;
 							break;
 						case "PD2601" :							
-							pictureBox.Image =image2;
+							pictureBox.Image =imagePD2601;
 							break;
 						case "Caldanex USB Pole Display Series" :
-							pictureBox.Image =image3;
+							pictureBox.Image =imagePD2300UUSC;
 							break;
 						case "Caldanex USB MSR Series":
-							pictureBox.Image =image4;
+							pictureBox.Image =imageSD300;
 							break;
 						case "Caldanex PP7000 USB POS Printer" :
-							pictureBox.Image =image5;
+							pictureBox.Image =imagePP7000;
 							break;
 						case "Caldanex USB Cash Drawer Series":
-							pictureBox.Image =image6;
+							pictureBox.Image =imageCR4200;
 							break;
 						case "Caldanex Printer-Driven Cash Drawer Series":
-							pictureBox.Image =image7;
+							pictureBox.Image =imageCR3100;
 							break;
 						case"Caldanex PP5200 Parallel POS Printer":
-							pictureBox.Image =image8;
+							pictureBox.Image =imagePP5200;
 							break;
 						case"Caldanex KB6600 USB Pos Keyboard Series":
-							pictureBox.Image =image9;
+							pictureBox.Image =imageKB6600;
 							break;
 						case"Caldanex SP1200 Signature Capture Series":
-							pictureBox.Image =image10;
+							pictureBox.Image =imageSP1200;
 							break;
 					}
 				}

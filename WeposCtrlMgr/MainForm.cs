@@ -1179,7 +1179,7 @@ namespace WeposCtrlMgr
 				ManagementBaseObject inParams = mObj.GetMethodParameters("DeleteProperty");
 				foreach(String str in POSdevice.DeletedProps.Keys)
 				{										
-					inParams["Name"] = (string)str;					
+					inParams["Name"] = str;					
 					mObj.InvokeMethod("DeleteProperty", inParams, null);
 					PropertiesHashTable.Remove(str);
 					objArry = new object[]{};
@@ -1624,8 +1624,6 @@ namespace WeposCtrlMgr
 				ManagementObjectCollection collectionPOS ;
 				ManagementObjectCollection collectionLoc;
 				ManagementObjectCollection collectionProps;
-				String propName;
-				String propValue;
 
 				searcherPOS = new ManagementObjectSearcher("root\\MicrosoftPointOfService", "SELECT * FROM POSDevice "+QueryString);													
 				searcherLoc = new ManagementObjectSearcher("root\\MicrosoftPointOfService", "SELECT Name FROM LogicalDevice "+QueryString);												
@@ -1666,8 +1664,6 @@ namespace WeposCtrlMgr
 				this.PropertiesHashTable.Clear();
 				foreach(ManagementObject Obj in searcherProps.Get())
 				{
-					propName = (string)Obj["Name"];
-					propValue = (string)Obj["Value"];
 					objArry = new object[]{(string)Obj["Name"],(string)Obj["Value"]};
 					this.Invoke(new AddPropertyDelegate(this.AddProperty),objArry);
 				}
@@ -2159,8 +2155,7 @@ namespace WeposCtrlMgr
 				}
 
 				//It is the app's responsibility to display appropriate messages to user beforehand!!!	
-				string temp = device.CheckHealthText;
-				MessageBox.Show(temp, "Health Check Result", MessageBoxButtons.OK, MessageBoxIcon.Information);						
+				MessageBox.Show(device.CheckHealthText, "Health Check Result", MessageBoxButtons.OK, MessageBoxIcon.Information);						
 				device.Release();
 				device.Close();
 				HealthCheckButton.Enabled = true;

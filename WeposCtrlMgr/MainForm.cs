@@ -1987,9 +1987,9 @@ namespace WeposCtrlMgr
 		}
 
 		void PropertyColumnChanging(Object sender,DataColumnChangeEventArgs args)		{
-			string also = args.ProposedValue.ToString();
-			also = args.Row.ItemArray[0].ToString();
-			also = args.Row.ItemArray[1].ToString();	
+			string temp = args.ProposedValue.ToString();
+			temp = args.Row.ItemArray[0].ToString();
+			temp = args.Row.ItemArray[1].ToString();	
 		}
 
 		//Responds to only to value modification and not deletion of props

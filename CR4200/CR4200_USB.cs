@@ -24,7 +24,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
     public class CR4200_USB :
         CashDrawerBase 
     {
-        #region NOHPB#0620
+        #region Variables
         string checkhealthtext;
         bool USBPortOpen;
 

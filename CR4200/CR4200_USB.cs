@@ -226,7 +226,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             TimerInUse.Reset();
             DrawerMonitorThread.Start();
 
-            base.OnDrawerStateChanged += new DrawerStateChangedEventHandler(CashDrawerSimulator_OnDrawerStateChanged);
+            base.OnDrawerStateChanged += new DrawerStateChangedEventHandler(CR4200_USB_OnDrawerStateChanged);
         }
 
         /// <summary>
@@ -279,7 +279,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
                 MutexUsbFree.Close();
 
-                base.OnDrawerStateChanged -= new DrawerStateChangedEventHandler(CashDrawerSimulator_OnDrawerStateChanged);
+                base.OnDrawerStateChanged -= new DrawerStateChangedEventHandler(CR4200_USB_OnDrawerStateChanged);
             }
         }
 
@@ -1672,7 +1672,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             return signal;
         }
 
-        void CashDrawerSimulator_OnDrawerStateChanged(object sender, DrawerStateChangedEventArgs e)
+        void CR4200_USB_OnDrawerStateChanged(object sender, DrawerStateChangedEventArgs e)
         {
             if (e.DrawerOpened)
                 DrawerMonEvent.Set();

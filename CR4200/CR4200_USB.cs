@@ -204,7 +204,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             DevicePath1 = DevicePath1.Substring(24, 1);
             byte result = byte.Parse(DevicePath1);
 
-            if ((byte)result == 8)
+            if (result == 8)
                 result = 0;
 
             newUSBDriver.DrawerId = result;
@@ -923,7 +923,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             catch (Exception e)
             {
                 if (e.Message == "Specified statistic value cannot be written to the device as it is negative.")
-                    throw new PosControlException(e.Message.ToString(), ErrorCode.Illegal);
+                    throw new PosControlException(e.Message, ErrorCode.Illegal);
                 throw new PosControlException("Specified statistic value cannot be written to the device as it is not a valid number. ", ErrorCode.Illegal);
             }
             return retVal;
@@ -954,7 +954,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             catch (Exception e)
             {
                 if (e.Message == "Specified statistic value cannot be written to the device as it is negative.")
-                    throw new PosControlException(e.Message.ToString(), ErrorCode.Illegal);
+                    throw new PosControlException(e.Message, ErrorCode.Illegal);
                 throw new PosControlException("Specified statistic value cannot be written to the device as it is not a valid number. ", ErrorCode.Illegal);
             }
             return retVal;
@@ -1051,7 +1051,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 }
                 base.UpdateStatistic(name, prevVal);
                 if ( e.Message == "Statistic Names given are incorrect " || e.Message == "Statistic Values given are out of range  " )
-                    throw new PosControlException(e.Message.ToString(), ErrorCode.Illegal);
+                    throw new PosControlException(e.Message, ErrorCode.Illegal);
                 throw new PosControlException("Statistic Values given are incorrect ", ErrorCode.Illegal);
             }
             finally
@@ -1148,7 +1148,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     saved[i].Value = prevVal[i];
                 base.UpdateStatistics(saved);
                 if (e.Message == "Statistic Names given are incorrect " || e.Message == "Statistic Values given are out of range  ")
-                    throw new PosControlException(e.Message.ToString(), ErrorCode.Illegal);
+                    throw new PosControlException(e.Message, ErrorCode.Illegal);
                 throw new PosControlException("Statistic Values given are incorrect ", ErrorCode.Illegal);
             }
             finally
@@ -1242,7 +1242,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 base.UpdateStatistic("CommunicationErrorCount", prevVal[3]);
 
                 if (e.Message == "Statistic Names given are incorrect " || e.Message == "Statistic Values given are out of range  " || e.Message == " Manufacturer statistics not present in the device")
-                    throw new PosControlException(e.Message.ToString(), ErrorCode.Illegal);
+                    throw new PosControlException(e.Message, ErrorCode.Illegal);
                 throw new PosControlException("Statistic Values given are incorrect ", ErrorCode.Illegal);
             }
             finally 

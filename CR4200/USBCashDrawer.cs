@@ -34,11 +34,10 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     throw new PosControlException("Specified statistic value cannot be written to the device as it is negative. ",
                                                      ErrorCode.Illegal);
 
-                var buffer = new byte[4] { (byte)((val & 0x000000ff)),
+                return new byte[4] { (byte)((val & 0x000000ff)),
                                          (byte)((val & 0x0000ff00) >> 8),
                                          (byte)((val & 0x00ff0000) >> 16),
                                          (byte)((val & 0xff000000) >> 24) };
-                return buffer;
             }
             catch (PosControlException ex)
             {

@@ -458,11 +458,11 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     else if (RxData[0] == 0x03)
                     {
                         Debug.WriteLine("Cover open");
-                        PrinterStatusReceivedDelegate(AsteriskDevice.BASE_ERROR + AsteriskDevice.ERROR_CLOSE_COVER, false, true);
+                        PrinterStatusReceivedDelegate(AsteriskDevice.BASE_ERROR + AsteriskDevice.PTR_SUE_COVER_OK, false, true);
                     }
                     else if (RxData[0] == 0x02)
                     {
-                        PrinterStatusReceivedDelegate(AsteriskDevice.ERROR_CLOSE_COVER, false, false);
+                        PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_COVER_OK, false, false);
                         Debug.WriteLine("Cover closed");
                     }
                 }
@@ -476,12 +476,12 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             {
                 if ((_NewStatus[0] & 8) != 0)
                 {
-                    PrinterStatusReceivedDelegate(AsteriskDevice.EXTENDED_ERROR_RECEIPT_PAPER_EMPTY, false, true);
+                    PrinterStatusReceivedDelegate(AsteriskDevice.PS_OFF_OFFLINE, false, true);
                     _LastStatus[0] |= 8;
                 }
                 else
                 {
-                    PrinterStatusReceivedDelegate(AsteriskDevice.EXTENDED_ORMAL, false, false);
+                    PrinterStatusReceivedDelegate(AsteriskDevice.PS_ONLINE, false, false);
                     _LastStatus[0] &= 0xF7;
                 }
             }
@@ -490,12 +490,12 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             {
                 if ((_NewStatus[0] & 32) != 0)
                 {
-                    PrinterStatusReceivedDelegate(AsteriskDevice.BASE_ERROR + AsteriskDevice.ERROR_CLOSE_COVER, false, true);
+                    PrinterStatusReceivedDelegate(AsteriskDevice.BASE_ERROR + AsteriskDevice.PTR_SUE_COVER_OK, false, true);
                     _LastStatus[0] |= 0x20;
                 }
                 else
                 {
-                    PrinterStatusReceivedDelegate(AsteriskDevice.ERROR_CLOSE_COVER, false, false);
+                    PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_COVER_OK, false, false);
                     PrinterStatusReceivedDelegate(AsteriskDevice.ERROR_BUSY, false, false);
                     _LastStatus[0] &= 0xdf;
                 }
@@ -503,13 +503,13 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             if ((_NewStatus[1] & 109) != (_LastStatus[1] & 109))
             {
                 if ((_NewStatus[1] & 4) != 0)
-                    PrinterStatusReceivedDelegate(AsteriskDevice.BASE_ERROR + AsteriskDevice.EXTENDED_ERROR_BATTERY_LOW, false, true);
+                    PrinterStatusReceivedDelegate(AsteriskDevice.BASE_ERROR + AsteriskDevice.ERROR_FATAL, false, true);
                 else if ((_NewStatus[1] & 8) != 0)
-                    PrinterStatusReceivedDelegate(AsteriskDevice.BASE_ERROR + AsteriskDevice.EXTENDED_ERROR_BATTERY_OFFLINE, false, true);
+                    PrinterStatusReceivedDelegate(AsteriskDevice.BASE_ERROR + AsteriskDevice.ERROR_NON_FATAL, false, true);
                 else if ((_NewStatus[1] & 32) != 0)
-                    PrinterStatusReceivedDelegate(AsteriskDevice.BASE_ERROR + AsteriskDevice.EXTENDED_ERROR_PAPER_NEAREND, false, true);
+                    PrinterStatusReceivedDelegate(AsteriskDevice.BASE_ERROR + AsteriskDevice.ERROR_RECOVERABLE, false, true);
                 else if ((_NewStatus[1] & 64) != 0)
-                    PrinterStatusReceivedDelegate(AsteriskDevice.BASE_ERROR + AsteriskDevice.EXTENDED_ERROR_PAPER_PRESENT, false, true);
+                    PrinterStatusReceivedDelegate(AsteriskDevice.BASE_ERROR + AsteriskDevice.ERROR_COMMUNICATION, false, true);
                 else if ((_NewStatus[1] & 109) == 0)
                     PrinterStatusReceivedDelegate(-1, false, false);
                 _LastStatus[1] = (byte)((109 & _NewStatus[1]));
@@ -517,17 +517,17 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             if ((_NewStatus[2] & 3) != (_LastStatus[2] & 3))
             {
                 if ((_NewStatus[2] & 3) != 0)
-                    PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_COVER_OPEN, false, true);
+                    PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_REC_NEAREMPTY, false, true);
                 else
-                    PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_COVER_OK, false, false);
+                    PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_REC_PAPEROK, false, false);
                 _LastStatus[2] = (byte)((_LastStatus[2] & 0x0C) | (_NewStatus[2] & 0x03));
             }
             if ((_NewStatus[2] & 12) != (_LastStatus[2] & 12))
             {
                 if ((_NewStatus[2] & 12) != 0)
-                    PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_REC_PAPEROK, false, true);
+                    PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_REC_EMPTY, false, true);
                 else
-                    PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_COVER_OK, false, false);
+                    PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_REC_PAPEROK, false, false);
                 _LastStatus[2] = (byte)((_LastStatus[2] & 0x03) | (_NewStatus[2] & 0x0C));
             }
         }
@@ -537,24 +537,24 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             Debug.WriteLine("SetInitialState called.");
             // if values are zero pump the error event with status initialized
             if ((state[0] & 8) != 0)		// paper absent		8
-                PrinterStatusReceivedDelegate(AsteriskDevice.EXTENDED_ERROR_RECEIPT_PAPER_EMPTY, false, true);
+                PrinterStatusReceivedDelegate(AsteriskDevice.PS_OFF_OFFLINE, false, true);
             else
-                PrinterStatusReceivedDelegate(AsteriskDevice.EXTENDED_ORMAL, false, false);
+                PrinterStatusReceivedDelegate(AsteriskDevice.PS_ONLINE, false, false);
             if ((state[1] & 4) != 0)		// cover open
-                PrinterStatusReceivedDelegate(AsteriskDevice.BASE_ERROR + AsteriskDevice.ERROR_CLOSE_COVER, false, true);
+                PrinterStatusReceivedDelegate(AsteriskDevice.BASE_ERROR + AsteriskDevice.PTR_SUE_COVER_OK, false, true);
             else
-                PrinterStatusReceivedDelegate(AsteriskDevice.ERROR_CLOSE_COVER, false, false);
+                PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_COVER_OK, false, false);
             if ((state[2] & 237) != 0) // 1110 1101
-                PrinterStatusReceivedDelegate(AsteriskDevice.EXTENDED_ERROR_RECEIPT_PAPER_EMPTY, false, true);
+                PrinterStatusReceivedDelegate(AsteriskDevice.PS_OFF_OFFLINE, false, true);
 
             if ((state[3] & 0x0C) != 0)
-                PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_COVER_OPEN, false, true);
+                PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_REC_NEAREMPTY, false, true);
             else
-                PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_COVER_OK, false, false);
+                PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_REC_PAPEROK, false, false);
             if ((state[3] & 0x60) != 0)
-                PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_REC_PAPEROK, false, true);
+                PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_REC_EMPTY, false, true);
             else if ((state[3] & 0x0C) == 0)
-                PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_COVER_OK, false, false);
+                PrinterStatusReceivedDelegate(AsteriskDevice.PTR_SUE_REC_PAPEROK, false, false);
             // event is to be fired
             _InitialStatusGot.Set();
         }

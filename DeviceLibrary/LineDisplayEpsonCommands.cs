@@ -182,7 +182,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[2];
 
-			buff[0] = SET_DISPLAY_COUNTER;
+			buff[0] = 0x1B;
 			buff[1] = (byte)'@';
             WriteDataToDisplay(buff, 2);
 		}
@@ -193,7 +193,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[2];
 
-			buff[0] = SET_USRDEF_CHAR;
+			buff[0] = 0x1F;
 			buff[1] = (byte)'@';
             WriteDataToDisplay(buff, 2);
 		}
@@ -204,7 +204,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[3];
 
-			buff[0] = SET_DISPLAY_COUNTER;
+			buff[0] = 0x1B;
 			buff[1] = (byte)'t';
 			buff[2] = page;
 
@@ -225,7 +225,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[4];
 
-			buff[0] =SET_USRDEF_CHAR;
+			buff[0] =0x1F;
 			buff[1] = (byte)'E';
 			if(n > 0xFF) n = 0xFF;
 			buff[2] = (byte)n;
@@ -238,7 +238,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[1];
 
-			buff[0] = V_SCROLL_MODE;
+			buff[0] = 0x0C;
 			
             WriteDataToDisplay(buff, 1);
 		}
@@ -249,15 +249,15 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[6];
 
-			buff[0] = SET_USRDEF_CHAR;
-			buff[1] = EURO_DOLLER_DISABLE;
-			if(x < 0 || x > CURSER_ON || y < 0 || y>1 )
+			buff[0] = 0x1F;
+			buff[1] = (byte)'$';
+			if(x < 0 || x > 19 || y < 0 || y>1 )
 			{
 				throw new PosControlException("Invalid parameter", ErrorCode.Illegal);
 			}
 			buff[2] = (byte)(x+1);
 			buff[3] = (byte)(y+1);
-			if (ch == 0) ch = CANCEL_USRDEF_CHAR;
+			if (ch == 0) ch = (byte)' ';
 			buff[4] = ch;
 
             WriteDataToDisplay(buff, 5);
@@ -267,14 +267,14 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		//----------------------------------------
         public void MoveCurserAt(byte x, byte y)
 		{
-			if(x < 0 || x > CURSER_ON || y < 0 || y>1 )
+			if(x < 0 || x > 19 || y < 0 || y>1 )
 			{
 				throw new PosControlException("Invalid parameter", ErrorCode.Illegal);
 			}
 			byte[] buff = new byte[5];
 
-			buff[0] = SET_USRDEF_CHAR;
-			buff[1] = EURO_DOLLER_DISABLE;
+			buff[0] = 0x1F;
+			buff[1] = (byte)'$';
 			buff[2] = (byte)(x+1);
 			buff[3] = (byte)(y+1);
 
@@ -288,7 +288,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[3];
 
-			buff[0] = SET_USRDEF_CHAR;
+			buff[0] = 0x1F;
 			buff[1] = (byte)'C';
 			buff[2] = 1;
 
@@ -301,7 +301,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[3];
 
-			buff[0] = SET_USRDEF_CHAR;
+			buff[0] = 0x1F;
 			buff[1] = (byte)'C';
 			buff[2] = 0;
 
@@ -314,7 +314,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[1];
 
-			buff[0] = OVERWRITE_MODE;
+			buff[0] = 0x0B;
 			
             WriteDataToDisplay(buff, 1);
 		}
@@ -347,7 +347,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[1];
 
-			buff[0] = EURO_DOLLER_ENABLE;
+			buff[0] = 0x0A;
 			
             WriteDataToDisplay(buff, 1);
 		}
@@ -358,8 +358,8 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[2];
 
-			buff[0] =  SET_USRDEF_CHAR;
-			buff[1] = EURO_DOLLER_ENABLE;
+			buff[0] =  0x1F;
+			buff[1] = 0x0A;
 			
             WriteDataToDisplay(buff, 2);
 		}
@@ -370,7 +370,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[1];
 
-			buff[0] = H_SCROLL_MODE;
+			buff[0] = 0x0D;
 			
             WriteDataToDisplay(buff, 1);
 		}
@@ -381,8 +381,8 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[2];
 
-			buff[0] = SET_USRDEF_CHAR;
-			buff[1] = H_SCROLL_MODE;
+			buff[0] = 0x1F;
+			buff[1] = 0x0D;
 			
             WriteDataToDisplay(buff, 2);
 		}
@@ -393,7 +393,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[2];
 
-			buff[0] = SET_USRDEF_CHAR;
+			buff[0] = 0x1F;
 			buff[1] = (byte)'B';
 			
             WriteDataToDisplay(buff, 2);
@@ -405,7 +405,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[2];
 
-			buff[0] = SET_USRDEF_CHAR;
+			buff[0] = 0x1F;
 			buff[1] = 0x03;
 			
             WriteDataToDisplay(buff, 2);
@@ -417,7 +417,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[2];
 
-			buff[0] = SET_USRDEF_CHAR;
+			buff[0] = 0x1F;
 			buff[1] = 0x02;
 			
             WriteDataToDisplay(buff, 2);
@@ -429,7 +429,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[2];
 
-			buff[0] = SET_USRDEF_CHAR;
+			buff[0] = 0x1F;
 			buff[1] = 0x01;
 			
             WriteDataToDisplay(buff, 2);
@@ -441,7 +441,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[1];
 
-			buff[0] = MARK_PERIOD;
+			buff[0] = 0x18;
 			
             WriteDataToDisplay(buff, 1);
 		}
@@ -455,10 +455,10 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[8];
 
-			if(location < CANCEL_USRDEF_CHAR) throw new PosControlException("Invalid character location", ErrorCode.Illegal);
+			if(location < 0x20) throw new PosControlException("Invalid character location", ErrorCode.Illegal);
 			if(data.Length < 5) throw new PosControlException("Invalid parameter", ErrorCode.Illegal);
 
-			buff[0] = SET_DISPLAY_COUNTER;
+			buff[0] = 0x1B;
 			buff[1] = (byte)'&';
 			buff[2] = location;
 			for(byte i =0; i < 5; i++)
@@ -476,7 +476,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
 			if(location != 0x00  && location != 0x01) throw new  PosControlException("Invalid character location", ErrorCode.Illegal);
 
-			buff[0] = SET_DISPLAY_COUNTER;
+			buff[0] = 0x1B;
 			buff[1] = (byte)'?';
 			buff[2] = location;
 			
@@ -489,7 +489,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[3];
 
-			buff[0] = SET_DISPLAY_COUNTER;
+			buff[0] = 0x1B;
 			buff[1] = (byte)'%';
 			buff[2] = 0x01;
 			
@@ -502,7 +502,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[3];
 
-			buff[0] = SET_DISPLAY_COUNTER;
+			buff[0] = 0x1B;
 			buff[1] = (byte)'%';
 			buff[2] = 0x00;
 			
@@ -515,9 +515,9 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[3];
 
-			buff[0] = SET_DISPLAY_COUNTER;
+			buff[0] = 0x1B;
 			buff[1] = (byte)'t';
-			buff[2] = CURSER_ON;
+			buff[2] = 0x13;
 			
             WriteDataToDisplay(buff, 3);
 		}
@@ -528,7 +528,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[3];
 
-			buff[0] = SET_DISPLAY_COUNTER;
+			buff[0] = 0x1B;
 			buff[1] = (byte)'t';
 			buff[2] = 0;
 			
@@ -547,7 +547,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[3];
 
-			buff[0] = SET_DISPLAY_COUNTER;
+			buff[0] = 0x1B;
 			buff[1] = (byte)'=';
 			buff[2] = n;			
             WriteDataToDisplay(buff, 3);
@@ -560,8 +560,8 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[2];
 
-			buff[0] = CURSER_OFF;
-			buff[1] = BYTE_ARRAY;
+			buff[0] = 0x14;
+			buff[1] = 0x16;
 			
             WriteDataToDisplay(buff, 2);
 		}
@@ -576,8 +576,8 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 			PhpOrCommandMode(0x04);
 			byte[] buff = new byte[2];
 
-			buff[0] = CURSER_OFF;
-			buff[1] = MOVE_CURSER_BOTTOM;
+			buff[0] = 0x14;
+			buff[1] = 0x12;
 			
             WriteDataToDisplay(buff, 2);
             SwitchToEpsonMode();
@@ -593,8 +593,8 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 			PhpOrCommandMode(0x04);
 			byte[] buff = new byte[2];
 
-			buff[0] = CURSER_OFF;
-			buff[1] = CURSER_ON;
+			buff[0] = 0x14;
+			buff[1] = 0x13;
 			
             WriteDataToDisplay(buff, 2);
             SwitchToEpsonMode();
@@ -607,7 +607,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[2];
 
-			buff[0] = SET_USRDEF_CHAR;
+			buff[0] = 0x1F;
 			buff[1] = (byte)',';
 			
             WriteDataToDisplay(buff, 2);
@@ -620,7 +620,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[2];
 
-			buff[0] = SET_USRDEF_CHAR;
+			buff[0] = 0x1F;
 			buff[1] = (byte)'.';
 			
             WriteDataToDisplay(buff, 2);
@@ -633,7 +633,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[2];
 
-			buff[0] = SET_USRDEF_CHAR;
+			buff[0] = 0x1F;
 			buff[1] = (byte)';';
 			
             WriteDataToDisplay(buff, 2);
@@ -646,7 +646,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[2];
 
-			buff[0] = SET_USRDEF_CHAR;
+			buff[0] = 0x1F;
 			buff[1] = (byte)'<';
 			
             WriteDataToDisplay(buff, 2);
@@ -659,7 +659,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[2];
 
-			buff[0] = SET_USRDEF_CHAR;
+			buff[0] = 0x1F;
 			buff[1] = (byte)'U';
 			
             WriteDataToDisplay(buff, 2);
@@ -675,7 +675,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 			if(hour < 24 && minutes < 60)
 			{
 				byte[] buff = new byte[4];
-				buff[0] = SET_USRDEF_CHAR;
+				buff[0] = 0x1F;
 				buff[1] = (byte)'T';
 				buff[2] = hour;
 				buff[3] = minutes;
@@ -697,7 +697,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[3];
 
-			buff[0] = SET_DISPLAY_COUNTER;
+			buff[0] = 0x1B;
 			buff[1] = (byte)'R';
 			buff[2] = data;
 
@@ -712,7 +712,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] buff = new byte[3];
 
-			buff[0] = SET_USRDEF_CHAR;
+			buff[0] = 0x1F;
 			buff[1] = (byte)'X';
 			buff[2] = data;
 
@@ -746,7 +746,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     break;
 
                 case 858:
-                    buff[2] = CURSER_ON;
+                    buff[2] = 19;
                     break;
 
                 case 860:
@@ -785,7 +785,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     throw new Microsoft.PointOfService.PosControlException("The specified code page is not supported by the service object", ErrorCode.Illegal);
             }
 
-            buff[0] = SET_DISPLAY_COUNTER;
+            buff[0] = 0x1B;
             buff[1] = (byte)'t';
 
             WriteDataToDisplay(buff, 3);

@@ -145,17 +145,17 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 val = System.Convert.ToString((Int32)value);
            
             if ( val.Length > 10 )
-                throw new PosControlException("Value is too large", ErrorCode.Illegal, 280);
+                throw new PosControlException("Value is too large", ErrorCode.Illegal, ErrorCodeExtended.WEPOS_E_FAILURE);
 
             try
             {
                 Int32 num = Int32.Parse(val);
                 if ( num < 0 )
-                    throw new PosControlException("Invalid value ", ErrorCode.Illegal, 280);
+                    throw new PosControlException("Invalid value ", ErrorCode.Illegal, ErrorCodeExtended.WEPOS_E_FAILURE);
             }
             catch(Exception)
             {
-                throw new PosControlException("Negative or invalid value specified ", ErrorCode.Illegal, 280);
+                throw new PosControlException("Negative or invalid value specified ", ErrorCode.Illegal, ErrorCodeExtended.WEPOS_E_FAILURE);
             }
 
             String pad = new String('0', 10 - val.Length);

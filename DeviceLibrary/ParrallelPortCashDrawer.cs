@@ -189,7 +189,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     break;
                 default:
                     {
-                        throw new PosControlException("Invalide Statistic", ErrorCode.Illegal , 280);
+                        throw new PosControlException("Invalide Statistic", ErrorCode.Illegal , ErrorCodeExtended.WEPOS_E_FAILURE);
                     }
             }
             return staticitcsLength;
@@ -207,7 +207,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     break;
                 default:
                     {
-                        throw new PosControlException("Invalid statistic " , ErrorCode.Illegal  , 280);
+                        throw new PosControlException("Invalid statistic " , ErrorCode.Illegal  , ErrorCodeExtended.WEPOS_E_FAILURE);
                     }
             }
             return index;

@@ -129,7 +129,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     _Index = 27;
                     break;
                 default:
-                    throw new PosControlException("Invalid statistic ", ErrorCode.Illegal, 280);
+                    throw new PosControlException("Invalid statistic ", ErrorCode.Illegal, ErrorCodeExtended.WEPOS_E_FAILURE);
             }
             return _Index;
         }
@@ -249,7 +249,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     _Index = 4;
                     break;
                 default:
-                    throw new PosControlException("Invalid statistic ", ErrorCode.Illegal, 280);
+                    throw new PosControlException("Invalid statistic ", ErrorCode.Illegal, ErrorCodeExtended.WEPOS_E_FAILURE);
             }
 
             return _Index;

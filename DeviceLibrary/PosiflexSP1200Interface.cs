@@ -113,7 +113,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     break;
                 default:
                     throw new PosControlException("Invalide Statistic",
-                        ErrorCode.Illegal, 0x118);
+                        ErrorCode.Illegal, ErrorCodeExtended.WEPOS_E_FAILURE);
             }
             return retValue;
         }

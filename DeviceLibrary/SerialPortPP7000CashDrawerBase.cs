@@ -235,7 +235,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     break;
                 default:
                     throw new PosControlException("Invalid statistic ",
-                        ErrorCode.Illegal, 0x118);
+                        ErrorCode.Illegal, ErrorCodeExtended.WEPOS_E_FAILURE);
             }
             return retValue;
         }
@@ -259,7 +259,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     break;
                 default:
                     throw new PosControlException("Invalid statistic ",
-                        ErrorCode.Illegal, 0x118);
+                        ErrorCode.Illegal, ErrorCodeExtended.WEPOS_E_FAILURE);
             }
             return retValue;
         }

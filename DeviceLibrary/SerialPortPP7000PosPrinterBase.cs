@@ -81,7 +81,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     index = 27;
                     break;
                 default:
-                    throw new PosControlException("Invalid statistic ", ErrorCode.Illegal, 280);
+                    throw new PosControlException("Invalid statistic ", ErrorCode.Illegal, ErrorCodeExtended.WEPOS_E_FAILURE);
             }
 
             return index;
@@ -187,7 +187,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     break;
 
                 default:
-                    throw new PosControlException("Invalid statistic ", ErrorCode.Illegal, 280);
+                    throw new PosControlException("Invalid statistic ", ErrorCode.Illegal, ErrorCodeExtended.WEPOS_E_FAILURE);
             }
 
             return indexCount;

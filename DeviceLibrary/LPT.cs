@@ -188,11 +188,11 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 			m_TimeGapBetweenPackets = delay;
 			m_hPort = CreateFile(port, GENERIC_READ + GENERIC_WRITE, 0, IntPtr.Zero, OPEN_EXISTING, 0, IntPtr.Zero);
             
-			if (m_hPort == (IntPtr)(-1)) return false;
+			if (m_hPort == (IntPtr)INVALID_HANDLE_VALUE) return false;
 			if (!GetCommTimeouts(m_hPort, out lpCommTimeouts))
 			{
 				CloseHandle(m_hPort);
-				m_hPort = (IntPtr)(-1);
+				m_hPort = (IntPtr)INVALID_HANDLE_VALUE;
 				return false;
 			}
 			lpCommTimeouts.ReadIntervalTimeout = 1000;
@@ -204,7 +204,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 			if (!SetCommTimeouts(m_hPort, ref lpCommTimeouts))
 			{
 				CloseHandle(m_hPort);
-				m_hPort = (IntPtr)(-1);
+				m_hPort = (IntPtr)INVALID_HANDLE_VALUE;
 				return false;
 			}
 
@@ -265,7 +265,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 			while (m_bIsTimerExitted == false) Thread.Sleep(100);
 			System.Diagnostics.Debug.WriteLine("LPT:Status @ CloseHandle ....");
 			setStatus();
-			if (m_hPort != (IntPtr)(-1) && m_hPort != IntPtr.Zero)
+			if (m_hPort != (IntPtr)INVALID_HANDLE_VALUE && m_hPort != IntPtr.Zero)
 			{
 				CloseHandle(m_hPort);
 				System.Diagnostics.Debug.WriteLine("LPT:CloseHandle done.");

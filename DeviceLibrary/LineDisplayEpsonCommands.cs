@@ -44,7 +44,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         {
 			switch (command)
 			{
-				case 22:
+				case BYTE_ARRAY:
                     if (databuff == null)
                         return;
                     if (data > databuff.Length)

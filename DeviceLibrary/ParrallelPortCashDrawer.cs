@@ -16,7 +16,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
         private void OnDataReceivedCashDrawer(byte[] data, int count, int hedder)
         {
-            if (hedder != 2)
+            if (hedder != (int)PortHedder.EVENT_PRINTER_STATUS_CHANGE)
                 return;
 
             if (count % 4 != 0)  // Ignoring the Wrong response size
@@ -29,7 +29,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         {
             // ESC p 0 0x80 0x80
             byte[] buff = new byte[] { 0x1b, 0x70, 0x00, 0x80, 0x80 };
-            Write(buff,buff.Length ,1 );
+            Write(buff,buff.Length ,(int)PortDataType.DATA_PRINTER_COMMAND );
         }
 
         public bool Init(string path)

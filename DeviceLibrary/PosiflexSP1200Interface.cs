@@ -411,7 +411,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         {
             byte[] outData = new byte[m_FeatureReportByteLength];
             outData[1] = 0xf1;
-            if (m_HidHandle == (IntPtr)(-1))
+            if (m_HidHandle == NativeMethods.INVALID_HANDLE_VALUE)
                 return false;
 
             if (!NativeMethods.HidD_SetFeature(m_HidHandle, outData, m_FeatureReportByteLength))
@@ -431,7 +431,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         {
             byte[] outData = new byte[m_FeatureReportByteLength];
             outData[1] = 0xf2;
-            if (m_HidHandle == (IntPtr)(-1))
+            if (m_HidHandle == NativeMethods.INVALID_HANDLE_VALUE)
                 return false;
 
             if (!NativeMethods.HidD_SetFeature(m_HidHandle, outData, m_FeatureReportByteLength))

@@ -42,7 +42,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         public void OpenDrawer()
         {
             byte[] data = {0x1B,0x70,0x00,0x80,0x80 };
-            WriteComm(data, data.Length, 1);
+            WriteComm(data, data.Length, (int)DataType.Normal);
 
         }
         #endregion

@@ -348,7 +348,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             byte[] buffer;
 
             buffer = this.ConvertStrToByte(data);
-            if (WriteComm(buffer, buffer.Length, 1))
+            if (WriteComm(buffer, buffer.Length, (int)DataType.Normal))
                 return NoOfPrintableChars(buffer);
             else
                 return -1;
@@ -356,7 +356,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         }
         public int Print(byte[] buffer)
         {
-            if (WriteComm(buffer, buffer.Length, 1))
+            if (WriteComm(buffer, buffer.Length, (int)DataType.Normal))
                 return NoOfPrintableChars(buffer);
             else
                 return -1;
@@ -384,7 +384,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
         bool WriteCommEpson(byte[] buff, int count)
         {
-            bool retVal = WriteComm(buff, count, 1);
+            bool retVal = WriteComm(buff, count, (int)DataType.Normal);
             return retVal;
         }
 

@@ -99,7 +99,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		public bool UpdateStatics(byte[] buff)
 		{
 			byte[] myBuff = new byte[m_FeatureReportByteLength];
-			myBuff[1] = 0xE0;
+			myBuff[1] = (int)DataBytes.WriteStat;
 			myBuff[0] = 0;
 			for (int i = 0; i < buff[1]+2; i++)
 			{

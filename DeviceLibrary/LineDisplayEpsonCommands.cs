@@ -139,7 +139,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 					{
 						throw new PosControlException("Invalid parameter", ErrorCode.Illegal);
 					}
-					SetDisplayCounter((byte)databuff[0],(byte)databuff[1]);
+					SetDisplayCounter(databuff[0],databuff[1]);
 					break;
 				case DISPLAY_COUNTER:
 					DisplayCounter();

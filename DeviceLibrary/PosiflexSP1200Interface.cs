@@ -375,7 +375,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                         break;
                     for (int j = 0; j < (m_FeatureReportByteLength - 3); j++)   //63-3=60 data after the header(1,2,3) bytes. 
                     {
-                        outData[j+3] = (byte)data[entry];
+                        outData[j+3] = data[entry];
                         outData[j+3] ^= 0xFF;                                   // invert the data
                         entry++;
                     }

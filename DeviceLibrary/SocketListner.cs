@@ -226,7 +226,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 			else
 			{
 				//pass it to the right port window because its a response rather than an event
-				m_pfFireDataEvent((byte[])data, count, hedder);
+				m_pfFireDataEvent(data, count, hedder);
 			}
 
 		}

@@ -31,7 +31,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			//1)Create or Open File
 			m_HidHandle = NativeMethods.CreateFile(DevicePath, Access, Sharing, IntPtr.Zero, NativeMethods.OPEN_EXISTING, fileAttributes, IntPtr.Zero);
-			if ((IntPtr)m_HidHandle == NativeMethods.INVALID_HANDLE_VALUE)
+			if (m_HidHandle == NativeMethods.INVALID_HANDLE_VALUE)
 				return false;
 
 			//2)Get the hidCaps structure
@@ -117,7 +117,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			byte[] myBuff = new byte[m_FeatureReportByteLength];
 			myBuff[1] = 0xF0;
-			if ((IntPtr)m_HidHandle == NativeMethods.INVALID_HANDLE_VALUE)
+			if (m_HidHandle == NativeMethods.INVALID_HANDLE_VALUE)
 				return false;
 			if (!NativeMethods.HidD_SetFeature(m_HidHandle, myBuff, m_FeatureReportByteLength))
 				return false;
@@ -299,7 +299,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 			else
 				return false;
 
-			if ((IntPtr)m_HidHandle == NativeMethods.INVALID_HANDLE_VALUE)
+			if (m_HidHandle == NativeMethods.INVALID_HANDLE_VALUE)
 				return false;
 
 

@@ -31,7 +31,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
 		public int RetriveKeylockPosition()
 		{
-			if ((IntPtr)m_HidHandle == NativeMethods.INVALID_HANDLE_VALUE)
+			if (m_HidHandle == NativeMethods.INVALID_HANDLE_VALUE)
 				return -1;
 			byte[] myBuff = new byte[m_FeatureReportByteLength];
 			myBuff[1] = 0xB2;

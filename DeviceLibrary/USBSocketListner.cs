@@ -137,7 +137,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 			}
 			else if (hedder == (int)DataType.InputTransmit)
 			{
-				m_pfFireDataEvent((byte[])data, count, hedder);
+				m_pfFireDataEvent(data, count, hedder);
 			}
 		}
 

@@ -64,7 +64,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 			{
 				uint count = (uint)((info[2]) + (info[3] << 8) + (info[4] << 16) + (info[5] << 24));
 				// Int32 count cannot be more than 2147483647
-				if (count > (uint)(UInt32.MaxValue >> 1)) count = (uint)(UInt32.MaxValue >> 1);
+				if (count > (UInt32.MaxValue >> 1)) count = (UInt32.MaxValue >> 1);
 				return Convert.ToString(count); 
 			}
 

@@ -30,8 +30,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 			}
 			if (i == 0) return "";
 
-			String str = new string(X, 0, i);
-			return str;
+			return new string(X, 0, i);
 		}
 
 		public byte[] StringToByte(string str)

@@ -219,8 +219,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 char[] data = new char[m_dataLength - 2];
                 for (int i = 0; i < m_dataLength - 2; i++)
                     data[i] = (char)bytes[i + 1];
-                string Requiresstat = new string(data,0,data.Length);
-                return Requiresstat;
+                return new string(data,0,data.Length);
             }
             catch (Exception)
             {

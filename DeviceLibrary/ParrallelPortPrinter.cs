@@ -382,9 +382,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 for (int i = 0; i < m_dataLength - 2; i++)
                     c[i] = (char)bytes[i + 1];
 
-                String str = new String(c, 0, c.Length);
-
-                return str;
+                return new String(c, 0, c.Length);
             }
             catch (Exception)
             {
@@ -402,8 +400,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         /// <returns></returns>
         bool WriteCommEpson(byte[] buff, int count)
         {
-            bool val = WriteCommEx(buff, count, (int) PortDataType.DATA_PRINTER_COMMAND);
-            return val;
+            return WriteCommEx(buff, count, (int) PortDataType.DATA_PRINTER_COMMAND);
         }
 
         #endregion // CommandFining supporting methods

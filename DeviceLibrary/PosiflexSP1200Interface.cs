@@ -297,8 +297,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         /// <returns>returns string</returns>
         public string RetrievingFromSP1200(string statistic)
         {
-            string returnValue = GetHardwareInfo(statistic);
-            return returnValue;
+            return GetHardwareInfo(statistic);
         }
         /// <summary>
         /// This function sets the Area of the signature pad

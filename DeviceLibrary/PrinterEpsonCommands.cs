@@ -348,8 +348,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 				0x48, //H
 				pos
 			};
-			bool bRes=WriteToPrinter(command,command.Length);
-			return bRes;
+			return WriteToPrinter(command,command.Length);
 		}
 
 		public bool SetBarcodeFontA()
@@ -461,8 +460,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 				0x5c, //\
 				nL,nH
 			};
-			bool bRes= WriteToPrinter(command,command.Length);
-			return bRes;
+			return WriteToPrinter(command,command.Length);
 		}
         public bool SetAbsoluteVerticalPrintPosition(int l)
         {

@@ -281,9 +281,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 for (int i = 0; i < m_dataLength - 2; i++)
                     c[i] = (char)bytes[i + 1];
 
-                string s = new string(c);
-
-                return s;
+                return new string(c);
             }
             catch (Exception)
             {

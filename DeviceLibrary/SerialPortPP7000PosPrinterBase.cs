@@ -314,8 +314,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 {
                     infoChars[i] = (char)bytes[i + 1];
                 }
-                String str = new String(infoChars, 0, infoChars.Length);
-                return str;
+                return new String(infoChars, 0, infoChars.Length);
             }
             catch (Exception)
             {
@@ -384,8 +383,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
         bool WriteCommEpson(byte[] buff, int count)
         {
-            bool retVal = WriteComm(buff, count, (int)DataType.Normal);
-            return retVal;
+            return WriteComm(buff, count, (int)DataType.Normal);
         }
 
         void OnDataReceivedPP7000PrinterStatusDriven(byte[] RxData, int count, int dwEvents)

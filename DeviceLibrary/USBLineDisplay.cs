@@ -122,8 +122,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 if (NativeMethods.HidD_GetFeature(m_HidHandle, myBuffer, m_FeatureReportByteLength))
                 {
                     System.Threading.Thread.Sleep(25); 
-                    int EmulationModeVal = myBuffer[2];                   
-                    return EmulationModeVal;
+                    return myBuffer[2];
                 }
                 else
                     return 0;

@@ -182,8 +182,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 						break;
 
 				}
-				string result = new string(filter, 0, i);
-				return result;
+				return new string(filter, 0, i);
 			}
 			catch (Exception)
 			{

@@ -51,8 +51,8 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
 			try
 			{
-				RegistryKey currentUserKey = Registry.LocalMachine;
-				RegistryKey software = currentUserKey.OpenSubKey("SOFTWARE\\Posiflex Inc.\\Posiflex_OPOS.NET_ServiceObjects\\Common\\Servers\\");
+				RegistryKey localMachineKey = Registry.LocalMachine;
+				RegistryKey software = localMachineKey.OpenSubKey("SOFTWARE\\Posiflex Inc.\\Posiflex_OPOS.NET_ServiceObjects\\Common\\Servers\\");
 				string[] subkeys = software.GetValueNames();
 
 				for (int x = 0; x < subkeys.Length; x++)
@@ -84,8 +84,8 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 					RegistryKey registry = Registry.LocalMachine;
 					RegistryKey regKey = registry.OpenSubKey("SOFTWARE\\Posiflex Inc.\\Posiflex_OPOS.NET_ServiceObjects\\Common\\Servers\\" + m_keyName + "\\");
 
-					RegistryKey currentUserKey = Registry.LocalMachine;
-					RegistryKey software = currentUserKey.OpenSubKey("SOFTWARE\\Posiflex Inc.\\Posiflex_OPOS.NET_ServiceObjects\\Common\\Servers\\" + m_keyName + "\\");
+					RegistryKey localMachineKey = Registry.LocalMachine;
+					RegistryKey software = localMachineKey.OpenSubKey("SOFTWARE\\Posiflex Inc.\\Posiflex_OPOS.NET_ServiceObjects\\Common\\Servers\\" + m_keyName + "\\");
 					m_getPortValueString = (string)software.GetValue("ServerPort");
 					m_getPortValueInteger = Int32.Parse(m_getPortValueString);
 					m_largestSocketValue = m_getPortValueInteger;

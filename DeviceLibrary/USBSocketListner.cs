@@ -57,16 +57,16 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 		{
 			try
 			{
-				int hour = Int32.Parse(data);
-				if (hour < 0)
+				int value = Int32.Parse(data);
+				if (value < 0)
 					throw new PosControlException("Specified Statistic value cannot be Updated to the device as it is negative. ", ErrorCode.Illegal, ErrorCodeExtended.WEPOS_E_FAILURE);
 				byte lessSign, mostSign, doublemostSign, quadmostSign;
 				byte[] inputData = new byte[4] { 0, 0, 0, 0 };
 
-				lessSign = (byte)(hour & 0x000000FF);
-				mostSign = (byte)((hour & 0x0000FF00) >> 8);
-				doublemostSign = (byte)((hour & 0x00FF0000) >> 16);
-				quadmostSign = (byte)((hour & 0xFF000000) >> 24);
+				lessSign = (byte)(value & 0x000000FF);
+				mostSign = (byte)((value & 0x0000FF00) >> 8);
+				doublemostSign = (byte)((value & 0x00FF0000) >> 16);
+				quadmostSign = (byte)((value & 0xFF000000) >> 24);
 
 				inputData[0] = lessSign;
 				inputData[1] = mostSign;

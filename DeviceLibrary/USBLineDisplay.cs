@@ -111,7 +111,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
             Byte[] myBuffer = new Byte[m_FeatureReportByteLength];
 
-            myBuffer[1] = (byte)'¾';
+            myBuffer[1] = 0xBE;
 
             if (NativeMethods.HidD_SetFeature( m_HidHandle,myBuffer ,  m_FeatureReportByteLength))
             {

@@ -474,7 +474,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 _LastStatus[1] = (byte)(0x6D & _NewStatus[1]);
             }
 
-            // Paper End Detection
+            // Paper Near End Detection
             if ((_NewStatus[2] & 0x03) != (_LastStatus[2] & 0x03))
             {
                 if ((_NewStatus[2] & 0x03) != 0)
@@ -486,7 +486,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
             }
 
-            // Paper Near End Detection
+            // Paper End Detection
             if ((_NewStatus[2] & 0x0C) != (_LastStatus[2] & 0x0C))
             {
                 if ((_NewStatus[2] & 0x0C) != 0)

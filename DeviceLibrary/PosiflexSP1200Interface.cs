@@ -113,7 +113,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     break;
                 default:
                     throw new PosControlException("Invalide Statistic",
-                        ErrorCode.Illegal, 0x118);
+                        ErrorCode.Illegal, ErrorCodeExtended.WEPOS_E_FAILURE);
             }
             return retValue;
         }
@@ -297,8 +297,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         /// <returns>returns string</returns>
         public string RetrievingFromSP1200(string statistic)
         {
-            string returnValue = GetHardwareInfo(statistic);
-            return returnValue;
+            return GetHardwareInfo(statistic);
         }
         /// <summary>
         /// This function sets the Area of the signature pad
@@ -375,7 +374,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                         break;
                     for (int j = 0; j < (m_FeatureReportByteLength - 3); j++)   //63-3=60 data after the header(1,2,3) bytes. 
                     {
-                        outData[j+3] = (byte)data[entry];
+                        outData[j+3] = data[entry];
                         outData[j+3] ^= 0xFF;                                   // invert the data
                         entry++;
                     }
@@ -411,7 +410,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         {
             byte[] outData = new byte[m_FeatureReportByteLength];
             outData[1] = 0xf1;
-            if (m_HidHandle == (IntPtr)(-1))
+            if (m_HidHandle == NativeMethods.INVALID_HANDLE_VALUE)
                 return false;
 
             if (!NativeMethods.HidD_SetFeature(m_HidHandle, outData, m_FeatureReportByteLength))
@@ -431,7 +430,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         {
             byte[] outData = new byte[m_FeatureReportByteLength];
             outData[1] = 0xf2;
-            if (m_HidHandle == (IntPtr)(-1))
+            if (m_HidHandle == NativeMethods.INVALID_HANDLE_VALUE)
                 return false;
 
             if (!NativeMethods.HidD_SetFeature(m_HidHandle, outData, m_FeatureReportByteLength))

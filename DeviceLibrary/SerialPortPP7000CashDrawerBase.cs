@@ -42,7 +42,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         public void OpenDrawer()
         {
             byte[] data = {0x1B,0x70,0x00,0x80,0x80 };
-            WriteComm(data, data.Length, 1);
+            WriteComm(data, data.Length, (int)DataType.Normal);
 
         }
         #endregion
@@ -235,7 +235,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     break;
                 default:
                     throw new PosControlException("Invalid statistic ",
-                        ErrorCode.Illegal, 0x118);
+                        ErrorCode.Illegal, ErrorCodeExtended.WEPOS_E_FAILURE);
             }
             return retValue;
         }
@@ -259,7 +259,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     break;
                 default:
                     throw new PosControlException("Invalid statistic ",
-                        ErrorCode.Illegal, 0x118);
+                        ErrorCode.Illegal, ErrorCodeExtended.WEPOS_E_FAILURE);
             }
             return retValue;
         }
@@ -281,9 +281,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 for (int i = 0; i < m_dataLength - 2; i++)
                     c[i] = (char)bytes[i + 1];
 
-                string s = new string(c);
-
-                return s;
+                return new string(c);
             }
             catch (Exception)
             {

@@ -81,7 +81,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     index = 27;
                     break;
                 default:
-                    throw new PosControlException("Invalid statistic ", ErrorCode.Illegal, 280);
+                    throw new PosControlException("Invalid statistic ", ErrorCode.Illegal, ErrorCodeExtended.WEPOS_E_FAILURE);
             }
 
             return index;
@@ -187,7 +187,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                     break;
 
                 default:
-                    throw new PosControlException("Invalid statistic ", ErrorCode.Illegal, 280);
+                    throw new PosControlException("Invalid statistic ", ErrorCode.Illegal, ErrorCodeExtended.WEPOS_E_FAILURE);
             }
 
             return indexCount;
@@ -314,8 +314,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 {
                     infoChars[i] = (char)bytes[i + 1];
                 }
-                String str = new String(infoChars, 0, infoChars.Length);
-                return str;
+                return new String(infoChars, 0, infoChars.Length);
             }
             catch (Exception)
             {
@@ -348,7 +347,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
             byte[] buffer;
 
             buffer = this.ConvertStrToByte(data);
-            if (WriteComm(buffer, buffer.Length, 1))
+            if (WriteComm(buffer, buffer.Length, (int)DataType.Normal))
                 return NoOfPrintableChars(buffer);
             else
                 return -1;
@@ -356,7 +355,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
         }
         public int Print(byte[] buffer)
         {
-            if (WriteComm(buffer, buffer.Length, 1))
+            if (WriteComm(buffer, buffer.Length, (int)DataType.Normal))
                 return NoOfPrintableChars(buffer);
             else
                 return -1;
@@ -384,8 +383,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
         bool WriteCommEpson(byte[] buff, int count)
         {
-            bool retVal = WriteComm(buff, count, 1);
-            return retVal;
+            return WriteComm(buff, count, (int)DataType.Normal);
         }
 
         void OnDataReceivedPP7000PrinterStatusDriven(byte[] RxData, int count, int dwEvents)
@@ -476,7 +474,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 _LastStatus[1] = (byte)(0x6D & _NewStatus[1]);
             }
 
-            // Paper End Detection
+            // Paper Near End Detection
             if ((_NewStatus[2] & 0x03) != (_LastStatus[2] & 0x03))
             {
                 if ((_NewStatus[2] & 0x03) != 0)
@@ -488,7 +486,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
             }
 
-            // Paper Near End Detection
+            // Paper End Detection
             if ((_NewStatus[2] & 0x0C) != (_LastStatus[2] & 0x0C))
             {
                 if ((_NewStatus[2] & 0x0C) != 0)

@@ -111,7 +111,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
 
             Byte[] myBuffer = new Byte[m_FeatureReportByteLength];
 
-            myBuffer[1] = (byte)'¾';
+            myBuffer[1] = 0xBE;
 
             if (NativeMethods.HidD_SetFeature( m_HidHandle,myBuffer ,  m_FeatureReportByteLength))
             {
@@ -122,8 +122,7 @@ namespace Microsoft.PointOfService.POSIFLEX_WEPOS_SO
                 if (NativeMethods.HidD_GetFeature(m_HidHandle, myBuffer, m_FeatureReportByteLength))
                 {
                     System.Threading.Thread.Sleep(25); 
-                    int EmulationModeVal = myBuffer[2];                   
-                    return EmulationModeVal;
+                    return myBuffer[2];
                 }
                 else
                     return 0;
